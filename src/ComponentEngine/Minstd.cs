@@ -1,0 +1,53 @@
+namespace ComponentEngine
+{
+	/// <summary>
+	/// Park-Miller generator with multiplier 16807 and modulus 2^31-1; Q and R are M / A and M % A
+	/// for Schrage's split.
+	/// </summary>
+	public class Minstd
+	{
+		const uint M=2147483647;
+		const uint A=16807;
+		const uint Q=127773;
+		const uint R=2836;
+
+		uint x;
+
+		uint minstd_get()
+		{
+			uint hi , lo , test ;
+			// Computes the next value from x but does not write it back to x.
+			uint ret = x;
+
+			hi = ret / Q ;
+			lo = ret % Q ;
+
+			/* Uses the assumption that HI < Q to avoid an overflow */
+
+			test = A * lo - R * hi ;
+
+			// uint can never be below zero, so this branch never runs; an underflow wraps around
+			// instead.
+			if (test < 0)
+				ret = test + M;
+			else 
+				ret = test ;
+			
+			return ret;
+		}
+
+		double minstd_get_double()
+		{
+			return minstd_get() / 2147483647.0;
+		}
+
+		void minstd_set(uint s)
+		{
+			// Zero would be a fixed point of the multiply, so it is replaced with 1.
+			if (s==0)
+				s=1;
+			
+			x = s;
+		}
+	}
+}
