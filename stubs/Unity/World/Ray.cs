@@ -1,0 +1,13 @@
+// Stands in for Unity's Ray: an origin and a unit direction.
+namespace UnityEngine
+{
+    public struct Ray
+    {
+        Vector3 m_Origin, m_Direction;
+
+        internal Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+
+        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+    }
+}
