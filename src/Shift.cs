@@ -6,6 +6,7 @@ using ComponentEngine;
 /// 位移效果
 /// </summary>
 [Serializable, NameAttribute("位移类型", 0)]
+[System.Xml.Serialization.XmlInclude(typeof(FixedShift)), System.Xml.Serialization.XmlInclude(typeof(RecordPositionShift)), System.Xml.Serialization.XmlInclude(typeof(ReplayPositionShift)), System.Xml.Serialization.XmlInclude(typeof(TelesportShift)), System.Xml.Serialization.XmlInclude(typeof(BeatShift)), System.Xml.Serialization.XmlInclude(typeof(GrabShift)), System.Xml.Serialization.XmlInclude(typeof(ShoveShift)), System.Xml.Serialization.XmlInclude(typeof(CatchShift)), System.Xml.Serialization.XmlInclude(typeof(BlackHoleShift))]
 public class BaseShift
 {
     /// <summary>

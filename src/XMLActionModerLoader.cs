@@ -86,6 +86,7 @@ public class Action
     public Action(Action source)
     {
         name = source.name;
+        baseid = source.baseid;
         animation = source.animation;
         animation_count = source.animation_count;
         animation_scale = source.animation_scale;
@@ -93,6 +94,11 @@ public class Action
         time = source.time;
         can_move = source.can_move;
         can_rot = source.can_rot;
+        triger_mode = source.triger_mode;
+        click_valid_time = source.click_valid_time;
+        can_turn = source.can_turn;
+        can_skip = source.can_skip;
+        ignore_collision = source.ignore_collision;
 
         move_speed = source.move_speed;
         interrupt = source.interrupt;
@@ -1127,6 +1133,7 @@ public class NameAttribute : Attribute
 
 [Serializable]
 [NameAttribute("功能效果", 0)]
+[XmlInclude(typeof(HurtElem)), XmlInclude(typeof(CureElem)), XmlInclude(typeof(HurtBuffElem)), XmlInclude(typeof(ContinuousHurtElem)), XmlInclude(typeof(SlowDownElem)), XmlInclude(typeof(SpeedUpElem)), XmlInclude(typeof(CureBuffElem)), XmlInclude(typeof(BuffElem)), XmlInclude(typeof(DebuffElem)), XmlInclude(typeof(TriggerBuffElem)), XmlInclude(typeof(StunElem)), XmlInclude(typeof(FreezeElem)), XmlInclude(typeof(EnchainElem)), XmlInclude(typeof(SilenceElem)), XmlInclude(typeof(SummonElem)), XmlInclude(typeof(ShieldElem)), XmlInclude(typeof(ParryShieldElem)), XmlInclude(typeof(HurtDeepenElem)), XmlInclude(typeof(BunshinElem)), XmlInclude(typeof(InvisableElem)), XmlInclude(typeof(SpecialElem))]
 public class BaseElem
 {
     private static int stuff_count = 0;
@@ -1194,6 +1201,8 @@ public sealed class HurtElem : BaseElem
     public HurtElem(HurtElem source) : base(source)
     {
         formula = source.formula;
+        hurt_type = source.hurt_type;
+        impact_formula = source.impact_formula;
     }
 
     public override BaseElem Clone()

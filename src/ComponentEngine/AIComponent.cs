@@ -189,7 +189,7 @@ namespace ComponentEngine
       // loop stops and the same node is tried again on the next tick.
       for (BTNode btNode = this.nodesToDo.Peek(); btNode != null; btNode = this.nodesToDo.Peek())
       {
-        if (btNode.isDone || BTInterface.CallFunction((DomeInterface) this, btNode))
+        if (btNode.isDone || BTInterface.CallFunction(this, btNode))
         {
           btNode.isDone = false;
           btNode.isStart = false;
@@ -752,7 +752,7 @@ namespace ComponentEngine
         center = this.currTargetUnit.Position.CurrPosition;
       Vector3 end = center + Quaternion.Euler(0.0f, UnityEngine.Random.value * 360f, 0.0f) * Vector3.forward * (UnityEngine.Random.value * (float) radius);
       this.move_type = AIMoveType.EWender;
-      Vector3 pos = this.CheckPos(this.currTargetUnit.Position.CurrPosition, end, this.currUnitCore.RealScale);
+      Vector3 pos = this.CheckPos(center, end, this.currUnitCore.RealScale);
       return this.TravelMove(pos, speed, scale, (byte) action_flag);
     }
 
@@ -832,7 +832,7 @@ namespace ComponentEngine
       frameAttackSync.hadTargetPos = true;
       if (this.currTargetUnit != null)
         frameAttackSync.goalPos = this.currTargetUnit.Position.CurrPosition;
-      if (this.currUnitCore.DoAction((FrameSyncData) frameAttackSync, DomeSceneCore.Instance))
+      if (this.currUnitCore.DoAction((FrameSync) frameAttackSync, DomeSceneCore.Instance))
       {
         ++this.currUnitCore.AttackNumber;
         node.isStart = true;
@@ -854,11 +854,11 @@ namespace ComponentEngine
 
     public bool Summon(int summonId, int flag = 0)
     {
-      DomeSceneCore.Instance.EventTriggerDelegate(EEventType.EBornMonster, (UnityEngine.Object) null, new object[2]
+      DomeSceneCore.Instance.EventTriggerDelegate(EEventType.EBornMonster, new object[2]
       {
         (object) summonId,
         (object) flag
-      }, (DomeUnitCore) null);
+      });
       return true;
     }
 
@@ -894,7 +894,7 @@ namespace ComponentEngine
     {
       FrameDeathSync frameDeathSync = new FrameDeathSync(this.currUnitCore.iRealId, (uint) DomeSceneCore.Instance.iCurrSelfFrameNumber);
       frameDeathSync.iBigType = (byte) 5;
-      this.currUnitCore.DoAction((FrameSyncData) frameDeathSync, DomeSceneCore.Instance);
+      this.currUnitCore.DoAction((FrameSync) frameDeathSync, DomeSceneCore.Instance);
       return true;
     }
 
@@ -1002,7 +1002,7 @@ namespace ComponentEngine
       CombatStandbyAction combatStandbyAction = new CombatStandbyAction();
       combatStandbyAction.iBeginFrameno = (uint) DomeSceneCore.Instance.iCurrSelfFrameNumber;
       combatStandbyAction.Init(1);
-      return this.currUnitCore.AttachAction((DomeFrameActionBase) combatStandbyAction, combatStandbyAction.iBeginFrameno, combatStandbyAction.iExpectedFrameno);
+      return this.currUnitCore.AttachAction((ActionBase) combatStandbyAction, combatStandbyAction.iBeginFrameno, combatStandbyAction.iExpectedFrameno);
     }
 
     public bool TrueNode()
@@ -1035,7 +1035,7 @@ namespace ComponentEngine
         travelAction.fSpeed = this.Entity.CombatPart.fMoveSpeed * 0.001f;
       travelAction.goalPos = dis;
       travelAction.CheckTravelTime();
-      if (this.currUnitCore.AttachAction((DomeFrameActionBase) travelAction, travelAction.iBeginFrameno, travelAction.iExpectedFrameno))
+      if (this.currUnitCore.AttachAction((ActionBase) travelAction, travelAction.iBeginFrameno, travelAction.iExpectedFrameno))
         this.is_move_end = false;
       return false;
     }

@@ -902,7 +902,7 @@ namespace ComponentEngine
                 // The unit re-aims on the first action, on non-timed actions, and on timed actions
                 // that allow turning. Other timed follow-ups reuse the last target without
                 // turning.
-                if (current_action.action_index == 0 || action.triger_mode != ActionTrigerMode.OnTime || (action.triger_mode == ActionTrigerMode.OnTime && action.can_turn))
+                if (current_action.action_index == 0 || action.triger_mode != ActionTriggerMode.OnTime || (action.triger_mode == ActionTriggerMode.OnTime && action.can_turn))
                 {
                     if (current_action.skill_helper.enforce_target_pos)
                     {
@@ -918,7 +918,7 @@ namespace ComponentEngine
                         }
                     }
                 }
-                else if (action.triger_mode == ActionTrigerMode.OnTime && current_action.skill_helper.last_target != null)
+                else if (action.triger_mode == ActionTriggerMode.OnTime && current_action.skill_helper.last_target != null)
                 {
                     target = current_action.skill_helper.last_target;
                 }
@@ -984,7 +984,7 @@ namespace ComponentEngine
             }
 
             //播放表现
-            if (FightManager.ShowOtherPlayerVisualEffect || unit.uType != EUnitType.EPlayer || DomeSceneCore.Instance.LocalPlayerId == unit.iRealId)
+            if (ComponentConfig.ShowOtherPlayerVisualEffect || unit.uType != EUnitType.EPlayer || DomeSceneCore.Instance.LocalPlayerId == unit.iRealId)
             {
                 for (int vfx_index = 0; vfx_index < action.vfx.Count; ++vfx_index)
                 {
@@ -1184,7 +1184,7 @@ namespace ComponentEngine
                     }
                     if (next_action != null)
                     {
-                        if (next_action.action.triger_mode == ActionTrigerMode.OnTime)
+                        if (next_action.action.triger_mode == ActionTriggerMode.OnTime)
                         {
                             FinishCurrCombatAction();
                             if (next_action.action.can_skip)
@@ -1832,7 +1832,7 @@ namespace ComponentEngine
                     UpdateAction();
                     // Only actions with no vertical offset fall through to gravity. A jumping
                     // action's arc controls height on its own.
-                    if ((current_action) && current_action.action != null && (current_action.action as ComponentEngine.Action).offset.y == 0)
+                    if ((current_action) && current_action.action != null && (current_action.action as Action).offset.y == 0)
                         break;
                     else
                         return;

@@ -504,9 +504,8 @@ namespace ComponentEngine
             {
                 // Stores the time the destroy countdown starts. In ESceneType.EScene it is
                 // backdated by DIE_TO_DESTROY, so the next FixedUpdate already finds it due. The
-                // immediate path stores 0, which counts as due whenever Time.time is at least
-                // DIE_TO_DESTROY.
-                unitToDel.Add(csc, immediate ? 0 : Time.time + ((eSceneType == ESceneType.EScene) ? -DIE_TO_DESTROY : 0.0f));
+                // immediate path stores -1, which the next FixedUpdate takes as due at once.
+                unitToDel.Add(csc, immediate ? -1 : Time.time + ((eSceneType == ESceneType.EScene) ? -DIE_TO_DESTROY : 0.0f));
                 if (unitRemoveDelegate != null)
                 {
                     unitRemoveDelegate(csc.iRealId);
@@ -1578,7 +1577,7 @@ namespace ComponentEngine
 			}
 			// The helper is recorded only for a skill's first action or an action with a
 			// non-default trigger mode.
-			if(action_helper.action_index == 0 || action_helper.action.triger_mode != default(ACTION_TRIGER_MODE))
+			if(action_helper.action_index == 0 || action_helper.action.triger_mode != default(ActionTriggerMode))
 			{
 				localPlayerAttack = action_helper;
 				this.current_target = current_target;

@@ -423,7 +423,7 @@ namespace ComponentEngine
 			// if status is already idle.
 			if(iMoveFrameEnd != -1 && iMoveFrameEnd < scene.iCurrSelfFrameNumber)
 			{
-				if(Entity.Action.current_status == (uint)ACTION_STATUS.EAS_IDLE)
+				if(Entity.Action.current_status == ActorStatus.Free)
 				{
 					Entity.Action.PlayIdle();
 				}
@@ -457,7 +457,7 @@ namespace ComponentEngine
 			}
 			else
 			{
-				scene.ModifyNearestBoss(Entity as DomeUnitCore);
+				scene.ModifyNearestBoss(Entity as DomeUnitCore, true);
 			}
 		}
 		

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public sealed class Animation : Behaviour, IEnumerable
     {
-        // The serialised clips, e.g. "xx_yy_Daiji1:1.5,xx_yy_Xingzou:0.8" (name, length in seconds).
+        // The serialised clips, e.g. "xx_yy_Daiji1:1.5,xx_yy_Shouji1:0.5:Once" (name, length in seconds, the clip's own wrap mode if it has one).
         [SerializeField] string clips = "";
         List<AnimationState> states;
         AnimationClip m_Clip;
@@ -42,6 +42,8 @@ namespace UnityEngine
                     continue;
                 AnimationClip c = new AnimationClip { name = parts[0].Trim() };
                 c.length = parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1f;
+                if (parts.Length > 2)
+                    c.wrapMode = (WrapMode)System.Enum.Parse(typeof(WrapMode), parts[2].Trim(), true);
                 states.Add(new AnimationState(this, c));
                 if (m_Clip == null || m_Clip.name == c.name)
                     m_Clip = c;

@@ -6,5 +6,8 @@ namespace UnityEngine
         internal AnimationClip() { }
 
         public float length { get; internal set; }
+
+        // The clip's own wrap mode, as imported; Default leaves it to the Animation's.
+        internal WrapMode wrapMode;
     }
 }

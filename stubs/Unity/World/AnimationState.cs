@@ -36,8 +36,8 @@ namespace UnityEngine
             set { float t = time; m_Enabled = value; time = t; }
         }
 
-        // Enabled and, unless the animation loops, not yet past the clip's end.
-        internal bool Playing { get { return m_Enabled && (owner.Loops || time < length); } }
+        // Enabled and, unless the clip (or, by default, the animation) loops, not yet past the clip's end.
+        internal bool Playing { get { return m_Enabled && (clip.wrapMode == WrapMode.Loop || clip.wrapMode == WrapMode.Default && owner.Loops || time < length); } }
 
         // Stops and goes back to the start.
         internal void Halt() { m_Enabled = false; time = 0f; }

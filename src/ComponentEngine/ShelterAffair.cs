@@ -3,9 +3,9 @@ namespace ComponentEngine
     /// <summary>
     /// Blocks and interrupts nothing.
     /// </summary>
-    public class ShelterAffait : AffairBase
+    public class ShelterAffair : AffairBase
     {
-        public ShelterAffait()
+        public ShelterAffair()
         {
             metainfo.base_type = AffairEnum.kAffairShelter;
             metainfo.respect_affairs = 0;

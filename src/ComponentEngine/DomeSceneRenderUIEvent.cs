@@ -1,0 +1,10 @@
+namespace ComponentEngine
+{
+    /// <summary>
+    /// Called from DomeSceneCore.DrawUI, far units first.
+    /// </summary>
+    public interface DomeSceneRenderUIEvent
+    {
+        void OnGUI(DomeSceneCore scene);
+    }
+}

@@ -1,0 +1,10 @@
+namespace ComponentEngine
+{
+    /// <summary>
+    /// Called every frame by DomeSceneCore.Update.
+    /// </summary>
+    public interface DomeSceneUpdateEvent
+    {
+        void Updated(DomeSceneCore scene);
+    }
+}

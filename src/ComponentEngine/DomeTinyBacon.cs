@@ -1,0 +1,9 @@
+namespace ComponentEngine
+{
+    /// <summary>
+    /// A deferred piece of work handed to DomeSceneCore.Fork.
+    /// </summary>
+    public class DomeTinyBacon
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ComponentEngine
+{
+    /// <summary>
+    /// A bullet has been fired.
+    /// </summary>
+    public delegate void EmitBulletDelegate(BulletHelper bullet_helper);
+}

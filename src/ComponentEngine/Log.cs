@@ -1,0 +1,7 @@
+namespace ComponentEngine
+{
+    /// <summary>
+    /// Log hook.
+    /// </summary>
+    public delegate void Log(string msg);
+}

@@ -1,0 +1,7 @@
+namespace ComponentEngine
+{
+    /// <summary>
+    /// Log hook for errors.
+    /// </summary>
+    public delegate void LogError(string msg);
+}

@@ -1,0 +1,7 @@
+namespace ComponentEngine
+{
+    /// <summary>
+    /// The unit has started its move animation.
+    /// </summary>
+    public delegate void PlayMoveDelegate();
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Runs once when a camera step ends.
+/// </summary>
+public delegate void OnCameraStepEnd();

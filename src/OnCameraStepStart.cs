@@ -1,0 +1,4 @@
+/// <summary>
+/// Runs once when a camera step starts.
+/// </summary>
+public delegate void OnCameraStepStart();
