@@ -36,7 +36,9 @@ public class EngineScene : MonoBehaviour
         ComponentUtils.GetRect = (w, h, c, p) => new Rect();
         ComponentUtils.GetWorldToScreenPoint = (Vector3 p, ref Rect r) => false;
         ComponentUtils.LoadAsset = (a, d) => false;
-        ComponentDebuger.Log = ComponentDebuger.LogWarning = ComponentDebuger.LogError = s => { };
+        ComponentDebuger.Log = s => { };
+        ComponentDebuger.LogWarning = s => { };
+        ComponentDebuger.LogError = s => { };
         ComponentConfig.EXTERNAL_RES = false;
         ComponentResource.AI_DIR = "AllRes/bt/";
         foreach (string id in new[] { "1001", "2001" })

@@ -22,7 +22,13 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) { this.width = width; this.height = height; }
         internal Texture2D() { }
-        public bool LoadImage(byte[] data) { return ReadSize(data); }
+        public bool LoadImage(byte[] data) { pixels = null; return ReadSize(data); }
+
+        // A blank image's pixels (clear) until set.
+        Color[] pixels;
+        public Color[] GetPixels() { return (Color[])(pixels ?? new Color[width * height]).Clone(); }
+        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
+        public void Apply() { }
     }
 
     public enum TextureFormat { ARGB32 = 5 }

@@ -8,6 +8,8 @@ namespace UnityEngine
         public static void Log(object message) { Write(message, LogType.Log); }
         public static void LogWarning(object message) { Write(message, LogType.Warning); }
         public static void LogError(object message) { Write(message, LogType.Error); }
+        // Scene-view lines are not drawn here.
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
         static void Write(object message, LogType type)
         {

@@ -4,6 +4,7 @@ namespace UnityEngine
     public class GUI
     {
         public static Matrix4x4 matrix { get; set; }
+        public static Color color { get; set; }
 
         public static void DrawTexture(Rect position, Texture image) { }
         public static void Label(Rect position, string text, GUIStyle style) { }

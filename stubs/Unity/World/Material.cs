@@ -11,6 +11,7 @@ namespace UnityEngine
         public Material() { }
 
         public Shader shader { get; set; }
+        public Texture mainTexture { get; set; }
 
         // A property counts as present once the material holds a value for it.
         public bool HasProperty(string propertyName)
