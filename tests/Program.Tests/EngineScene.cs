@@ -41,6 +41,8 @@ public class EngineScene : MonoBehaviour
         ComponentDebuger.LogError = s => { };
         ComponentConfig.EXTERNAL_RES = false;
         ComponentResource.AI_DIR = "AllRes/bt/";
+        core = new DomeSceneCore(true);
+        core.LocalPlayerId = localPlayerId;
         foreach (string id in new[] { "1001", "2001" })
         {
             TextAsset bytes = (TextAsset)Resources.Load("AllRes/sk/" + id, typeof(TextAsset));
@@ -49,8 +51,6 @@ public class EngineScene : MonoBehaviour
         FightManager.Instance.Actors.Clear();
         FightManager.Instance.CalcCritRate = (a, t) => 0;
         FightManager.Instance.CalcFinalDamage = (a, t, d, k) => Mathf.Max(1, d - t.iDefense);
-        core = new DomeSceneCore(true);
-        core.LocalPlayerId = localPlayerId;
         new GameObject("scene").AddComponent<EngineScene>();
         return core;
     }
