@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using AssetEngine;
-using WorldEngine;
 
 /// <summary>
 /// Singleton that serves asset load requests one at a time from a queue and caches loaded assets by

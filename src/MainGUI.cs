@@ -432,7 +432,7 @@ public class MainGUI : IGUI
                         Control.guiManager.OpenGUI(new ReliveGUI());
                         break;
                     default:
-                        Control.mySceneManager.OnSpecialElem(state);
+                        Control.mySceneManager.OnSpecialElem(state, 0);
                         break;
                 }
             }

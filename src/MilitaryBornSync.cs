@@ -90,7 +90,7 @@ public class MilitaryBornSync : BornSync
 		{
 			case EUnitType.EPlayer:
             case EUnitType.EVirtualPlayer:
-				Layers.SetLayer(character, (int)LayerMask.ELayer.Player);
+				Layers.SetLayer(character, LayerMask.NameToLayer("Player"));
 				character.tag = "Player";
                 unit = DomeUnitBuilder.BuildUnit(iRealId, iBaseId, this.bigType, iCamp, character);
 
@@ -137,7 +137,7 @@ public class MilitaryBornSync : BornSync
 				break;
             case EUnitType.EMonster:
                 character.tag = "Monster";
-                Layers.SetLayer(character, (int)LayerMask.ELayer.Monster);
+                Layers.SetLayer(character, LayerMask.NameToLayer("Monster"));
                 unit = DomeUnitBuilder.BuildMonsterUnit(iRealId, this.bigType, iCamp, character, this.smallType);
 
                 unit.AddComponent<CombatPartComponent>();
@@ -534,7 +534,7 @@ public class ModelViewSync : BornSync
         // The literal "null" is treated the same as a missing skin texture.
         if (strSkinTex != null && strSkinTex != string.Empty && strSkinTex != "null")
         {
-            Texture2D tex = Resource.GetIcon(strSkinTex);
+            Texture2D tex = Resource.GetIcon(strSkinTex, 60, 60);
             Utils.ChangeSkinTexture(character, tex);
         }
         // The model is destroyed at the end of this same call.

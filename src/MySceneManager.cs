@@ -537,7 +537,7 @@ public class MySceneManager : MonoBehaviour
     {
         switch (Control.gameStatus)
         {
-            case Control.STATUS_GAMELOOP:
+            case int status when status == Control.STATUS_GAMELOOP:
                 break;
             default:
                 return;

@@ -1,2 +1,55 @@
 using UnityEngine;
 using System.Collections;
+using UnityEngine.UI;
+
+/// <summary>
+/// Small black bar with a message. It closes itself after the given seconds; a negative time
+/// keeps it until it is tapped. Several may be open at once.
+/// </summary>
+public class TipsInfoGUI : IGUI
+{
+    private float fShowTime;
+    private float fStartTime;
+    private string strMsg;
+
+    private Button btn_tips;
+    private Text txt_tips;
+
+    public TipsInfoGUI(float seconds, string msg)
+    {
+        fShowTime = seconds;
+        strMsg = msg;
+    }
+
+    public override void Init()
+    {
+        iUiId = GUIDef.GUI_TipsInfoGUI;
+        btn_tips = GameTools.GetComponent<Button>(trans, "Btn_tishikuang");
+        btn_tips.GetComponent<Image>().sprite = CommonTexture.TipsInfoBG;
+        btn_tips.onClick.AddListener(() => GUIEvent(0));
+        txt_tips = GameTools.GetComponent<Text>(btn_tips.transform, "Txt_tishi");
+        txt_tips.text = strMsg;
+        fStartTime = Time.time;
+    }
+
+    public override void GUIEvent(int eventType)
+    {
+        switch (eventType)
+        {
+            case 0:
+                Control.guiManager.CloseGUI(iUiId);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Counts down even without focus, so a tip covered by a later one still goes away in time.
+    /// </summary>
+    public override void Action()
+    {
+        if (fShowTime >= 0 && Time.time - fStartTime >= fShowTime)
+        {
+            GUIEvent(0);
+        }
+    }
+}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ComponentEngine;
-using GameLogic;
 using UnityEngine;
 using UnityEngine.UI;
 

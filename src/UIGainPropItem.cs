@@ -44,7 +44,7 @@ public class UIGainPropItem : UIBaseItem
         this.parent = parent;
         name_pos = pos;
         strIcon = icon;
-        tex = Resource.GetIcon(icon);
+        tex = Resource.GetIcon(icon, 60, 60);
         status = EStatus.EUp;
         rimg_tex.texture = tex;
         trans.SetParent(parent, false);

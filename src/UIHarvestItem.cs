@@ -107,7 +107,7 @@ public class UIHarvestItem : UIBaseItem
     {
         UIHarvestPropItem uiHarvestPropItem = new UIHarvestPropItem(uiLayout, item.trans);
         if(harvestList[item.Index].icon == null)
-            harvestList[item.Index].icon = Resource.GetIcon(harvestList[item.Index].strIcon);
+            harvestList[item.Index].icon = Resource.GetIcon(harvestList[item.Index].strIcon, 60, 60);
         uiHarvestPropItem.SetIcon(harvestList[item.Index].icon);
         uiHarvestPropItem.SetQualityIcon(CommonTexture.QualityIcon[(int)harvestList[item.Index].Quality]);
         uiHarvestPropItem.SetNumber(harvestList[item.Index].iCurrStack);

@@ -204,7 +204,7 @@ public class UISceneInfoItem : UIBaseItem
 	public static bool SpecialMoveCamera(){				
 		if(autoMove){
 			per = Time.time - fStartTime;
-			fCameraAngleY = Tween.Back.EaseInOut(per, begin, change, duration);
+			fCameraAngleY = Tween.Back.EaseInOut(per, begin, change, duration, 1.70158f);
 			Control.mySceneManager.mainCameraScript.SetAngleY(fCameraAngleY);
 			
 			if(per > duration){			

@@ -5,18 +5,10 @@ using Xunit;
 
 public class GameDataManagerTests
 {
-    static string FreshDataPath()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
-        EngineHost.Reset();
-        return dir;
-    }
-
     [Fact]
     public void SettingsAreSavedAndLoadedForTheSameDevice()
     {
-        string dir = FreshDataPath();
+        string dir = Game.FreshDataPath();
         GameDataManager first = new GameObject("data").AddComponent<GameDataManager>();
         Assert.True(File.Exists(Path.Combine(dir, "tankyWarData.dat")));
         first.gameData.PlayerName = "Hero";
@@ -33,7 +25,7 @@ public class GameDataManagerTests
     [Fact]
     public void AFileOfAnotherDeviceIsIgnored()
     {
-        string dir = FreshDataPath();
+        string dir = Game.FreshDataPath();
         GameData other = new GameData { key = "another-device", PlayerName = "Stranger" };
         XmlSaver xs = new XmlSaver();
         xs.CreateXML(Path.Combine(dir, "tankyWarData.dat"), xs.SerializeObject(other, typeof(GameData)));

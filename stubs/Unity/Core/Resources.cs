@@ -47,7 +47,7 @@ namespace UnityEngine
 
         public static void UnloadAsset(Object assetToUnload)
         {
-            if (!(assetToUnload is GameObject || assetToUnload is Component || assetToUnload is AssetBundle)) assetToUnload.destroyed = true;
+            if (assetToUnload != null && !(assetToUnload is GameObject || assetToUnload is Component || assetToUnload is AssetBundle)) assetToUnload.destroyed = true;
         }
 
         public static AsyncOperation UnloadUnusedAssets()

@@ -1,0 +1,61 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Starts the game as stubs/Host does, in a fresh world. The game keeps its state in statics, which a real restart
+/// clears: they go back to the values they had before the first start (collections that were empty are emptied).
+/// </summary>
+public static class Game
+{
+    static List<(FieldInfo field, object value, MethodInfo clear)> initial;
+
+    public static string FreshDataPath()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
+        EngineHost.Reset();
+        return dir;
+    }
+
+    /// <summary>Boots the game and runs it to the licence check, which refuses.</summary>
+    public static Control Start()
+    {
+        Restart();
+        Control control = Host.Boot();
+        EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_NOT_COA, 30);
+        return control;
+    }
+
+    static void Restart()
+    {
+        Assembly game = typeof(Control).Assembly;
+        if (initial == null)
+        {
+            initial = new List<(FieldInfo, object, MethodInfo)>();
+            foreach (Type t in game.GetTypes())
+            {
+                // A static constructor of its own may need the game running: such a type keeps its statics.
+                if (t.ContainsGenericParameters || t.TypeInitializer != null && (t.Attributes & TypeAttributes.BeforeFieldInit) == 0)
+                    continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsLiteral || f.IsInitOnly)
+                        continue;
+                    object value = f.GetValue(null);
+                    bool empty = value is ICollection c && c.Count == 0;
+                    initial.Add((f, value, empty ? value.GetType().GetMethod("Clear", Type.EmptyTypes) : null));
+                }
+            }
+        }
+        foreach (var (field, value, clear) in initial)
+        {
+            field.SetValue(null, value);
+            clear?.Invoke(value, null);
+        }
+        EngineHost.Reset();
+    }
+}
