@@ -22,7 +22,8 @@ public class ChapterManager
     #region 读取dat
     /// <summary>
     /// ti_setup.dat: the town's camera (float angleX, angleY, height, dist), the born position
-    /// (float x, y, z), string music, string overgild table model.
+    /// (float x, y, z), string music, string overgild table model, string the free-diamond video's
+    /// award ("templateId,count|…").
     /// </summary>
     public void LoadSetupInfo()
     {
@@ -33,6 +34,7 @@ public class ChapterManager
             Control.InitBornPos = new Vector3(file.GetFloat(), file.GetFloat(), file.GetFloat());
             Control.InitMusic = file.GetString();
             overgild_table_model = file.GetString();
+            MainGUI.AdAwardDiamond = file.GetString();
         }
         file.Close();
     }

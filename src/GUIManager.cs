@@ -65,13 +65,15 @@ public class GUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Closes the last opened screen with this id; an id that is not open is ignored, so a dialog
-    /// closed by its handler may close itself again. The screen's objects are dropped at once and
-    /// destroyed at the end of the frame, as the code after the call may still use its fields.
+    /// Closes the first opened screen with this id: a dialog whose handler opened another dialog
+    /// (not enough diamonds: go to the store?) closes itself, not the new one. An id that is not
+    /// open is ignored, so a dialog closed by its handler may close itself again. The screen's
+    /// objects are dropped at once and destroyed at the end of the frame, as the code after the
+    /// call may still use its fields.
     /// </summary>
     public void CloseGUI(int uiId)
     {
-        IGUI gui = (current != null && current.iUiId == uiId && openList.Contains(current)) ? current : FindGUI(uiId);
+        IGUI gui = (current != null && current.iUiId == uiId && openList.Contains(current)) ? current : openList.Find(g => g.iUiId == uiId);
         if (gui == null)
         {
             return;

@@ -27,8 +27,8 @@ public class MainGUI : IGUI
     private static UIFubenInfoItem fubenInfoItem;
     public static GameObject player;
     /// <summary>
-    /// Left unassigned in the shown code; static, so any value set elsewhere is shared by every
-    /// MainGUI instance.
+    /// The free-diamond video's award, "templateId,count|…" ("-1" for none); ChapterManager
+    /// reads it from ti_setup.dat.
     /// </summary>
     public static string AdAwardDiamond;
 

@@ -346,6 +346,8 @@ public class PropsManager
         {
             p.isNewHarvest = true;
         }
+        // The given prop keeps its count when stacks take it all, as callers show it afterwards.
+        int left = p.iCurrStack;
         if (p.iMaxStack > 1)
         {
             foreach (Props q in allProps)
@@ -354,17 +356,18 @@ public class PropsManager
                 {
                     continue;
                 }
-                int move = Mathf.Min(p.iCurrStack, q.iMaxStack - q.iCurrStack);
+                int move = Mathf.Min(left, q.iMaxStack - q.iCurrStack);
                 q.iCurrStack += move;
-                p.iCurrStack -= move;
-                if (p.iCurrStack <= 0)
+                left -= move;
+                if (left <= 0)
                 {
                     break;
                 }
             }
         }
-        if (p.iCurrStack > 0)
+        if (left > 0)
         {
+            p.iCurrStack = left;
             allProps.Add(p);
             if (p.isNewHarvest && !harvestProps.Contains(p))
             {
@@ -709,10 +712,12 @@ public class PropsManager
     /// <summary>
     /// The strengthen rates of an item: the row of its chapter and mode, else the first row of its
     /// chapter, else the first row. A strengthen level raises the main attributes by a tenth each
-    /// (PlayerManager.CalcuEquipmentAttributeChange).
+    /// (PlayerManager.CalcuEquipmentAttributeChange). The item's fee is brought up to its level
+    /// first, as CheckRemouldConsume does for a reform.
     /// </summary>
     public static StrengthenSuccessRate GetStrengthenSuccessRate(Props main)
     {
+        UpdateConsume(main);
         StrengthenSuccessRate rate = allStrengthenRate.Find(delegate (StrengthenSuccessRate r)
         {
             return r.iMainChapter == main.iChapter && r.iAdditionChapter == main.iMode;

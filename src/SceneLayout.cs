@@ -14,12 +14,12 @@ using ComponentEngine;
 public class SceneLayout
 {
     /// <summary>Unit small types that have no ECollectionType: the way down and the tables.</summary>
-    public const int TRAVEL_SMALL_TYPE = 8;
-    public const int ENCHANT_TABLE_SMALL_TYPE = 11;
-    public const int GILD_TABLE_SMALL_TYPE = 12;
+    private const int TRAVEL_SMALL_TYPE = 8;
+    private const int ENCHANT_TABLE_SMALL_TYPE = 11;
+    private const int GILD_TABLE_SMALL_TYPE = 12;
     /// <summary>Models of the way down and of a rune.</summary>
-    public const string TRAVEL_MODEL = "xiacengrukou";
-    public const string RUNE_MODEL = "fuwen";
+    private const string TRAVEL_MODEL = "xiacengrukou";
+    private const string RUNE_MODEL = "fuwen";
     /// <summary>Real ids of a layer's units start here, a thousand for each layer index.</summary>
     private const int FIRST_REAL_ID = 100000;
     /// <summary>Cells shown on each side of the player on the small map.</summary>
@@ -538,8 +538,6 @@ public class SceneLayout
                 continue;
             }
             fired.Add(n.Trigger);
-            way_points.Clear();
-            isWalking = false;
             curr_enter_battle_pos = last != null ? last.pos : pos;
             n.Trigger.OnTrigger(n.unitCore);
         }
@@ -719,8 +717,8 @@ public class SceneLayout
     /// <summary>
     /// The player finished a walk (PositionComponent.OnFinishMoveToGoal): having reached the node
     /// it was walking to, it goes on to the next one. A battle or the joystick ends the way; a
-    /// walk that ended elsewhere (another one took over) leaves it. Returns -1 when the player
-    /// stays.
+    /// walk that ended elsewhere (another one took over, maybe close by) leaves it: a walk arrives
+    /// within 0.1 of its goal (PositionComponent). Returns -1 when the player stays.
     /// </summary>
     public static int OnMoveToNavPoint()
     {
@@ -737,7 +735,7 @@ public class SceneLayout
         }
         Vector3 way = layout.way_target - PlayerManager.currPlayerPos.CurrPosition;
         way.y = 0;
-        if (way.magnitude > layout.fTravelScale * 0.5f)
+        if (way.magnitude > layout.fTravelScale * 0.1f)
         {
             return -1;
         }

@@ -76,8 +76,13 @@ public class UIPlayerAttrItem : UIBaseItem
         txt_defense_change.enabled = false;
     }
 
+    /// <summary>
+    /// Shows the values after a change of gear or talents: the main ones too, as they change with
+    /// them.
+    /// </summary>
     public void ModifyOtherAttr(CombatPartComponent fightAttr)
     {
+        ModifyMainAttr(fightAttr);
         // Attack speed is one of three labels, as on the monster panels.
         txt_attack_attr_value.text = Attr.StringAttackInter[Mathf.Clamp(fightAttr.fAttackInterval, 0, 2)];
         txt_attack_meta_value.text = fightAttr.iMetallicityAttack.ToString();

@@ -75,6 +75,8 @@ public class UISkillItem : UIBaseItem
         PlayerManager.currRecord.Statpoint -= point.iAddPoint;
         point.CurrLevel++;
         Control.playerManager.CalcPlayersAttr(ref PlayerManager.currPlayer, false);
+        // The equipment page shows the new values when it is shown again.
+        ((PackageGUI)uiLayout).ModifyEquipmentItemAttr();
         ModifyStatPoint();
     }
 

@@ -138,11 +138,13 @@ namespace ComponentEngine
         public override void Squeeze(DomeSceneCore scene, uint now, bool delayed)
         {
             // On interruption, queued attacks plus this attack's bullets and visuals are
-            // cancelled, matched by attack_id.
+            // cancelled, matched by attack_id, and the AI waiting for the attack goes on.
             if (this.actor.AttackQueue != null)
                 this.actor.AttackQueue.Clear();
             BulletManager.Instance.InterruptEmiter(this.actor, attack_id);
             VisualManager.Instance.InterruptSkillVisual(this.actor, attack_id);
+            if (this.actor.AI != null)
+                this.actor.AI.FinisAttack(skill_id);
         }
 
         /// <summary>

@@ -23,6 +23,13 @@ namespace ComponentEngine
         {
             DomeUnitCore unit = BuildUnit(realId, 0, type, camp, model);
             unit.iSmallType = smallType;
+            // A collection (chest, trap, pickup) is given its data and its animations without
+            // InitComponent (a trap gets the rest of its parts after), so it has them from here.
+            if (type == EUnitType.ECollection)
+            {
+                unit.AddComponent<CombatPartComponent>();
+                unit.AddComponent<ActionComponent>();
+            }
             return unit;
         }
     }

@@ -1,57 +1,18 @@
-using UnityEngine;
-
 namespace ComponentEngine
 {
     /// <summary>
     /// 束缚效果: the unit cannot move (EnchainAffair) but can still attack.
     /// </summary>
-    public sealed class EnchainElemImplement : ElemImplement
+    public sealed class EnchainElemImplement : TimedAffairElemImplement
     {
-        private uint beginFrameo;
-        private float start_time;
-        private float time;
-        private int respect_group;      //趋优级
-        private int squeeze_group;      //抢占级
         public EnchainElemImplement(uint begin_frameo, DomeUnitCore unit, EnchainElem elem)
+            : base(begin_frameo, unit, elem, elem.time, elem.respect_group, elem.squeeze_group, elem._tex_id)
         {
-            this.unit = unit;
-            beginFrameo = begin_frameo;
-            elem_data = elem;
-            time = elem.time;
-            respect_group = elem.respect_group;
-            squeeze_group = elem.squeeze_group;
-        }
-        public override float Duration
-        {
-            get
-            {
-                return this.time;
-            }
-        }
-        public override int TexId
-        {
-            get
-            {
-                return ((EnchainElem)elem_data)._tex_id;
-            }
-        }
-        public override void start()
-        {
-            EnchainAffair affair = new EnchainAffair();
-            affair.iBeginFrameno = beginFrameo;
-            // Ten logic frames a second, as for the stun: the affair ends time * 10 frames
-            // (rounded up) after begin_frameo.
-            affair.iExpectedFrameno = beginFrameo + (uint)Mathf.CeilToInt(time * 10);
-            unit.AttachAffair(affair, affair.iBeginFrameno, affair.iExpectedFrameno, respect_group, squeeze_group);
-            start_time = Time.time;
-            PlayVisualEffect();
         }
 
-        public override bool update(float delta)
+        protected override AffairBase NewAffair()
         {
-            if (Time.time - start_time > time)
-                return true;
-            return false;
+            return new EnchainAffair();
         }
     }
 }

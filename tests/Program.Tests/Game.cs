@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the game as stubs/Host does, in a fresh world. The game keeps its state in statics, which a real restart
-/// clears: they go back to the values they had before the first start (collections that were empty are emptied).
+/// clears: the game's own (global namespace) go back to the values they had before the first start (collections that were empty are emptied).
 /// </summary>
 public static class Game
 {
@@ -38,8 +38,9 @@ public static class Game
             initial = new List<(FieldInfo, object, MethodInfo)>();
             foreach (Type t in game.GetTypes())
             {
-                // A static constructor of its own may need the game running: such a type keeps its statics.
-                if (t.ContainsGenericParameters || t.TypeInitializer != null && (t.Attributes & TypeAttributes.BeforeFieldInit) == 0)
+                // The combat engine keeps its statics (each scene core starts its own), and so does a type whose
+                // static constructor of its own may need the game running.
+                if (t.Namespace != null || t.ContainsGenericParameters || t.TypeInitializer != null && (t.Attributes & TypeAttributes.BeforeFieldInit) == 0)
                     continue;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
