@@ -292,6 +292,6 @@ public class PackageTests
         Assert.False(Mark(gui, "yinyue") || Mark(gui, "yinxiao") || Mark(gui, "xiaceng"));
         Click(Find(gui, "SettingItem/Btn_gouxuan_yinyue"));
         Assert.True(Mark(gui, "yinyue"));
-        Assert.Equal(1f, Control.audioManager.musicSource.volume);
+        Assert.Equal(1f, Control.audioManager.musicVolume);
     }
 }
