@@ -5,7 +5,10 @@ using Xunit;
 
 public class PackageTests
 {
-    /// <summary>First run to town: login enter, the story's continue, until the main screen runs the game loop.</summary>
+    /// <summary>
+    /// To town as a player goes: the login screen's enter, the story's continue on a first run, until the main
+    /// screen is open and the game loop runs. fresh false starts again on the same PlayerPrefs.
+    /// </summary>
     public static Control ReachTown(bool fresh = true)
     {
         if (fresh)
@@ -15,11 +18,11 @@ public class PackageTests
         EngineHost.Frames(10);
         IGUI login = (IGUI)typeof(Control).GetField("loginGUI", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         login.GameObject.GetComponentInChildren<Button>().onClick.Invoke();
-        EngineHost.RunUntil(() => Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null || Control.gameStatus == Control.STATUS_GAMELOOP, 300);
-        for (int i = 0; i < 20 && Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null; i++)
+        IGUI story = null;
+        EngineHost.RunUntil(() => (story = Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI)) != null || Control.gameStatus == Control.STATUS_GAMELOOP, 300);
+        for (int i = 0; i < 20 && story != null && story.isOpen; i++)
         {
-            GameTools.GetComponent<Button>(Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI).GameObject.transform, "Btn_jixu").onClick.Invoke();
-            EngineHost.Frame();
+            Click(Find(story, "Btn_jixu"));
         }
         EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 600);
         Assert.Equal(Control.STATUS_GAMELOOP, Control.gameStatus);
@@ -49,6 +52,29 @@ public class PackageTests
         EngineHost.Frame();
     }
 
+    static Transform BagCell(IGUI gui, int index)
+    {
+        return Find(gui, "EquipmentItem/PackageItem/Bag_List").GetChild(index);
+    }
+
+    static IGUI Question()
+    {
+        return Control.guiManager.FindGUI(GUIDef.GUI_QuestionGUI);
+    }
+
+    /// <summary>A tap on a tab, as Toggle.OnPointerClick does.</summary>
+    static void Tab(IGUI gui, string option)
+    {
+        Toggle tab = Find(gui, "ToggleGroup/" + option).GetComponent<Toggle>();
+        tab.isOn = !tab.isOn;
+        EngineHost.Frame();
+    }
+
+    static bool Mark(IGUI gui, string name)
+    {
+        return Find(gui, "SettingItem/Img_gouxuan_" + name).GetComponent<Image>().enabled;
+    }
+
     /// <summary>A drag from one cell to another, through the handlers Unity's EventSystem calls.</summary>
     static void Drag(PackageGUI gui, Transform from, Transform to)
     {
@@ -75,8 +101,7 @@ public class PackageTests
         string[] pages = { "SkillItem", "HarvestItem", "SettingItem", "EquipmentItem" };
         for (int i = 0; i < tabs.Length; i++)
         {
-            Toggle tab = Find(gui, "ToggleGroup/" + tabs[i]).GetComponent<Toggle>();
-            tab.isOn = !tab.isOn;
+            Tab(gui, tabs[i]);
             Assert.True(Find(gui, pages[i]).gameObject.activeSelf);
             Assert.False(Find(gui, pages[(i + 1) % 4]).gameObject.activeSelf);
         }
@@ -92,28 +117,18 @@ public class PackageTests
         Assert.NotEqual(attack, Text(gui, ATTACK));
 
         // Dragged from the bag onto its slot, it is worn again.
-        Drag(gui, Find(gui, "EquipmentItem/PackageItem/Bag_List").GetChild(PropsManager.AllProps.IndexOf(sword)), Find(gui, SLOT0));
+        Drag(gui, BagCell(gui, PropsManager.AllProps.IndexOf(sword)), Find(gui, SLOT0));
         Assert.Same(sword, PlayerManager.Equipment[0]);
         Assert.DoesNotContain(sword, PropsManager.AllProps);
         Assert.Equal(attack, Text(gui, ATTACK));
 
         // Dragged from its slot onto the bag, it is taken off.
-        Drag(gui, Find(gui, SLOT0), Find(gui, "EquipmentItem/PackageItem/Bag_List").GetChild(0));
+        Drag(gui, Find(gui, SLOT0), BagCell(gui, 0));
         Assert.Null(PlayerManager.Equipment[0]);
         Assert.NotEqual(attack, Text(gui, ATTACK));
 
         Click(Find(gui, "Btn_guanbi"));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_PackageGUI));
-    }
-
-    static Transform BagCell(IGUI gui, int index)
-    {
-        return Find(gui, "EquipmentItem/PackageItem/Bag_List").GetChild(index);
-    }
-
-    static IGUI Question()
-    {
-        return Control.guiManager.FindGUI(GUIDef.GUI_QuestionGUI);
     }
 
     [Fact]
@@ -203,13 +218,6 @@ public class PackageTests
         Assert.Equal(new[] { gained }, PropsManager.AllProps);
     }
 
-    static void Tab(IGUI gui, string option)
-    {
-        Toggle tab = Find(gui, "ToggleGroup/" + option).GetComponent<Toggle>();
-        tab.isOn = !tab.isOn;
-        EngineHost.Frame();
-    }
-
     [Fact]
     public void J6_TheSkillTabListsSkillsAndStatPointsAndSpendingOneRaisesTheAttribute()
     {
@@ -260,11 +268,6 @@ public class PackageTests
         Assert.False(Find(gui, "SkillItem/StatPoint_List").GetChild(0).FindChild("Btn_jiadian").gameObject.activeSelf);
         Assert.True(Find(gui, "SkillItem/StatPoint_List").GetChild(1).FindChild("Btn_jiadian").gameObject.activeSelf);
         Assert.Equal(points - strong.iMaxLevel * strong.iAddPoint, PlayerManager.currRecord.Statpoint);
-    }
-
-    static bool Mark(IGUI gui, string name)
-    {
-        return Find(gui, "SettingItem/Img_gouxuan_" + name).GetComponent<Image>().enabled;
     }
 
     [Fact]
