@@ -495,7 +495,7 @@ public class MySceneManager : MonoBehaviour
                 if (Time.time - touchTime > 0.5f)
                 {
                     ray = mainCamera.ScreenPointToRay(Input.mousePosition);
-                    if (Physics.Raycast(ray, out hit, float.PositiveInfinity, touch_hit_layer))
+                    if (currSceneLayout != null && Physics.Raycast(ray, out hit, float.PositiveInfinity, touch_hit_layer))
                     {
                         NavNode node = currSceneLayout.GetNavNodeInPos(hit.point);
                         if (node != null && node.unitCore != null && node.unitCore.uType == EUnitType.EMonster)
@@ -516,7 +516,7 @@ public class MySceneManager : MonoBehaviour
                     return;
                 }
                 ray = mainCamera.ScreenPointToRay(Input.mousePosition);
-                if (Physics.Raycast(ray, out  hit, float.PositiveInfinity, touch_hit_layer))
+                if (currSceneLayout != null && Physics.Raycast(ray, out  hit, float.PositiveInfinity, touch_hit_layer))
                 {
                     // A tap release walks the player along the layout path to the hit point.
                     currSceneLayout.WayToPoint(PlayerManager.currPlayerPos.CurrPosition, hit.point, Vector3.zero);

@@ -351,6 +351,8 @@ public class PlayerManager
         m.strName = p.strName;
         m.strIcon = p.strPhoto;
         m.strModelName = p.strBaseModel;
+        // The player's AI (its fights) is its model's, as its unit got when it was spawned.
+        m.strAiScript = string.Format("{0}.ai", p.strBaseModel);
         m.bigType = EUnitType.EPlayer;
         m.iLevel = p.Level;
         m.fSize = p.fScale;
@@ -437,6 +439,7 @@ public class PlayerManager
         }
         currPlayerFightAttr.SetAttribute(EnumAttrType.iCurrHp, currPlayerFightAttr.iMaxHp);
         currPlayerFightAttr.SetAttribute(EnumAttrType.iCurEnergy, currPlayerFightAttr.iMaxEnergy);
+        currPlayerUnit.IsDead = false;
         currPlayerUnit.StandBy();
     }
 
