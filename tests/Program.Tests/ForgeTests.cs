@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -7,27 +6,6 @@ using Xunit;
 
 public class ForgeTests
 {
-    /// <summary>A first run up to town with the main screen: enter, the story, the game loop.</summary>
-    static void ReachTown()
-    {
-        Game.FreshDataPath();
-        Game.Start().IntoLoginStatus();
-        FieldInfo loaded = typeof(Control).GetField("hadAllStaticData", BindingFlags.NonPublic | BindingFlags.Static);
-        EngineHost.RunUntil(() => (bool)loaded.GetValue(null), 100);
-        IGUI login = (IGUI)typeof(Control).GetField("loginGUI", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        login.GameObject.GetComponentInChildren<Button>().onClick.Invoke();
-        EngineHost.Frames(5);
-        StoryGUI story = (StoryGUI)Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI);
-        Button next = story.GameObject.transform.FindChild("Btn_jixu").GetComponent<Button>();
-        while (Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null)
-        {
-            next.onClick.Invoke();
-            EngineHost.Frame();
-        }
-        EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 300);
-        Assert.Equal(Control.STATUS_GAMELOOP, Control.gameStatus);
-    }
-
     /// <summary>The main screen's test panel (shown with enable_assit): a number and its open button.</summary>
     static IGUI OpenWithTestPanel(int uiId)
     {
@@ -101,7 +79,7 @@ public class ForgeTests
     [Fact]
     public void J8_EnchantWithTwoStonesAlwaysTakes()
     {
-        ReachTown();
+        Game.ReachTown();
         IGUI gui = OpenWithTestPanel(GUIDef.GUI_EnchantGUI);
         Props sword = PlayerManager.Equipment[0];
         Transform area = gui.GameObject.transform.FindChild("EnchantMoudle/EnchantArea");
@@ -131,7 +109,7 @@ public class ForgeTests
     [Fact]
     public void J9_GildRaisesAPropToGoldOncePerOpening()
     {
-        ReachTown();
+        Game.ReachTown();
         IGUI gui = OpenWithTestPanel(GUIDef.GUI_GildGUI);
         Props sword = PlayerManager.Equipment[0];
         Button gild = Child<Button>(gui, "GildMoudle/Btn_dianshichengjin");
@@ -152,7 +130,7 @@ public class ForgeTests
     [Fact]
     public void J10_ReformRerollsThePickedAttributeForDiamonds()
     {
-        ReachTown();
+        Game.ReachTown();
         IGUI gui = OpenAtSmithy("Btn_xiulian", GUIDef.GUI_ReformGUI);
         Props cloth = PlayerManager.Equipment[2];
         ComponentEngine.EnumAttrType other = cloth.assistAttr[1].Type;
@@ -178,7 +156,7 @@ public class ForgeTests
     [Fact]
     public void J11_StrengthenRaisesTheLevelAtTheTablesRate()
     {
-        ReachTown();
+        Game.ReachTown();
         IGUI gui = OpenAtSmithy("Btn_qianghua", GUIDef.GUI_StrengthenGUI);
         Props sword = PlayerManager.Equipment[0];
         Drag(gui, Cell(gui, sword), At(gui.GameObject.transform.FindChild("StrengthenMoudle/StrengthenArea/MainProp")));
@@ -212,7 +190,7 @@ public class ForgeTests
     [Fact]
     public void J12_MysteryStoreSellsForDiamondsAndGold()
     {
-        ReachTown();
+        Game.ReachTown();
         // Opened as the dungeon's OpenUITrigger opens it, with the refid of chapter 101, mode 0.
         MysteryStoreGUI gui = new MysteryStoreGUI((101L << 32) + 0);
         Control.guiManager.OpenGUI(gui);
@@ -258,7 +236,7 @@ public class ForgeTests
     [Fact]
     public void Enchant_ShortEnergyIsRefusedAndClosingGivesTheStoneBack()
     {
-        ReachTown();
+        Game.ReachTown();
         PlayerManager.currPlayerFightAttr.iCurrEnergy = 5;
         IGUI gui = OpenWithTestPanel(GUIDef.GUI_EnchantGUI);
         Transform area = gui.GameObject.transform.FindChild("EnchantMoudle/EnchantArea");
@@ -280,7 +258,7 @@ public class ForgeTests
     [Fact]
     public void Reform_ShortDiamondsAsksToGoToTheStore()
     {
-        ReachTown();
+        Game.ReachTown();
         IGUI gui = OpenAtSmithy("Btn_xiulian", GUIDef.GUI_ReformGUI);
         Drag(gui, Cell(gui, PlayerManager.Equipment[0]), At(gui.GameObject.transform.FindChild("ReformMoudle/ReformArea/MainProp")));
         gui.GameObject.transform.FindChild("ReformMoudle/Attr_List").GetChild(0).FindChild("Btn_click").GetComponent<Button>().onClick.Invoke();
@@ -300,7 +278,7 @@ public class ForgeTests
     [Fact]
     public void Strengthen_RedLevelsRollBelowTheShownRateAndShortGoldIsRefused()
     {
-        ReachTown();
+        Game.ReachTown();
         Props sword = PlayerManager.Equipment[0];
         sword.StrengthenLevel = 7;
         IGUI gui = OpenAtSmithy("Btn_qianghua", GUIDef.GUI_StrengthenGUI);
@@ -324,7 +302,7 @@ public class ForgeTests
     [Fact]
     public void MysteryStore_RefusesAFullBagAndShortMoney()
     {
-        ReachTown();
+        Game.ReachTown();
         MysteryStoreGUI gui = new MysteryStoreGUI((101L << 32) + 0);
         Control.guiManager.OpenGUI(gui);
         Transform strip = gui.GameObject.transform.FindChild("SteryMoudle/StorePropList");

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
 
 /// <summary>
 /// Starts the game as stubs/Host does, in a fresh world. The game keeps its state in statics, which a real restart
@@ -27,6 +29,38 @@ public static class Game
         Restart();
         Control control = Host.Boot();
         EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_NOT_COA, 30);
+        return control;
+    }
+
+    /// <summary>Behind the licence check: the record is made or read and the player stands in town, before the enter button.</summary>
+    public static Control Login()
+    {
+        Control control = Start();
+        control.IntoLoginStatus();
+        Assert.True(EngineHost.RunUntil(() => PlayerManager.currPlayerUnit != null, 300));
+        return control;
+    }
+
+    /// <summary>From the login screen into town with the main screen; a new player reads the story first.</summary>
+    public static void EnterTown()
+    {
+        IGUI login = (IGUI)typeof(Control).GetField("loginGUI", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        login.GameObject.GetComponentInChildren<Button>().onClick.Invoke();
+        EngineHost.Frame();
+        for (IGUI story; (story = Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI)) != null; EngineHost.Frame())
+        {
+            story.GameObject.transform.FindChild("Btn_jixu").GetComponent<Button>().onClick.Invoke();
+        }
+        Assert.True(EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 600));
+    }
+
+    /// <summary>A first run (or, with fresh false, a restart on the same record) into town with the main screen.</summary>
+    public static Control ReachTown(bool fresh = true)
+    {
+        if (fresh)
+            FreshDataPath();
+        Control control = Login();
+        EnterTown();
         return control;
     }
 

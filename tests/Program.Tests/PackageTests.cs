@@ -1,34 +1,9 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class PackageTests
 {
-    /// <summary>
-    /// To town as a player goes: the login screen's enter, the story's continue on a first run, until the main
-    /// screen is open and the game loop runs. fresh false starts again on the same PlayerPrefs.
-    /// </summary>
-    public static Control ReachTown(bool fresh = true)
-    {
-        if (fresh)
-            Game.FreshDataPath();
-        Control c = Game.Start();
-        c.IntoLoginStatus();
-        EngineHost.Frames(10);
-        IGUI login = (IGUI)typeof(Control).GetField("loginGUI", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        login.GameObject.GetComponentInChildren<Button>().onClick.Invoke();
-        IGUI story = null;
-        EngineHost.RunUntil(() => (story = Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI)) != null || Control.gameStatus == Control.STATUS_GAMELOOP, 300);
-        for (int i = 0; i < 20 && story != null && story.isOpen; i++)
-        {
-            Click(Find(story, "Btn_jixu"));
-        }
-        EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 600);
-        Assert.Equal(Control.STATUS_GAMELOOP, Control.gameStatus);
-        return c;
-    }
-
     static PackageGUI OpenPackage()
     {
         GameTools.GetComponent<Button>(Control.mainGUI.GameObject.transform, "Btn_beibao").onClick.Invoke();
@@ -94,7 +69,7 @@ public class PackageTests
     [Fact]
     public void J5_TabsAndTakingOffAndPuttingOnEquipmentChangeTheAttributes()
     {
-        ReachTown();
+        Game.ReachTown();
         PackageGUI gui = OpenPackage();
         Assert.True(Find(gui, "EquipmentItem").gameObject.activeSelf);
         string[] tabs = { "OptionB", "OptionC", "OptionD", "OptionA" };
@@ -134,7 +109,7 @@ public class PackageTests
     [Fact]
     public void OneKeySellSellsTheBagButNotTheLockedOrWornProps()
     {
-        ReachTown();
+        Game.ReachTown();
         PackageGUI gui = OpenPackage();
         Props stone = PropsManager.AllProps.Find(q => q.iTempleteId == 3001);
         Click(BagCell(gui, PropsManager.AllProps.IndexOf(stone)).FindChild("Btn_click"));
@@ -161,7 +136,7 @@ public class PackageTests
     [Fact]
     public void UnlockingBagCellsCostsMoreEachTimeAndStopsAtTheLimit()
     {
-        ReachTown();
+        Game.ReachTown();
         PackageGUI gui = OpenPackage();
         // Too few diamonds: the unlock is refused and the store is offered.
         PlayerManager.currRecord.ModifyDiamond(PropsManager.UNLOCK_CONSUME - 1 - PlayerManager.currRecord.Diamond, "test");
@@ -195,7 +170,7 @@ public class PackageTests
     [Fact]
     public void AFullBagRefusesTakingOffAndKeepsANewPropUntilRoomIsMade()
     {
-        ReachTown();
+        Game.ReachTown();
         PropsManager.HandleGetProps(1003, PropsManager.UnlockPackageCount - PropsManager.AllProps.Count);
         Assert.True(PropsManager.IsFull);
         Props sword = PlayerManager.Equipment[0];
@@ -221,7 +196,7 @@ public class PackageTests
     [Fact]
     public void J6_TheSkillTabListsSkillsAndStatPointsAndSpendingOneRaisesTheAttribute()
     {
-        ReachTown();
+        Game.ReachTown();
         Control.playerManager.AddExperience(PlayerManager.currPlayer.UpdateExperience);
         int points = PlayerManager.currRecord.Statpoint;
         Assert.True(points > 0);
@@ -251,7 +226,7 @@ public class PackageTests
     [Fact]
     public void EachStatPointUpToTheTalentsLastLevelRaisesItsAttribute()
     {
-        ReachTown();
+        Game.ReachTown();
         Control.playerManager.AddExperience(100000);
         int points = PlayerManager.currRecord.Statpoint;
         StatPoint strong = PlayerManager.AllStatPoint[0];
@@ -273,7 +248,7 @@ public class PackageTests
     [Fact]
     public void J7_MusicSoundAndNextLayerQuestionSwitchOffAndStayOffAfterARestart()
     {
-        ReachTown();
+        Game.ReachTown();
         PackageGUI gui = OpenPackage();
         Tab(gui, "OptionD");
         Assert.False(Find(gui, "SettingItem/Btn_fanhui").gameObject.activeSelf);
@@ -287,7 +262,7 @@ public class PackageTests
         Assert.Equal(0f, Control.audioManager.soundVolume);
         Assert.False(Config.isShowQuestionWhenGoToNext);
 
-        ReachTown(false);
+        Game.ReachTown(false);
         Assert.Equal(0f, Control.audioManager.musicSource.volume);
         Assert.Equal(0f, Control.audioManager.soundVolume);
         gui = OpenPackage();

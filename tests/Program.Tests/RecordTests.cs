@@ -13,31 +13,6 @@ public class RecordTests
         EngineHost.Frame();
     }
 
-    /// <summary>Behind the licence check: the record is made or read and the player stands in town, before the enter button.</summary>
-    public static Control Login()
-    {
-        Control control = Game.Start();
-        control.IntoLoginStatus();
-        Assert.True(EngineHost.RunUntil(() => PlayerManager.currPlayerUnit != null, 300));
-        return control;
-    }
-
-    /// <summary>From the login screen into town with the main screen; a new player reads the story first.</summary>
-    public static void EnterTown()
-    {
-        Click("Btn_jinruyouxi");
-        ReadStory();
-    }
-
-    static void ReadStory()
-    {
-        while (Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null)
-        {
-            Click("Btn_jixu");
-        }
-        Assert.True(EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 60));
-    }
-
     /// <summary>A prop as the package shows it: template, count, strengthen level and attributes.</summary>
     static string Show(Props p)
     {
@@ -49,7 +24,7 @@ public class RecordTests
     public void J2_FirstRunCreatesTheRecordAndTheStoryLeadsToTown()
     {
         Game.FreshDataPath();
-        Login();
+        Game.Login();
 
         Assert.True(PlayerPrefs.HasKey(RecordId.IS_EXIST_RECORD));
         Assert.Equal(1000, PlayerManager.currRecord.Gold);
@@ -64,7 +39,9 @@ public class RecordTests
         Click("Btn_jinruyouxi");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI));
         Assert.NotEqual(Control.STATUS_GAMELOOP, Control.gameStatus);
-        ReadStory();
+        while (Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null)
+            Click("Btn_jixu");
+        Assert.True(EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 60));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI));
         Assert.True(Control.mainGUI.isOpen);
     }
@@ -73,8 +50,8 @@ public class RecordTests
     public void J3_LaterRunLoadsTheRecordAndEntersTown()
     {
         Game.FreshDataPath();
-        Login();
-        EnterTown();
+        Game.Login();
+        Game.EnterTown();
         Record record = PlayerManager.currRecord;
         record.ModifyGold(123, "test");
         record.ModifyDiamond(-20, "test");
@@ -95,7 +72,7 @@ public class RecordTests
         string bag = string.Join("|", PropsManager.AllProps.Select(Show));
         EngineHost.Quit();
 
-        Login();
+        Game.Login();
 
         Assert.Equal(gold, PlayerManager.currRecord.Gold);
         Assert.Equal(diamond, PlayerManager.currRecord.Diamond);
@@ -120,8 +97,8 @@ public class RecordTests
     public void J4_PauseQuitOrBackSavesTheRecord(string way)
     {
         Game.FreshDataPath();
-        Login();
-        EnterTown();
+        Game.Login();
+        Game.EnterTown();
         PlayerManager.currRecord.ModifyGold(321, "test");
         PropsManager.HandleGetProps(2004, 2);
 
@@ -132,7 +109,7 @@ public class RecordTests
             case "back": EngineHost.KeyDown(KeyCode.Escape); EngineHost.Frame(); break;
         }
 
-        Login();
+        Game.Login();
         Assert.Equal(1321, PlayerManager.currRecord.Gold);
         Assert.Equal(2, PropsManager.GetPropsCount(2004));
     }
@@ -147,14 +124,14 @@ public class RecordTests
     public void TheDailyFirstChargeIsKeptOnlyTheSameDay(int days, bool kept)
     {
         Game.FreshDataPath();
-        Login();
+        Game.Login();
         GpDeviceInterface.SetPayAnswer(0);
         StoreManager.StartBuyStore(StoreManager.AllStore[0]);
         GpDeviceInterface.SetPayAnswer(-1);
         EngineHost.Quit();
         PlayerPrefs.SetString(RecordId.LAST_EXIT_TIME, DateTime.Now.AddDays(days).ToString("o"));
 
-        Login();
+        Game.Login();
         Assert.Equal(kept, Control.sameDay);
         Assert.Equal(kept, PlayerManager.currRecord.hadGainDailyFirChargeAward);
         Assert.True(PlayerManager.currRecord.hadGainFirChargeAward);

@@ -9,25 +9,6 @@ using Xunit;
 
 public class ShopTests
 {
-    /// <summary>
-    /// A first run into town: the login screen's enter button, the story screen's continue until it closes, then
-    /// frames until the game loop.
-    /// </summary>
-    public static void ReachTown()
-    {
-        Game.FreshDataPath();
-        Control c = Game.Start();
-        c.IntoLoginStatus();
-        EngineHost.Frames(5);
-        Screen("LoginGUI").GetComponentInChildren<Button>().onClick.Invoke();
-        EngineHost.Frame();
-        for (int i = 0; i < 10 && Screen("StoryGUI") != null; i++)
-        {
-            Click(Screen("StoryGUI"), "Btn_jixu");
-        }
-        Assert.True(EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 600));
-    }
-
     /// <summary>The last opened screen with this layout, or null.</summary>
     static GameObject Screen(string layout)
     {
@@ -73,7 +54,7 @@ public class ShopTests
     [Fact]
     public void J13_TheStoreListsTheDiamondWaresAndAnUnpaidPurchaseGetsATip()
     {
-        ReachTown();
+        Game.ReachTown();
         int diamonds = PlayerManager.currRecord.Diamond;
         Click(Main(), "SceneInfo/Btn_zuanshijiahao");
         Transform list = Screen("StoreGUI").transform.FindChild("StoreList");
@@ -93,7 +74,7 @@ public class ShopTests
     [Fact]
     public void APaidPurchaseGivesItsGoodsAndOnlyTheFirstOneTheFirstChargeAward()
     {
-        ReachTown();
+        Game.ReachTown();
         int diamonds = PlayerManager.currRecord.Diamond;
         GpDeviceInterface.SetPayAnswer(0);
         Click(Main(), "SceneInfo/Btn_zuanshijiahao");
@@ -140,7 +121,7 @@ public class ShopTests
     [Fact]
     public void J14_ARedeemCodeGoesToTheAwardServerAndItsAwardReachesTheBag()
     {
-        ReachTown();
+        Game.ReachTown();
         Process server = StartAwardServer("SHOP14\t1,20|2001,2\n");
         try
         {
@@ -163,7 +144,7 @@ public class ShopTests
     [Fact]
     public void AnEmptyUnknownOrUnsentCodeGetsATipAndGivesNothing()
     {
-        ReachTown();
+        Game.ReachTown();
         int diamonds = PlayerManager.currRecord.Diamond;
         GameObject exchange = OpenExchange();
         Redeem(exchange, "");
@@ -195,7 +176,7 @@ public class ShopTests
     [Fact]
     public void J16_TheFreeDiamondVideoAndTheAdScreenGiveTheirAwardWhenTheAdReportsBack()
     {
-        ReachTown();
+        Game.ReachTown();
         int diamonds = PlayerManager.currRecord.Diamond;
         Click(Main(), "SceneInfo/Btn_mianfei_zhuanshi");
         Assert.Equal(diamonds + 20, PlayerManager.currRecord.Diamond);
@@ -229,7 +210,7 @@ public class ShopTests
     [Fact]
     public void J17_TheExitQuestionQuitsOnlyWhenConfirmed()
     {
-        ReachTown();
+        Game.ReachTown();
         PressBack();
         Assert.Equal("确定离开游戏?", Text(Screen("QuestionGUI"), "Txt_maizuanshitishi"));
         Click(Screen("QuestionGUI"), "Btn_quxiao");
@@ -244,7 +225,7 @@ public class ShopTests
     [Fact]
     public void AGainIntoAFullBagWaitsForRoomAndIsNoticedWhenThePackageCloses()
     {
-        ReachTown();
+        Game.ReachTown();
         InputField input = Main().transform.FindChild("InputField").GetComponent<InputField>();
         input.text = "1002," + (PropsManager.UnlockPackageCount - PropsManager.AllProps.Count);
         Click(Main(), "Btn_GetProps");
@@ -272,7 +253,7 @@ public class ShopTests
     [Fact]
     public void TheBackToTownQuestionLeavesTheDungeonOnlyWhenConfirmed()
     {
-        ReachTown();
+        Game.ReachTown();
         BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.ShowChapterChoose, true });
         Click(Main(), "SceneInfo/Btn_digongdown");
         Click(Screen("AdGUI"), "Btn_queren");

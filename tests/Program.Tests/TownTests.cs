@@ -1,39 +1,9 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class TownTests
 {
-    /// <summary>First run to town: login enter, the story's continue, until the main screen runs the game loop.</summary>
-    static void ReachTown()
-    {
-        Login();
-        EnterTown();
-    }
-
-    /// <summary>A fresh start behind the licence check, on the login screen.</summary>
-    static void Login()
-    {
-        Game.FreshDataPath();
-        Game.Start().IntoLoginStatus();
-        EngineHost.Frames(10);
-    }
-
-    /// <summary>The login screen's enter button, then the story (first run only), into town.</summary>
-    static void EnterTown()
-    {
-        IGUI login = (IGUI)typeof(Control).GetField("loginGUI", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        login.GameObject.GetComponentInChildren<Button>().onClick.Invoke();
-        EngineHost.RunUntil(() => Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null || Control.gameStatus == Control.STATUS_GAMELOOP, 300);
-        for (int i = 0; i < 20 && Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null; i++)
-        {
-            Click(Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI), "Btn_jixu");
-        }
-        EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 600);
-        Assert.Equal(Control.STATUS_GAMELOOP, Control.gameStatus);
-    }
-
     static Transform Find(IGUI gui, string path)
     {
         return gui.GameObject.transform.FindChild(path);
@@ -82,7 +52,7 @@ public class TownTests
     [Fact]
     public void J15_TheArchiveListsTheChaptersWithTheirStateAndAwardAndEntersOne()
     {
-        ReachTown();
+        Game.ReachTown();
         Chapter first = ChapterManager.FastChapter;
         Control.chapterManager.ModifyChapterState(first.Refid, EChapterState.EFinish);
         PressDungeonGate();
@@ -120,7 +90,7 @@ public class TownTests
     [Fact]
     public void J18_GuidesStartOnEnteringALayerOrOpeningTheBagAndMoveOnAsTheirScreensClose()
     {
-        ReachTown();
+        Game.ReachTown();
         // Guide 2: the bag's first opening shows how to wear equipment; "I know" ends it.
         Click(Control.mainGUI, "Btn_beibao");
         IGUI guide = Control.guiManager.FindGUI(GUIDef.GUI_GuildGUI);
@@ -145,7 +115,7 @@ public class TownTests
     [Fact]
     public void J28_WornEquipmentMakesTheModelsPartsAndTheBagShowsTheModel()
     {
-        ReachTown();
+        Game.ReachTown();
         GameObject player = PlayerManager.currPlayerGameObject;
         Vector3 inTown = player.transform.position;
         SkinnedMeshRenderer body = player.GetComponent<SkinnedMeshRenderer>();
@@ -175,13 +145,14 @@ public class TownTests
     [Fact]
     public void J29_LoginTownUiStepAndFinishSoundsPlayThroughTheAudioManager()
     {
-        Login();
+        Game.FreshDataPath();
+        Game.Login();
         AudioSource music = Control.audioManager.musicSource;
         Assert.Same(music, Playing("msc_main3_56kb_42s"));
         Assert.True(music.loop);
 
         // The town's scene music counts its plays instead of looping; a button clicks.
-        EnterTown();
+        Game.EnterTown();
         EngineHost.Frames(5);
         Assert.Same(music, Playing("msc_main3_56kb_42s"));
         Assert.False(music.loop);
@@ -213,13 +184,12 @@ public class TownTests
     [Fact]
     public void AGuideThatHasRunItsTimesStaysOffAfterARestart()
     {
-        ReachTown();
+        Game.ReachTown();
         Click(Control.mainGUI, "Btn_beibao");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_GuildGUI));
         EngineHost.Pause(true);
-        Game.Start().IntoLoginStatus();
-        EngineHost.Frames(10);
-        EnterTown();
+        Game.Login();
+        Game.EnterTown();
         Click(Control.mainGUI, "Btn_beibao");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_PackageGUI));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GuildGUI));
