@@ -18,17 +18,7 @@ public class FightTests
     /// </summary>
     static DomeUnitCore EnterChapter()
     {
-        Game.FreshDataPath();
-        Game.Start().IntoLoginStatus();
-        Assert.True(EngineHost.RunUntil(() => PlayerManager.currPlayerUnit != null, 300));
-        Btn("Btn_jinruyouxi").onClick.Invoke();
-        EngineHost.Frame();
-        while (Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null)
-        {
-            Btn("Btn_jixu").onClick.Invoke();
-            EngineHost.Frame();
-        }
-        Assert.True(EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 60));
+        Game.ReachTown();
         BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.ShowChapterChoose, true });
         Btn("Btn_digongdown").onClick.Invoke();
         EngineHost.Frame();
@@ -147,8 +137,7 @@ public class FightTests
     public void AKillGivesGoldAndExperienceRaisedPerMilleAndTheDropsLuckBringsAndLevelsCarryOver()
     {
         Game.FreshDataPath();
-        Game.Start().IntoLoginStatus();
-        Assert.True(EngineHost.RunUntil(() => PlayerManager.currPlayerUnit != null, 300));
+        Game.Login();
         Player player = PlayerManager.currPlayer;
 
         // 100 + 200 + 300 + 400 experience lead to level 5, the last of the table, which keeps the rest.

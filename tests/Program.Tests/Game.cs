@@ -91,6 +91,8 @@ public static class Game
             field.SetValue(null, value);
             clear?.Invoke(value, null);
         }
+        // The engine's registry of live components empties as a process ends.
+        ((IDictionary)typeof(ComponentEngine.DomeComponentMeta).GetField("listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         EngineHost.Reset();
     }
 }

@@ -35,6 +35,7 @@ namespace UnityEngine
             Time.time = Time.deltaTime = Time.realtimeSinceStartup = fixedTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
+            Random.InitState(0);
             Application.Reset();
             QuitRequested = false;
             Input.Clear();

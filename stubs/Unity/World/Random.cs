@@ -5,7 +5,8 @@ namespace UnityEngine
     {
         static System.Random generator = new System.Random(0);
 
-        // Starts the sequence again from seed (tests and the host call it for repeatable runs).
+        // Starts the sequence again from seed (EngineHost.Reset: each fresh world repeats the same numbers).
+        internal static void InitState(int seed) { generator = new System.Random(seed); }
 
         // A number from min up to but not including max; min when max is not above it.
         public static int Range(int min, int max)
