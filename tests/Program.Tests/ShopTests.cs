@@ -105,6 +105,17 @@ public class ShopTests
         return server;
     }
 
+    /// <summary>Frames, with real time between them, until the award server's answer has been applied.</summary>
+    static bool AwaitAnswer(Func<bool> applied)
+    {
+        for (int i = 0; i < 500 && !applied(); i++)
+        {
+            EngineHost.Frame();
+            System.Threading.Thread.Sleep(10);
+        }
+        return applied();
+    }
+
     static GameObject OpenExchange()
     {
         // Nothing in the game's code opens the exchange screen; it is opened as its opener would.
@@ -128,7 +139,7 @@ public class ShopTests
             int diamonds = PlayerManager.currRecord.Diamond;
             int potions = PropsManager.GetPropsCount(2001);
             Redeem(OpenExchange(), "SHOP14");
-            Assert.True(EngineHost.RunUntil(() => Screen("GainPropsGUI") != null, 300));
+            Assert.True(AwaitAnswer(() => Screen("GainPropsGUI") != null));
             Assert.Equal(diamonds + 20, PlayerManager.currRecord.Diamond);
             Assert.Equal(potions + 2, PropsManager.GetPropsCount(2001));
             Assert.Equal("20 2", GainNumbers());
@@ -159,7 +170,7 @@ public class ShopTests
             Redeem(exchange, "NOSUCHCODE");
             // The button waits out its countdown before another code can be sent.
             Assert.False(exchange.transform.FindChild("Btn_duihuan").gameObject.activeSelf);
-            Assert.True(EngineHost.RunUntil(() => Tip() != null, 300));
+            Assert.True(AwaitAnswer(() => Tip() != null));
             Assert.Equal("兑换码无效!", Tip());
             Assert.True(EngineHost.RunUntil(() => exchange.transform.FindChild("Btn_duihuan").gameObject.activeSelf, 160));
         }
@@ -169,7 +180,7 @@ public class ShopTests
             server.WaitForExit();
         }
         Redeem(exchange, "SHOP14");
-        Assert.True(EngineHost.RunUntil(() => Tip() == "网络连接失败,请稍后重试!", 300));
+        Assert.True(AwaitAnswer(() => Tip() == "网络连接失败,请稍后重试!"));
         Assert.Equal(diamonds, PlayerManager.currRecord.Diamond);
     }
 
