@@ -26,21 +26,6 @@ public class DungeonTests
         Click(name);
     }
 
-    /// <summary>Behind the licence check into town with the main screen, as a player gets there.</summary>
-    public static Control ReachTown()
-    {
-        Control control = Game.Start();
-        control.IntoLoginStatus();
-        Assert.True(EngineHost.RunUntil(() => PlayerManager.currPlayerUnit != null, 300));
-        Click("Btn_jinruyouxi");
-        while (Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null)
-        {
-            Click("Btn_jixu");
-        }
-        Assert.True(EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 60));
-        return control;
-    }
-
     /// <summary>
     /// At the dungeon's gate in town its entry shows on the main screen (as the gate building
     /// does); the entry offers the ad award first, and going on from there starts chapter 101.
@@ -106,8 +91,7 @@ public class DungeonTests
 
     static void EnterChapter()
     {
-        Game.FreshDataPath();
-        ReachTown();
+        Game.ReachTown();
         OpenChapter();
         Arrive();
     }
@@ -128,8 +112,7 @@ public class DungeonTests
     [Fact]
     public void J19_EnteringAChapterLoadsItsFirstLayerWithUnitsAndTheDungeonScreen()
     {
-        Game.FreshDataPath();
-        ReachTown();
+        Game.ReachTown();
         string scene = null;
         SceneManager.sceneLoaded += (s, m) => scene = s.name;
 
@@ -257,7 +240,7 @@ public class DungeonTests
         Vector3 at = PlayerManager.currPlayerPos.CurrPosition;
         EngineHost.Quit();
 
-        ReachTown();
+        Game.ReachTown(false);
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_QuestionGUI));
         Press("Btn_queren");
         Assert.True(EngineHost.RunUntil(() => PlayerManager.IsInFuben && Control.gameStatus == Control.STATUS_GAMELOOP, 300));
@@ -297,22 +280,21 @@ public class DungeonTests
         Assert.Equal(30, TempRecord.ToAddGold);
         EngineHost.Quit();
 
-        ReachTown();
+        Game.ReachTown(false);
         Press("Btn_quxiao");
         Assert.False(Control.guiManager.IsHaveOpenGUI());
         Assert.False(PlayerManager.IsInFuben);
         Assert.Equal(gold, PlayerManager.currRecord.Gold);
         EngineHost.Quit();
 
-        ReachTown();
+        Game.ReachTown(false);
         Assert.False(Control.guiManager.IsHaveOpenGUI());
     }
 
     [Fact]
     public void ATapOrAHoldInTownMovesNobodyAndRaisesNothing()
     {
-        Game.FreshDataPath();
-        ReachTown();
+        Game.ReachTown();
         List<string> errors = new List<string>();
         Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
         Vector3 at = PlayerManager.currPlayerPos.CurrPosition;
