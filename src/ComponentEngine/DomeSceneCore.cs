@@ -1586,6 +1586,12 @@ namespace ComponentEngine
 
         void PlaySkillDelegate(SkillHelper skill_helper)
         {
+            // A skill of the local player reports its cooldown to the local attack delegate.
+            if (skill_helper == null || skill_helper.master == null || skill_helper.master.iRealId != iLocalPlayerRefId || localPlayAttackDelegate == null)
+                return;
+            SkillData data = skill_helper.master.GetSkillData(skill_helper.skill_id);
+            if (data != null)
+                localPlayAttackDelegate(skill_helper.skill_id, data.fColdTime);
         }
 
         void EmitBulletDelegate(BulletHelper bullet_helper)

@@ -231,6 +231,11 @@ namespace ComponentEngine
             skillDatas.Add(skill);
         }
 
+        public SkillData GetSkillData(int skill_id)
+        {
+            return skillDatas.Find(d => d.iBaseSkillId == skill_id);
+        }
+
         /// <summary>
         /// The AI takes the unit over: in a local dungeon it notices enemies within
         /// ComponentConfig.ALERT_RADIUS_IN_FUBEN, elsewhere within its alert range.

@@ -77,6 +77,8 @@ public class FightTests
         Assert.Contains(shown, t => int.Parse(t) <= -(2 * attr.iMinAttack - monster.CombatPart.iDefense));
         Assert.Single(FightInfo.FindChild("Elem_List").Cast<Transform>());
         Assert.True((monster.Position.CurrPosition - player.Position.CurrPosition).magnitude > distance + 1f);
+        // Its button shows the cooldown.
+        Assert.True(skill.transform.parent.FindChild("Img_cold").GetComponent<Image>().enabled);
 
         // A critical hit is shown half as large again.
         attr.iCrit = 1000;
