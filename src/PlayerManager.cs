@@ -564,7 +564,7 @@ public class PlayerManager
 
     #region 属性
     /// <summary>
-    /// The attributes of the player's level (LevelUpData), before equipment, talents and skills.
+    /// The attributes of the player's level (LevelUpData) with the worn equipment, before talents and skills.
     /// </summary>
     public void CalcPlayerAttrWithoutAddition(ref Player player)
     {
@@ -588,6 +588,18 @@ public class PlayerManager
         player.Weakness = 0;
         // The same weakness damage as any unit (MilitaryBornSync.fWeaknessRate).
         player.WeaknessRate = 2000;
+        Dictionary<EnumAttrType, int> attrChange = new Dictionary<EnumAttrType, int>();
+        foreach (Props e in Equipment)
+        {
+            if (e != null)
+            {
+                CalcuEquipmentAttributeChange(ref attrChange, e, true);
+            }
+        }
+        foreach (KeyValuePair<EnumAttrType, int> kv in attrChange)
+        {
+            SetValue(player, kv.Key, GetValue(player, kv.Key) + kv.Value);
+        }
     }
 
     /// <summary>
@@ -710,18 +722,6 @@ public class PlayerManager
     public void CalcPlayersAttr(ref Player player, bool fill)
     {
         CalcPlayerAttrWithoutAddition(ref player);
-        Dictionary<EnumAttrType, int> attrChange = new Dictionary<EnumAttrType, int>();
-        foreach (Props e in Equipment)
-        {
-            if (e != null)
-            {
-                CalcuEquipmentAttributeChange(ref attrChange, e, true);
-            }
-        }
-        foreach (KeyValuePair<EnumAttrType, int> kv in attrChange)
-        {
-            SetValue(player, kv.Key, GetValue(player, kv.Key) + kv.Value);
-        }
         CalcuStarPointAddition(ref player);
         CalcuSkillAddition(ref player, player.hadSkills);
 

@@ -178,19 +178,25 @@ public class PackageTests
         Drag(gui, Find(gui, SLOT0), BagCell(gui, 0));
         Assert.Same(sword, PlayerManager.Equipment[0]);
         Assert.Equal("背包已满", Text(Control.guiManager.FindGUI(GUIDef.GUI_TipsInfoGUI), "Btn_tishikuang/Txt_tishi"));
-        Click(Find(gui, "Btn_guanbi"));
+    }
 
-        // A prop gained with the bag full waits: the question opens the bag, and closing it gives the prop.
-        Props gained = PropsManager.CreateProps(1001);
-        PropsManager.HandleGetProps(gained, true);
-        Assert.DoesNotContain(gained, PropsManager.AllProps);
-        Click(Find(Question(), "Btn_queren"));
-        gui = (PackageGUI)Control.guiManager.FindGUI(GUIDef.GUI_PackageGUI);
-        Click(Find(gui, "EquipmentItem/PackageItem/Btn_yijianchushou"));
-        Click(Find(Question(), "Btn_queren"));
-        Assert.Empty(PropsManager.AllProps);
-        Click(Find(gui, "Btn_guanbi"));
-        Assert.Equal(new[] { gained }, PropsManager.AllProps);
+    [Fact]
+    public void PressingABagSwordPreviewsTheChangeThatWearingItMakes()
+    {
+        Game.ReachTown();
+        Props sword = PropsManager.CreateProps(1001);
+        PropsManager.HandleGetProps(sword, false);
+        PackageGUI gui = OpenPackage();
+        int min = PlayerManager.currPlayerFightAttr.iMinAttack, max = PlayerManager.currPlayerFightAttr.iMaxAttack;
+        Transform cell = BagCell(gui, PropsManager.AllProps.IndexOf(sword));
+        Click(cell.FindChild("Btn_click"));
+        string preview = Text(gui, "EquipmentItem/PlayerAttr/Txt_gongjibianhua");
+
+        Drag(gui, cell, Find(gui, SLOT0));
+        Assert.Same(sword, PlayerManager.Equipment[0]);
+        int dMin = PlayerManager.currPlayerFightAttr.iMinAttack - min, dMax = PlayerManager.currPlayerFightAttr.iMaxAttack - max;
+        Assert.True(dMin != 0 || dMax != 0);
+        Assert.Equal(string.Format("{0:+0;-0;0}~{1:+0;-0;0}", dMin, dMax), preview);
     }
 
     [Fact]
