@@ -12,7 +12,7 @@ public class ModelView
     static readonly Vector3 STAGE_POS = new Vector3(0, -1000, 0);
 
     private GameObject cameraObject;
-    private Texture2D renderTarget;
+    private RenderTexture renderTarget;
     private Vector3 stagePos;
 
     /// <summary>
@@ -30,7 +30,8 @@ public class ModelView
         camera.transform.rotation = Quaternion.LookRotation(new Vector3(0, lookHeight, 0) - offset);
         if (mode == ViewMode.RenderBufferMode)
         {
-            renderTarget = new Texture2D(width, height, TextureFormat.ARGB32, false, false);
+            renderTarget = new RenderTexture(width, height, 24);
+            camera.targetTexture = renderTarget;
         }
     }
 

@@ -122,10 +122,10 @@ public class TownTests
         Assert.Equal("zj_01_wq-02", PlayerManager.currPlayer.elements["wq"].strAssetBundleName);
         Assert.Equal(3, body.sharedMesh.subMeshCount);
 
-        // The bag puts the player on its model view's stage, whose picture the bag shows.
+        // The bag puts the player on its model view's stage, whose camera draws the picture the bag shows.
         Click(Control.mainGUI, "Btn_beibao");
         IGUI bag = Control.guiManager.FindGUI(GUIDef.GUI_PackageGUI);
-        Assert.NotNull(Find(bag, "EquipmentItem/Rimg_player").GetComponent<RawImage>().texture);
+        Assert.IsType<RenderTexture>(Find(bag, "EquipmentItem/Rimg_player").GetComponent<RawImage>().texture);
         Assert.Equal(-999f, player.transform.position.y);
 
         // Taking off the sword puts the bare hand's part back and the body is merged again.

@@ -1,4 +1,4 @@
-// Stands in for Unity's asset types: Texture, Texture2D, TextureFormat, Sprite, TextAsset, Font, ScriptableObject (art is not decoded).
+// Stands in for Unity's asset types: Texture, Texture2D, RenderTexture, TextureFormat, Sprite, TextAsset, Font, ScriptableObject (art is not decoded).
 using System.IO;
 
 namespace UnityEngine
@@ -29,6 +29,12 @@ namespace UnityEngine
         public Color[] GetPixels() { return (Color[])(pixels ?? new Color[width * height]).Clone(); }
         public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
         public void Apply() { }
+    }
+
+    // What a camera draws into (nothing is drawn here).
+    public sealed class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
 
     public enum TextureFormat { ARGB32 = 5 }

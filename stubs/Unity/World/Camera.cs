@@ -20,6 +20,8 @@ namespace UnityEngine
 
         public float fieldOfView { get; set; } = 60f;
         public float farClipPlane { get; set; } = 1000f;
+        // Null draws to the screen.
+        public RenderTexture targetTexture { get; set; }
 
         float TanHalfFov { get { return (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f); } }
         float Aspect { get { return Screen.width / (float)Screen.height; } }
