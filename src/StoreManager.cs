@@ -239,7 +239,7 @@ public class StoreManager {
         Statistics.OnPay(false, CurrOrderId, store.strName, store.FinalPrice, 1, "SMS");
 
         CurrOrderId = System.Guid.NewGuid().ToString();
-        GpDeviceInterface.GooglePay(store.strProductId, (int)(float.Parse(store.FinalPrice.ToString("f2")) * 100), store.strName);
+        GpDeviceInterface.GooglePay(store.strProductId, Mathf.RoundToInt(float.Parse(store.FinalPrice.ToString("f2")) * 100), store.strName);
 
     }
 

@@ -138,11 +138,12 @@ public class GpDeviceInterface
     }
 
     /// <summary>
-    /// Billing: answers unpaid unless a test set another answer.
+    /// Billing: logs the order it is handed and answers unpaid unless a test set another answer.
     /// </summary>
     public static void GooglePay(string sku, int priceCents, string name)
     {
         Start();
+        Debug.Log(string.Format("GooglePay: {0} ({1}) for {2} cents", sku, name, priceCents));
         Report(string.Format("pay#{0}#{1}", payAnswer, sku));
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -62,7 +63,10 @@ public class ShopTests
         Assert.Equal("60钻石", Text(list.GetChild(0).gameObject, "Txt_name"));
         Assert.Equal("4.99", Text(list.GetChild(1).gameObject, "Txt_jiage"));
 
-        Click(list.GetChild(0).gameObject, "Btn_goumai");
+        List<string> log = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => log.Add(text);
+        Click(list.GetChild(1).gameObject, "Btn_goumai");
+        Assert.Contains(log, l => l.StartsWith("GooglePay: ") && l.EndsWith(" for 499 cents"));
         Assert.Equal("购买失败！", Tip());
         Assert.Equal(diamonds, PlayerManager.currRecord.Diamond);
         // The billing tip stays until it is tapped.
