@@ -86,7 +86,6 @@ public class Action
     public Action(Action source)
     {
         name = source.name;
-        baseid = source.baseid;
         animation = source.animation;
         animation_count = source.animation_count;
         animation_scale = source.animation_scale;
@@ -94,11 +93,6 @@ public class Action
         time = source.time;
         can_move = source.can_move;
         can_rot = source.can_rot;
-        triger_mode = source.triger_mode;
-        click_valid_time = source.click_valid_time;
-        can_turn = source.can_turn;
-        can_skip = source.can_skip;
-        ignore_collision = source.ignore_collision;
 
         move_speed = source.move_speed;
         interrupt = source.interrupt;
@@ -1201,8 +1195,6 @@ public sealed class HurtElem : BaseElem
     public HurtElem(HurtElem source) : base(source)
     {
         formula = source.formula;
-        hurt_type = source.hurt_type;
-        impact_formula = source.impact_formula;
     }
 
     public override BaseElem Clone()

@@ -752,7 +752,7 @@ namespace ComponentEngine
         center = this.currTargetUnit.Position.CurrPosition;
       Vector3 end = center + Quaternion.Euler(0.0f, UnityEngine.Random.value * 360f, 0.0f) * Vector3.forward * (UnityEngine.Random.value * (float) radius);
       this.move_type = AIMoveType.EWender;
-      Vector3 pos = this.CheckPos(center, end, this.currUnitCore.RealScale);
+      Vector3 pos = this.CheckPos(this.currTargetUnit.Position.CurrPosition, end, this.currUnitCore.RealScale);
       return this.TravelMove(pos, speed, scale, (byte) action_flag);
     }
 

@@ -655,8 +655,9 @@ namespace ComponentEngine
 
         public override bool update(float delta)
         {
-            // As for the hurt buff, an iTime of -1 heals with no limit.
-            if (iTime != -1 && iCurrTime >= iTime)
+            // No -1 check here, unlike the hurt buff: with iTime of -1 the first update returns
+            // true and the cure never ticks.
+            if (iCurrTime >= iTime)
                 return true;
             // Each loop pass heals once and resets start_time to now, so the loop runs at most
             // once per update and a long frame does not catch up missed ticks.
@@ -672,7 +673,7 @@ namespace ComponentEngine
                 iBeginFrameo += (uint)(fInterval * 10);
                 iCurrTime += 1;
                 start_time = Time.time;
-                if (iTime != -1 && iCurrTime >= iTime)
+                if (iCurrTime >= iTime)
                     return true;
             }
             return false;
@@ -1106,8 +1107,9 @@ namespace ComponentEngine
         {
             get
             {
-                // Built from either a SlowDownElem or a SpeedUpElem.
-                return elem_data is SlowDownElem ? ((SlowDownElem)elem_data)._tex_id : ((SpeedUpElem)elem_data)._tex_id;
+                // Cast to SlowDownElem, so the TexId of a unit built from a SpeedUpElem throws
+                // InvalidCastException unless SpeedUpElem derives from SlowDownElem.
+                return ((SlowDownElem)elem_data)._tex_id;
             }
         }
         public override void start()

@@ -3,9 +3,9 @@ namespace ComponentEngine
     /// <summary>
     /// Blocks and interrupts nothing.
     /// </summary>
-    public class ShelterAffair : AffairBase
+    public class ShelterAffait : AffairBase
     {
-        public ShelterAffair()
+        public ShelterAffait()
         {
             metainfo.base_type = AffairEnum.kAffairShelter;
             metainfo.respect_affairs = 0;
