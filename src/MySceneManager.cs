@@ -398,6 +398,7 @@ public class MySceneManager : MonoBehaviour
             else
             {
                 Control.mainGUI.SetSceneCameraAngleX(180);
+                new GameObject("BuildTrigger").AddComponent<BuildTrigger>();
                 
                 if (Control.isHadExistFuben)
                 {

@@ -27,12 +27,11 @@ public class DungeonTests
     }
 
     /// <summary>
-    /// At the dungeon's gate in town its entry shows on the main screen (as the gate building
-    /// does); the entry offers the ad award first, and going on from there starts chapter 101.
+    /// The town camera faces the dungeon's gate, whose entry shows on the main screen; the entry
+    /// offers the ad award first, and going on from there starts chapter 101.
     /// </summary>
     static void OpenChapter()
     {
-        BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.ShowChapterChoose, true });
         Click("Btn_digongdown");
         Click("Btn_queren");
     }

@@ -19,7 +19,6 @@ public class FightTests
     static DomeUnitCore EnterChapter()
     {
         Game.ReachTown();
-        BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.ShowChapterChoose, true });
         Btn("Btn_digongdown").onClick.Invoke();
         EngineHost.Frame();
         Btn("Btn_queren").onClick.Invoke();

@@ -16,11 +16,11 @@ public class ForgeTests
         return Control.guiManager.FindGUI(uiId);
     }
 
-    /// <summary>Standing at the smithy shows its menu on the main screen (the building's trigger); the player
-    /// opens the menu and presses an entry (Btn_qianghua strengthen, Btn_xiulian reform).</summary>
+    /// <summary>The player turns the town camera to the smithy, whose menu shows on the main screen, opens the menu
+    /// and presses an entry (Btn_qianghua strengthen, Btn_xiulian reform).</summary>
     static IGUI OpenAtSmithy(string entry, int uiId)
     {
-        BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.Strengthen, true });
+        Game.TurnCamera();
         Transform menu = Control.mainGUI.GameObject.transform.FindChild("SceneInfo/img_qianghua");
         Assert.True(menu.gameObject.activeSelf);
         menu.FindChild("Btn_qianghuadown").GetComponent<Button>().onClick.Invoke();

@@ -64,6 +64,17 @@ public static class Game
         return control;
     }
 
+    /// <summary>The player drags across the town and lets go: the camera turns half a turn to the other building.</summary>
+    public static void TurnCamera()
+    {
+        EngineHost.MouseDown(0, new Vector2(200, 640));
+        EngineHost.Frame();
+        EngineHost.MouseMove(new Vector2(560, 640));
+        EngineHost.Frame();
+        EngineHost.MouseUp(0, new Vector2(560, 640));
+        EngineHost.Frames(40);
+    }
+
     static void Restart()
     {
         Assembly game = typeof(Control).Assembly;

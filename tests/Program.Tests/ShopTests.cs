@@ -194,8 +194,7 @@ public class ShopTests
         Assert.Equal("20", GainNumbers());
         Click(Screen("GainPropsGUI"), "Btn_queren");
 
-        // The player comes to the dungeon's entrance, whose building shows the chapter button.
-        BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.ShowChapterChoose, true });
+        // The town camera faces the dungeon's entrance, whose building shows the chapter button.
         Click(Main(), "SceneInfo/Btn_digongdown");
         GameObject ad = Screen("AdGUI");
         Assert.False(ad.transform.FindChild("AwardProp").gameObject.activeSelf);
@@ -265,7 +264,6 @@ public class ShopTests
     public void TheBackToTownQuestionLeavesTheDungeonOnlyWhenConfirmed()
     {
         Game.ReachTown();
-        BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.ShowChapterChoose, true });
         Click(Main(), "SceneInfo/Btn_digongdown");
         Click(Screen("AdGUI"), "Btn_queren");
         Assert.True(EngineHost.RunUntil(() => PlayerManager.IsInFuben && Control.gameStatus == Control.STATUS_GAMELOOP, 300));

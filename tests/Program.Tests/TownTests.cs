@@ -35,10 +35,9 @@ public class TownTests
         return null;
     }
 
-    /// <summary>Standing at the dungeon gate shows its entry on the main screen (the building's trigger); the player presses it.</summary>
+    /// <summary>The town camera faces the dungeon's gate, whose entry shows on the main screen; the player presses it.</summary>
     static void PressDungeonGate()
     {
-        BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.ShowChapterChoose, true });
         Click(Control.mainGUI, "SceneInfo/Btn_digongdown");
     }
 
@@ -55,6 +54,12 @@ public class TownTests
         Game.ReachTown();
         Chapter first = ChapterManager.FastChapter;
         Control.chapterManager.ModifyChapterState(first.Refid, EChapterState.EFinish);
+        // Turned to the smithy, the town hides the chapter entry; turned back, it shows it again.
+        GameObject gate = Find(Control.mainGUI, "SceneInfo/Btn_digongdown").gameObject;
+        Game.TurnCamera();
+        Assert.False(gate.activeSelf);
+        Game.TurnCamera();
+        Assert.True(gate.activeSelf);
         PressDungeonGate();
         IGUI archive = Control.guiManager.FindGUI(GUIDef.GUI_ArchiveGUI);
         Transform list = Find(archive, "ChapterList");
