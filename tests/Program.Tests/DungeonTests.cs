@@ -37,7 +37,7 @@ public class DungeonTests
     }
 
     /// <summary>Waits for the layer and follows its guide: a touch on the screen, then "I see".</summary>
-    static void Arrive()
+    internal static void Arrive()
     {
         Assert.True(EngineHost.RunUntil(() => PlayerManager.IsInFuben && Control.gameStatus == Control.STATUS_GAMELOOP, 300));
         Vector2 here = Cell(PlayerManager.currPlayerPos.CurrPosition);
@@ -60,7 +60,7 @@ public class DungeonTests
     }
 
     /// <summary>Taps the ground at a cell of the layer and lets the player walk until it stands.</summary>
-    static void Tap(int x, int y)
+    internal static void Tap(int x, int y)
     {
         Vector3 screen = Camera.main.WorldToScreenPoint(Layout.GetNavNodeInPos(new Vector3(x * Layout.fTravelScale, 0, y * Layout.fTravelScale)).pos);
         EngineHost.MouseDown(0, new Vector2(screen.x, screen.y));
@@ -88,7 +88,7 @@ public class DungeonTests
         return MySceneManager.sceneCore.GetAllUnitsList().Where(u => u.uType == type && !u.IsDead).ToList();
     }
 
-    static void EnterChapter()
+    internal static void EnterChapter()
     {
         Game.ReachTown();
         OpenChapter();

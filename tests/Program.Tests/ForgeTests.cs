@@ -190,10 +190,12 @@ public class ForgeTests
     [Fact]
     public void J12_MysteryStoreSellsForDiamondsAndGold()
     {
-        Game.ReachTown();
-        // Opened as the dungeon's OpenUITrigger opens it, with the refid of chapter 101, mode 0.
-        MysteryStoreGUI gui = new MysteryStoreGUI((101L << 32) + 0);
-        Control.guiManager.OpenGUI(gui);
+        // In chapter 101's boss layer the player walks up to the mystery store.
+        DungeonTests.EnterChapter();
+        Control.chapterManager.GotoNextLayer();
+        DungeonTests.Arrive();
+        DungeonTests.Tap(0, 0);
+        IGUI gui = Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI);
         Transform strip = gui.GameObject.transform.FindChild("SteryMoudle/StorePropList");
         // Chapter 101 offers its one diamond ware and two of its three gold wares, diamonds first.
         Assert.Equal(3, MysteryStoreGUI.wareList.Count);
