@@ -1,10 +1,11 @@
 using ComponentEngine;
+using UnityEngine;
 
 /// <summary>
 /// 打开界面: a table standing in the way (enchanting, gilding, a store) that opens its screen iUI
 /// (a GUIDef id) whenever the player steps next to it. strModel is its model; the gild table
 /// (ChapterManager.overgild_table_model) is handed to its screen, which puts out its glow once it
-/// has been used.
+/// has been used: a used table opens nothing.
 /// </summary>
 public class OpenUITrigger : ITrigger
 {
@@ -26,7 +27,9 @@ public class OpenUITrigger : ITrigger
                 Control.guiManager.OpenGUI(new EnchantGUI());
                 break;
             case GUIDef.GUI_GildGUI:
-                Control.guiManager.OpenGUI(new GildGUI(unit.BaseGameObject));
+                Transform glow = unit.BaseGameObject.transform.FindChild("texiao");
+                if (glow != null && glow.gameObject.activeSelf)
+                    Control.guiManager.OpenGUI(new GildGUI(unit.BaseGameObject));
                 break;
             case GUIDef.GUI_StrengthenGUI:
                 Control.guiManager.OpenGUI(new StrengthenGUI());

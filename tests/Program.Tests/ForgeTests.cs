@@ -106,11 +106,23 @@ public class ForgeTests
         Assert.Equal("请放入附魔材料", des.text);
     }
 
-    [Fact]
-    public void J9_GildRaisesAPropToGoldOncePerOpening()
+    /// <summary>A new player goes down chapter 101 to its boss layer, where the gild table and the mystery store stand.</summary>
+    static void EnterBossLayer()
     {
-        Game.ReachTown();
-        IGUI gui = OpenWithTestPanel(GUIDef.GUI_GildGUI);
+        DungeonTests.EnterChapter();
+        Control.chapterManager.GotoNextLayer();
+        DungeonTests.Arrive();
+    }
+
+    [Fact]
+    public void J9_AGildTableRaisesAPropToGoldOnce()
+    {
+        EnterBossLayer();
+        // The way along the layer's edge passes the mystery store, which the player closes.
+        DungeonTests.Tap(0, 3);
+        Tap(Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI).GameObject.transform.FindChild("outRect"));
+        DungeonTests.Tap(1, 4);
+        IGUI gui = Control.guiManager.FindGUI(GUIDef.GUI_GildGUI);
         Props sword = PlayerManager.Equipment[0];
         Button gild = Child<Button>(gui, "GildMoudle/Btn_dianshichengjin");
         Assert.False(gild.gameObject.activeSelf);
@@ -125,6 +137,14 @@ public class ForgeTests
         // One gild an opening: the next prop gets no button.
         Drag(gui, Cell(gui, PlayerManager.Equipment[2]), At(gui.GameObject.transform.FindChild("GildMoudle/GildArea/MainProp")));
         Assert.False(gild.gameObject.activeSelf);
+
+        // Its glow put out, the used table opens nothing when the player comes beside it again.
+        Assert.True(EngineHost.RunUntil(() => Tip() == null, 90));
+        Tap(gui.GameObject.transform.FindChild("outRect"));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GildGUI));
+        DungeonTests.Tap(1, 3);
+        DungeonTests.Tap(1, 4);
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GildGUI));
     }
 
     [Fact]
@@ -190,10 +210,7 @@ public class ForgeTests
     [Fact]
     public void J12_MysteryStoreSellsForDiamondsAndGold()
     {
-        // In chapter 101's boss layer the player walks up to the mystery store.
-        DungeonTests.EnterChapter();
-        Control.chapterManager.GotoNextLayer();
-        DungeonTests.Arrive();
+        EnterBossLayer();
         DungeonTests.Tap(0, 0);
         IGUI gui = Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI);
         Transform strip = gui.GameObject.transform.FindChild("SteryMoudle/StorePropList");
