@@ -507,6 +507,12 @@ public class SceneLayout
         {
             return;
         }
+        // While the bag is open the player's unit stands on the stage of its model, and it is put
+        // back on its node when the bag closes: neither is a step.
+        if (Control.guiManager.FindGUI(GUIDef.GUI_PackageGUI) != null)
+        {
+            return;
+        }
         Vector3 pos = PlayerManager.currPlayerPos.CurrPosition;
         NavNode node = GetNavNodeInPos(pos);
         if (node == null || node == player_node)

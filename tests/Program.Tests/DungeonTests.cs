@@ -95,6 +95,14 @@ public class DungeonTests
         Arrive();
     }
 
+    /// <summary>A new player goes down chapter 101 to its boss layer, where the gild table and the mystery store stand.</summary>
+    internal static void EnterBossLayer()
+    {
+        EnterChapter();
+        Control.chapterManager.GotoNextLayer();
+        Arrive();
+    }
+
     static int Count(int templateId)
     {
         return PropsManager.AllProps.Where(p => p.iTempleteId == templateId).Sum(p => p.iCurrStack);
@@ -204,9 +212,7 @@ public class DungeonTests
     [Fact]
     public void J26_TheBossFallsTheFinishShowsTheHarvestAndTownKeepsTheGains()
     {
-        EnterChapter();
-        Control.chapterManager.GotoNextLayer();
-        Arrive();
+        EnterBossLayer();
         int gold = PlayerManager.currRecord.Gold;
         DomeUnitCore boss = BossBornTrigger.boss;
 
@@ -288,6 +294,24 @@ public class DungeonTests
 
         Game.ReachTown(false);
         Assert.False(Control.guiManager.IsHaveOpenGUI());
+    }
+
+    [Fact]
+    public void ComingBackFromTheBagBesideTheMysteryStoreOpensNothing()
+    {
+        EnterBossLayer();
+        Tap(0, 0);
+        // The player closes the store with a tap above it, then opens and closes the bag.
+        Vector3 above = Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI).GameObject.transform.FindChild("outRect").position;
+        EngineHost.MouseDown(0, above);
+        EngineHost.Frame();
+        EngineHost.MouseUp(0, above);
+        EngineHost.Frame();
+        Assert.False(Control.guiManager.IsHaveOpenGUI());
+        Click("Btn_beibao");
+        Click("Btn_guanbi");
+        EngineHost.Frame();
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI));
     }
 
     [Fact]

@@ -106,18 +106,10 @@ public class ForgeTests
         Assert.Equal("请放入附魔材料", des.text);
     }
 
-    /// <summary>A new player goes down chapter 101 to its boss layer, where the gild table and the mystery store stand.</summary>
-    static void EnterBossLayer()
-    {
-        DungeonTests.EnterChapter();
-        Control.chapterManager.GotoNextLayer();
-        DungeonTests.Arrive();
-    }
-
     [Fact]
     public void J9_AGildTableRaisesAPropToGoldOnce()
     {
-        EnterBossLayer();
+        DungeonTests.EnterBossLayer();
         // The way along the layer's edge passes the mystery store, which the player closes.
         DungeonTests.Tap(0, 3);
         Tap(Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI).GameObject.transform.FindChild("outRect"));
@@ -210,7 +202,7 @@ public class ForgeTests
     [Fact]
     public void J12_MysteryStoreSellsForDiamondsAndGold()
     {
-        EnterBossLayer();
+        DungeonTests.EnterBossLayer();
         DungeonTests.Tap(0, 0);
         IGUI gui = Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI);
         Transform strip = gui.GameObject.transform.FindChild("SteryMoudle/StorePropList");
