@@ -174,6 +174,13 @@ public class DungeonTests
         EngineHost.Frame();
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_MapGUI));
         Assert.True(miniMap.gameObject.activeSelf);
+
+        // A held stick key walks the player up to the layer's wall, half a cell beyond the edge, and no further.
+        EngineHost.KeyDown(KeyCode.S);
+        EngineHost.Frames(60);
+        EngineHost.KeyUp(KeyCode.S);
+        Assert.Equal(new Vector2(0, 0), Cell(PlayerManager.currPlayerPos.CurrPosition));
+        Assert.Equal(-0.5f, PlayerManager.currPlayerPos.CurrPosition.z, 2);
         Assert.Empty(errors);
     }
 

@@ -1,4 +1,7 @@
 // Stands in for Unity's CharacterController: an upright capsule standing on its transform's position, moved over a flat ground at y = 0.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
     public class CharacterController : Collider
@@ -13,10 +16,20 @@ namespace UnityEngine
         // True when the last Move ended on the ground.
         public bool isGrounded { get { return grounded; } }
 
-        // Moves by motion; the feet stop on the ground, which makes the controller grounded.
+        // Moves by motion; the feet stop on the ground, which makes the controller grounded, and the body stops
+        // short of a solid collider in the way, as far along the motion as it is clear.
         public CollisionFlags Move(Vector3 motion)
         {
-            Vector3 p = transform.position + motion;
+            Vector3 from = transform.position;
+            float r = radius * Mathf.Max(Mathf.Abs(transform.lossyScale.x), Mathf.Abs(transform.lossyScale.z));
+            List<Collider> walls = Physics.Colliders().Where(c => !c.isTrigger && c.Blocks(from + motion, r) && !c.Blocks(from, r)).ToList();
+            float clear = walls.Count == 0 ? 1f : 0f;
+            for (float step = 0.5f; walls.Count > 0 && step > 0.001f; step *= 0.5f)
+            {
+                if (!walls.Any(c => c.Blocks(from + motion * (clear + step), r)))
+                    clear += step;
+            }
+            Vector3 p = from + motion * clear;
             grounded = p.y <= 0f;
             if (grounded)
                 p.y = 0f;

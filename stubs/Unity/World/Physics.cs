@@ -32,7 +32,7 @@ namespace UnityEngine
             return Cast(start, d, out hitInfo, d.magnitude, layerMask);
         }
 
-        static IEnumerable<Collider> Colliders()
+        internal static IEnumerable<Collider> Colliders()
         {
             return GameObject.AllLive.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>();
         }
