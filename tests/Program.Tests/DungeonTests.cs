@@ -27,18 +27,17 @@ public class DungeonTests
     }
 
     /// <summary>
-    /// At the dungeon's gate in town its entry shows on the main screen (as the gate building
-    /// does); the entry offers the ad award first, and going on from there starts chapter 101.
+    /// The town camera faces the dungeon's gate, whose entry shows on the main screen; the entry
+    /// offers the ad award first, and going on from there starts chapter 101.
     /// </summary>
     static void OpenChapter()
     {
-        BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.ShowChapterChoose, true });
         Click("Btn_digongdown");
         Click("Btn_queren");
     }
 
     /// <summary>Waits for the layer and follows its guide: a touch on the screen, then "I see".</summary>
-    static void Arrive()
+    internal static void Arrive()
     {
         Assert.True(EngineHost.RunUntil(() => PlayerManager.IsInFuben && Control.gameStatus == Control.STATUS_GAMELOOP, 300));
         Vector2 here = Cell(PlayerManager.currPlayerPos.CurrPosition);
@@ -61,7 +60,7 @@ public class DungeonTests
     }
 
     /// <summary>Taps the ground at a cell of the layer and lets the player walk until it stands.</summary>
-    static void Tap(int x, int y)
+    internal static void Tap(int x, int y)
     {
         Vector3 screen = Camera.main.WorldToScreenPoint(Layout.GetNavNodeInPos(new Vector3(x * Layout.fTravelScale, 0, y * Layout.fTravelScale)).pos);
         EngineHost.MouseDown(0, new Vector2(screen.x, screen.y));
@@ -89,10 +88,18 @@ public class DungeonTests
         return MySceneManager.sceneCore.GetAllUnitsList().Where(u => u.uType == type && !u.IsDead).ToList();
     }
 
-    static void EnterChapter()
+    internal static void EnterChapter()
     {
         Game.ReachTown();
         OpenChapter();
+        Arrive();
+    }
+
+    /// <summary>A new player goes down chapter 101 to its boss layer, where the gild table and the mystery store stand.</summary>
+    internal static void EnterBossLayer()
+    {
+        EnterChapter();
+        Control.chapterManager.GotoNextLayer();
         Arrive();
     }
 
@@ -167,6 +174,13 @@ public class DungeonTests
         EngineHost.Frame();
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_MapGUI));
         Assert.True(miniMap.gameObject.activeSelf);
+
+        // A held stick key walks the player up to the layer's wall, half a cell beyond the edge, and no further.
+        EngineHost.KeyDown(KeyCode.S);
+        EngineHost.Frames(60);
+        EngineHost.KeyUp(KeyCode.S);
+        Assert.Equal(new Vector2(0, 0), Cell(PlayerManager.currPlayerPos.CurrPosition));
+        Assert.Equal(-0.5f, PlayerManager.currPlayerPos.CurrPosition.z, 2);
         Assert.Empty(errors);
     }
 
@@ -205,9 +219,7 @@ public class DungeonTests
     [Fact]
     public void J26_TheBossFallsTheFinishShowsTheHarvestAndTownKeepsTheGains()
     {
-        EnterChapter();
-        Control.chapterManager.GotoNextLayer();
-        Arrive();
+        EnterBossLayer();
         int gold = PlayerManager.currRecord.Gold;
         DomeUnitCore boss = BossBornTrigger.boss;
 
@@ -289,6 +301,24 @@ public class DungeonTests
 
         Game.ReachTown(false);
         Assert.False(Control.guiManager.IsHaveOpenGUI());
+    }
+
+    [Fact]
+    public void ComingBackFromTheBagBesideTheMysteryStoreOpensNothing()
+    {
+        EnterBossLayer();
+        Tap(0, 0);
+        // The player closes the store with a tap above it, then opens and closes the bag.
+        Vector3 above = Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI).GameObject.transform.FindChild("outRect").position;
+        EngineHost.MouseDown(0, above);
+        EngineHost.Frame();
+        EngineHost.MouseUp(0, above);
+        EngineHost.Frame();
+        Assert.False(Control.guiManager.IsHaveOpenGUI());
+        Click("Btn_beibao");
+        Click("Btn_guanbi");
+        EngineHost.Frame();
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI));
     }
 
     [Fact]

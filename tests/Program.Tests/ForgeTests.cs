@@ -16,11 +16,11 @@ public class ForgeTests
         return Control.guiManager.FindGUI(uiId);
     }
 
-    /// <summary>Standing at the smithy shows its menu on the main screen (the building's trigger); the player
-    /// opens the menu and presses an entry (Btn_qianghua strengthen, Btn_xiulian reform).</summary>
+    /// <summary>The player turns the town camera to the smithy, whose menu shows on the main screen, opens the menu
+    /// and presses an entry (Btn_qianghua strengthen, Btn_xiulian reform).</summary>
     static IGUI OpenAtSmithy(string entry, int uiId)
     {
-        BuildTrigger.buildTrigger(new object[] { (int)EUIEventID.Strengthen, true });
+        Game.TurnCamera();
         Transform menu = Control.mainGUI.GameObject.transform.FindChild("SceneInfo/img_qianghua");
         Assert.True(menu.gameObject.activeSelf);
         menu.FindChild("Btn_qianghuadown").GetComponent<Button>().onClick.Invoke();
@@ -107,10 +107,14 @@ public class ForgeTests
     }
 
     [Fact]
-    public void J9_GildRaisesAPropToGoldOncePerOpening()
+    public void J9_AGildTableRaisesAPropToGoldOnce()
     {
-        Game.ReachTown();
-        IGUI gui = OpenWithTestPanel(GUIDef.GUI_GildGUI);
+        DungeonTests.EnterBossLayer();
+        // The way along the layer's edge passes the mystery store, which the player closes.
+        DungeonTests.Tap(0, 3);
+        Tap(Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI).GameObject.transform.FindChild("outRect"));
+        DungeonTests.Tap(1, 4);
+        IGUI gui = Control.guiManager.FindGUI(GUIDef.GUI_GildGUI);
         Props sword = PlayerManager.Equipment[0];
         Button gild = Child<Button>(gui, "GildMoudle/Btn_dianshichengjin");
         Assert.False(gild.gameObject.activeSelf);
@@ -125,6 +129,14 @@ public class ForgeTests
         // One gild an opening: the next prop gets no button.
         Drag(gui, Cell(gui, PlayerManager.Equipment[2]), At(gui.GameObject.transform.FindChild("GildMoudle/GildArea/MainProp")));
         Assert.False(gild.gameObject.activeSelf);
+
+        // Its glow put out, the used table opens nothing when the player comes beside it again.
+        Assert.True(EngineHost.RunUntil(() => Tip() == null, 90));
+        Tap(gui.GameObject.transform.FindChild("outRect"));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GildGUI));
+        DungeonTests.Tap(1, 3);
+        DungeonTests.Tap(1, 4);
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GildGUI));
     }
 
     [Fact]
@@ -190,10 +202,9 @@ public class ForgeTests
     [Fact]
     public void J12_MysteryStoreSellsForDiamondsAndGold()
     {
-        Game.ReachTown();
-        // Opened as the dungeon's OpenUITrigger opens it, with the refid of chapter 101, mode 0.
-        MysteryStoreGUI gui = new MysteryStoreGUI((101L << 32) + 0);
-        Control.guiManager.OpenGUI(gui);
+        DungeonTests.EnterBossLayer();
+        DungeonTests.Tap(0, 0);
+        IGUI gui = Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI);
         Transform strip = gui.GameObject.transform.FindChild("SteryMoudle/StorePropList");
         // Chapter 101 offers its one diamond ware and two of its three gold wares, diamonds first.
         Assert.Equal(3, MysteryStoreGUI.wareList.Count);
