@@ -31,6 +31,11 @@ public class UISkillDataItem : UIBaseItem
 		
 		btn_click = GameTools.GetComponent<Button>(trans, "Btn_click");
 		btn_click.onClick.AddListener(()=>{
+			// Without the skill's energy the press is refused, and the player is told so.
+			if(PlayerManager.currPlayerFightAttr.iCurrEnergy < skillData.Comsume){
+				Control.mainGUI.AppendUnitPromptMsg(PlayerManager.currPlayerUnit, new ComponentEngine.NormalPromptMsg(S._("能量不足"), Color.red, false));
+				return;
+			}
 			// The player's action and AI are reset before the skill input is sent, so the skill is
 			// not overridden by their current state.
 			PlayerManager.currPlayerUnit.Action.ResetStatus();

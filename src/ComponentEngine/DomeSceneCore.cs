@@ -1586,11 +1586,17 @@ namespace ComponentEngine
 
         void PlaySkillDelegate(SkillHelper skill_helper)
         {
-            // A skill of the local player reports its cooldown to the local attack delegate.
-            if (skill_helper == null || skill_helper.master == null || skill_helper.master.iRealId != iLocalPlayerRefId || localPlayAttackDelegate == null)
+            // A skill of the local player spends its energy, starts its cooldown (which DoAttack and
+            // AIComponent.SelectSkill read) and reports the cooldown to the local attack delegate.
+            if (skill_helper == null || skill_helper.master == null || skill_helper.master.iRealId != iLocalPlayerRefId)
                 return;
             SkillData data = skill_helper.master.GetSkillData(skill_helper.skill_id);
-            if (data != null)
+            if (data == null)
+                return;
+            skill_helper.master.CombatPart.ChangeAttribute(EnumAttrType.iCurEnergy, -data.iCostEnergy, false);
+            data.lastColdTime = Time.time;
+            data.fCurrColdTime = data.fColdTime;
+            if (localPlayAttackDelegate != null)
                 localPlayAttackDelegate(skill_helper.skill_id, data.fColdTime);
         }
 

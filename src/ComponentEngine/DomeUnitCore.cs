@@ -424,11 +424,15 @@ namespace ComponentEngine
         /// <summary>
         /// The attack becomes a CombatAction (an AgileCombatAction when its action lets the unit
         /// move) lasting its action's time. While the unit is still in another attack it waits in
-        /// the attack queue instead.
+        /// the attack queue instead. A skill of the unit's own that lacks the energy or is still
+        /// cooling down is refused.
         /// </summary>
         bool DoAttack(FrameAttackSync attack)
         {
             if (IsDead || !Action)
+                return false;
+            SkillData skill = GetSkillData(attack.iSkillId);
+            if (skill != null && (CombatPart.iCurrEnergy < skill.iCostEnergy || Time.time - skill.lastColdTime < skill.fCurrColdTime))
                 return false;
             if (attack.skillData == null)
                 attack.skillData = FightManager.Instance.GetSkill(attack.iSkillId);

@@ -86,6 +86,35 @@ public class FightTests
     }
 
     [Fact]
+    public void ASkillSpendsItsEnergyAndIsRefusedWhileItCoolsOrLacksTheEnergy()
+    {
+        DomeUnitCore monster = EnterChapter();
+        Engage(monster);
+        // A monster that lasts the whole test.
+        monster.CombatPart.SetAttribute(EnumAttrType.iMaxHp, 10000);
+        monster.CombatPart.SetAttribute(EnumAttrType.iCurrHp, 10000);
+        CombatPartComponent attr = PlayerManager.currPlayerFightAttr;
+        Button skill = FightInfo.GetComponentsInChildren<Button>().Single(b => b.name == "Btn_click");
+        Image cold = skill.transform.parent.FindChild("Img_cold").GetComponent<Image>();
+
+        // 旋风斩 costs 30 and cools for 3 s: pressed again 1.4 s later, it is refused.
+        skill.onClick.Invoke();
+        Assert.True(EngineHost.RunUntil(() => attr.iCurrEnergy == 70, 10));
+        EngineHost.Frames(42);
+        skill.onClick.Invoke();
+        EngineHost.Frames(10);
+        Assert.True(attr.iCurrEnergy >= 70);
+
+        // Cooled down, but with 20 energy, it is refused too, and a prompt says why.
+        Assert.True(EngineHost.RunUntil(() => !cold.enabled, 60));
+        attr.SetAttribute(EnumAttrType.iCurEnergy, 20);
+        skill.onClick.Invoke();
+        EngineHost.Frames(10);
+        Assert.Equal(20, attr.iCurrEnergy);
+        Assert.Contains(Prompts(), t => t.text == "能量不足");
+    }
+
+    [Fact]
     public void J22_AMonsterNoticesThePlayerNextToItChasesItAndStrikes()
     {
         DomeUnitCore monster = EnterChapter();
