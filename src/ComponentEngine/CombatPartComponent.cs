@@ -407,10 +407,10 @@ namespace ComponentEngine
 
         #region 效果元素
         /// <summary>
-        /// Puts an effect on (add) or takes it off. A new effect gets its own ref id. One with
-        /// overlay_parms stacks onto the effect already up under its ref id; any other effect
-        /// under an id already up replaces it. An effect that is over as soon as it starts (a
-        /// plain hit or cure) is not kept.
+        /// Puts an effect on (add) or takes it off. A new effect gets the ref id of the same effect
+        /// (the same elem) already up, else one of its own. One with overlay_parms stacks onto the
+        /// effect already up under its ref id; any other effect under an id already up replaces
+        /// it. An effect that is over as soon as it starts (a plain hit or cure) is not kept.
         /// </summary>
         public void ElemModify(ElemImplement impl, bool add)
         {
@@ -428,8 +428,8 @@ namespace ComponentEngine
             }
             if (impl.iAffairRefid == 0)
             {
-                elemRefidIncr += 1000;
-                impl.iAffairRefid = elemRefidIncr;
+                ElemImplement up = elems.Find(delegate(ElemImplement e) { return e.elem == impl.elem && e.GetType() == impl.GetType(); });
+                impl.iAffairRefid = up ? up.iAffairRefid : (elemRefidIncr += 1000);
             }
             ElemImplement same = elems.Find(delegate(ElemImplement e) { return e.iAffairRefid == impl.iAffairRefid; });
             if (same)

@@ -149,8 +149,12 @@ public class FightTests
         // 70 of the 100 experience of level 1.
         player.CurExperience = 70;
         int gold = TempRecord.ToAddGold;
+        CombatPartComponent attr = PlayerManager.currPlayerFightAttr;
+        int most = 0;
         Engage(monster);
-        Assert.True(EngineHost.RunUntil(() => monster.IsDead, 900));
+        // Each swing of 斩击 gives 加防 (+50 for 2 s) again: it does not pile up.
+        Assert.True(EngineHost.RunUntil(() => { most = Mathf.Max(most, attr.iDefense - attr.iBaseDefense); return monster.IsDead; }, 900));
+        Assert.Equal(50, most);
 
         // 骷髅兵: 20 gold, kept for the end of the run, and 40 experience: level 2, which raises the player.
         Assert.Equal(gold + 20, TempRecord.ToAddGold);
