@@ -704,8 +704,8 @@ public class PlayerManager
 
     /// <summary>
     /// All the player's attributes: level, worn equipment, talents, passive skills. For the current
-    /// player they pass to its unit; fill sets HP and energy to full, otherwise they keep their
-    /// values within the new maximums.
+    /// player they pass to its unit, with the bonuses of the effects it holds; fill sets HP and
+    /// energy to full, otherwise they keep their values within the new maximums.
     /// </summary>
     public void CalcPlayersAttr(ref Player player, bool fill)
     {
@@ -732,6 +732,7 @@ public class PlayerManager
         int hp = currPlayerFightAttr.iCurrHp;
         int energy = currPlayerFightAttr.iCurrEnergy;
         MilitaryBornSync.SetUnitData(ref currPlayerUnit, CreatePlayerBornSync());
+        currPlayerFightAttr.RestoreAttrBonus();
         currPlayerUnit.ModifyComponent();
         if (!fill)
         {

@@ -335,6 +335,16 @@ namespace ComponentEngine
             }
         }
 
+        /// <summary>
+        /// The attributes were set again from the unit's data (a level-up): the bonuses held go
+        /// back on, so each still comes off as it went on.
+        /// </summary>
+        public void RestoreAttrBonus()
+        {
+            foreach (KeyValuePair<long, int> bonus in bonuses)
+                ChangeAttribute((EnumAttrType)(bonus.Key & 0xff), bonus.Value, false);
+        }
+
         static long BonusKey(int refid, EnumAttrType attr)
         {
             return ((long)refid << 8) | (long)attr;

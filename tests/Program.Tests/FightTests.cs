@@ -161,6 +161,9 @@ public class FightTests
         Assert.Equal(2, player.Level);
         Assert.Equal(10, player.CurExperience);
         Assert.True(PlayerManager.currPlayerFightAttr.iMaxHp > maxHp);
+        // 加防, held through the level-up, takes off only what it gave as it ends.
+        EngineHost.Frames(75);
+        Assert.Equal(attr.iBaseDefense, attr.iDefense);
         Assert.True(PlayerManager.currRecord.toShowGetStatpoint);
         Assert.False(MySceneManager.sceneCore.isInBattle);
         Assert.False(FightInfo.gameObject.activeSelf);
