@@ -426,8 +426,9 @@ public class PlayerManager
     }
 
     /// <summary>
-    /// Relives the dead player with full HP and energy (the relive has been paid for) and closes
-    /// the relive screen; the next relive costs more.
+    /// Relives the dead player with full HP and energy (the relive has been paid for), tells every
+    /// listener of relives (the monsters' and traps' AI), and closes the relive screen; the next
+    /// relive costs more.
     /// </summary>
     public void HandleRelivePlayer()
     {
@@ -441,6 +442,10 @@ public class PlayerManager
         currPlayerFightAttr.SetAttribute(EnumAttrType.iCurEnergy, currPlayerFightAttr.iMaxEnergy);
         currPlayerUnit.IsDead = false;
         currPlayerUnit.StandBy();
+        foreach (DomeComponent c in DomeComponentMeta.GetListenComponent(typeof(DomeSceneUnitReliveEvent)))
+        {
+            ((DomeUnitReliveEvent)c).UnitRelive(currPlayerUnit, MySceneManager.sceneCore);
+        }
     }
 
     /// <summary>

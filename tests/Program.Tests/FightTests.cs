@@ -245,6 +245,24 @@ public class FightTests
     }
 
     [Fact]
+    public void AfterAReliveTheTrapStrikesAgain()
+    {
+        EnterChapter();
+        CombatPartComponent attr = PlayerManager.currPlayerFightAttr;
+        Vector3 trap = MySceneManager.sceneCore.GetAllUnitsList().Single(u => u.iSmallType == 7).Position.CurrPosition;
+        // On the trap's cell, struck down from its last HP.
+        MySceneManager.currSceneLayout.WayToPoint(PlayerManager.currPlayerPos.CurrPosition, trap);
+        Assert.True(EngineHost.RunUntil(() => attr.iCurrHp < attr.iMaxHp, 150));
+        attr.SetAttribute(EnumAttrType.iCurrHp, 1);
+        Assert.True(EngineHost.RunUntil(() => Control.guiManager.FindGUI(GUIDef.GUI_ReliveGUI) != null, 300));
+
+        Btn("Btn_fuhuo").onClick.Invoke();
+        EngineHost.Frame();
+        MySceneManager.currSceneLayout.WayToPoint(PlayerManager.currPlayerPos.CurrPosition, trap);
+        Assert.True(EngineHost.RunUntil(() => attr.iCurrHp < attr.iMaxHp, 300));
+    }
+
+    [Fact]
     public void AFirstDeathRelivesByAnAdAndASecondGivenUpGoesBackToTownWithTheRunLost()
     {
         DomeUnitCore monster = EnterChapter();
