@@ -202,6 +202,28 @@ public class DungeonTests
         Assert.Equal(5002, BossBornTrigger.boss.iBaseId);
     }
 
+    /// <summary>
+    /// The stick pushed right from cell 1,1 walks the player next to the first monster, and held
+    /// up walks it on into the trap's reach: its auto-fight goes after the monster, not the trap it
+    /// cannot hurt, and the battle ends with the monster dead.
+    /// </summary>
+    [Fact]
+    public void ABattleEnteredWithTheStickIsFoughtToItsEndBesideTheTrap()
+    {
+        EnterChapter();
+        DomeUnitCore monster = Units(EUnitType.EMonster).OrderBy(u => (u.Position.CurrPosition - PlayerManager.currPlayerPos.CurrPosition).sqrMagnitude).First();
+        EngineHost.Touch(0, TouchPhase.Began, new Vector2(150, 160));
+        EngineHost.Frame();
+        EngineHost.Touch(0, TouchPhase.Moved, new Vector2(270, 160));
+        Assert.True(EngineHost.RunUntil(() => MySceneManager.sceneCore.isInBattle, 150));
+        EngineHost.Touch(0, TouchPhase.Moved, new Vector2(150, 280));
+        EngineHost.Frames(20);
+        EngineHost.Touch(0, TouchPhase.Ended, new Vector2(150, 280));
+
+        Fight();
+        Assert.True(monster.IsDead);
+    }
+
     [Fact]
     public void J26_TheBossFallsTheFinishShowsTheHarvestAndTownKeepsTheGains()
     {
