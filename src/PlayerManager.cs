@@ -426,8 +426,9 @@ public class PlayerManager
     }
 
     /// <summary>
-    /// Relives the dead player with full HP and energy (the relive has been paid for) and closes
-    /// the relive screen; the next relive costs more.
+    /// Relives the dead player with full HP and energy (the relive has been paid for), tells every
+    /// listener of relives (the monsters' and traps' AI), and closes the relive screen; the next
+    /// relive costs more.
     /// </summary>
     public void HandleRelivePlayer()
     {
@@ -441,6 +442,10 @@ public class PlayerManager
         currPlayerFightAttr.SetAttribute(EnumAttrType.iCurEnergy, currPlayerFightAttr.iMaxEnergy);
         currPlayerUnit.IsDead = false;
         currPlayerUnit.StandBy();
+        foreach (DomeComponent c in DomeComponentMeta.GetListenComponent(typeof(DomeSceneUnitReliveEvent)))
+        {
+            ((DomeUnitReliveEvent)c).UnitRelive(currPlayerUnit, MySceneManager.sceneCore);
+        }
     }
 
     /// <summary>
@@ -716,8 +721,8 @@ public class PlayerManager
 
     /// <summary>
     /// All the player's attributes: level, worn equipment, talents, passive skills. For the current
-    /// player they pass to its unit; fill sets HP and energy to full, otherwise they keep their
-    /// values within the new maximums.
+    /// player they pass to its unit, with the bonuses of the effects it holds; fill sets HP and
+    /// energy to full, otherwise they keep their values within the new maximums.
     /// </summary>
     public void CalcPlayersAttr(ref Player player, bool fill)
     {
@@ -732,6 +737,7 @@ public class PlayerManager
         int hp = currPlayerFightAttr.iCurrHp;
         int energy = currPlayerFightAttr.iCurrEnergy;
         MilitaryBornSync.SetUnitData(ref currPlayerUnit, CreatePlayerBornSync());
+        currPlayerFightAttr.RestoreAttrBonus();
         currPlayerUnit.ModifyComponent();
         if (!fill)
         {

@@ -85,6 +85,35 @@ public class FightTests
     }
 
     [Fact]
+    public void ASkillSpendsItsEnergyAndIsRefusedWhileItCoolsOrLacksTheEnergy()
+    {
+        DomeUnitCore monster = EnterChapter();
+        Engage(monster);
+        // A monster that lasts the whole test.
+        monster.CombatPart.SetAttribute(EnumAttrType.iMaxHp, 10000);
+        monster.CombatPart.SetAttribute(EnumAttrType.iCurrHp, 10000);
+        CombatPartComponent attr = PlayerManager.currPlayerFightAttr;
+        Button skill = FightInfo.GetComponentsInChildren<Button>().Single(b => b.name == "Btn_click");
+        Image cold = skill.transform.parent.FindChild("Img_cold").GetComponent<Image>();
+
+        // 旋风斩 costs 30 and cools for 3 s: pressed again 1.4 s later, it is refused.
+        skill.onClick.Invoke();
+        Assert.True(EngineHost.RunUntil(() => attr.iCurrEnergy == 70, 10));
+        EngineHost.Frames(42);
+        skill.onClick.Invoke();
+        EngineHost.Frames(10);
+        Assert.True(attr.iCurrEnergy >= 70);
+
+        // Cooled down, but with 20 energy, it is refused too, and a prompt says why.
+        Assert.True(EngineHost.RunUntil(() => !cold.enabled, 60));
+        attr.SetAttribute(EnumAttrType.iCurEnergy, 20);
+        skill.onClick.Invoke();
+        EngineHost.Frames(10);
+        Assert.Equal(20, attr.iCurrEnergy);
+        Assert.Contains(Prompts(), t => t.text == "能量不足");
+    }
+
+    [Fact]
     public void J22_AMonsterNoticesThePlayerNextToItChasesItAndStrikes()
     {
         DomeUnitCore monster = EnterChapter();
@@ -119,14 +148,21 @@ public class FightTests
         // 70 of the 100 experience of level 1.
         player.CurExperience = 70;
         int gold = TempRecord.ToAddGold;
+        CombatPartComponent attr = PlayerManager.currPlayerFightAttr;
+        int most = 0;
         Engage(monster);
-        Assert.True(EngineHost.RunUntil(() => monster.IsDead, 900));
+        // Each swing of 斩击 gives 加防 (+50 for 2 s) again: it does not pile up.
+        Assert.True(EngineHost.RunUntil(() => { most = Mathf.Max(most, attr.iDefense - attr.iBaseDefense); return monster.IsDead; }, 900));
+        Assert.Equal(50, most);
 
         // 骷髅兵: 20 gold, kept for the end of the run, and 40 experience: level 2, which raises the player.
         Assert.Equal(gold + 20, TempRecord.ToAddGold);
         Assert.Equal(2, player.Level);
         Assert.Equal(10, player.CurExperience);
         Assert.True(PlayerManager.currPlayerFightAttr.iMaxHp > maxHp);
+        // 加防, held through the level-up, takes off only what it gave as it ends.
+        EngineHost.Frames(75);
+        Assert.Equal(attr.iBaseDefense, attr.iDefense);
         Assert.True(PlayerManager.currRecord.toShowGetStatpoint);
         Assert.False(MySceneManager.sceneCore.isInBattle);
         Assert.False(FightInfo.gameObject.activeSelf);
@@ -205,6 +241,24 @@ public class FightTests
         Vector3 back = SceneLayout.curr_enter_battle_pos;
         Assert.True(EngineHost.RunUntil(() => (PlayerManager.currPlayerPos.CurrPosition - back).magnitude < 0.5f, 300));
         Engage(monster);
+    }
+
+    [Fact]
+    public void AfterAReliveTheTrapStrikesAgain()
+    {
+        EnterChapter();
+        CombatPartComponent attr = PlayerManager.currPlayerFightAttr;
+        Vector3 trap = MySceneManager.sceneCore.GetAllUnitsList().Single(u => u.iSmallType == 7).Position.CurrPosition;
+        // On the trap's cell, struck down from its last HP.
+        MySceneManager.currSceneLayout.WayToPoint(PlayerManager.currPlayerPos.CurrPosition, trap);
+        Assert.True(EngineHost.RunUntil(() => attr.iCurrHp < attr.iMaxHp, 150));
+        attr.SetAttribute(EnumAttrType.iCurrHp, 1);
+        Assert.True(EngineHost.RunUntil(() => Control.guiManager.FindGUI(GUIDef.GUI_ReliveGUI) != null, 300));
+
+        Btn("Btn_fuhuo").onClick.Invoke();
+        EngineHost.Frame();
+        MySceneManager.currSceneLayout.WayToPoint(PlayerManager.currPlayerPos.CurrPosition, trap);
+        Assert.True(EngineHost.RunUntil(() => attr.iCurrHp < attr.iMaxHp, 300));
     }
 
     [Fact]
