@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 跟随摄像机: keeps the camera at a distance behind its target, turned by angle X (pitch) and Y
 /// (yaw) and looking at a point height above it. FixedUIView turns it smoothly to a screen's view
-/// of the player.
+/// of the player; once no screen is open, it turns back as smoothly to the view it had before.
 /// </summary>
 public class CameraFollow : MonoBehaviour
 {
@@ -15,6 +15,12 @@ public class CameraFollow : MonoBehaviour
 
     private float fromAngleY, toAngleY, fromDist, toDist;
     private float fTurnTime, fTurnStart = -1f;
+
+    /// <summary>
+    /// Whether a screen's view is held, and the angle and distance to turn back to.
+    /// </summary>
+    private bool bUIView;
+    private float fViewAngleY, fViewDist;
 
     public float AngleY
     {
@@ -67,16 +73,33 @@ public class CameraFollow : MonoBehaviour
     /// </summary>
     public void FixedUIView(float targetRotation = 1f, float resetTime = 0.8f, float targetZ = 6f)
     {
+        // A turn back under way is aiming at the view held before, which stays the one to return to.
+        if (!bUIView && fTurnStart < 0f)
+        {
+            fViewAngleY = angleY;
+            fViewDist = dist;
+        }
+        bUIView = true;
+        TurnTo(fViewAngleY + 180f * targetRotation, targetZ, resetTime);
+    }
+
+    void TurnTo(float angle, float d, float time)
+    {
         fromAngleY = angleY;
-        toAngleY = angleY + 180f * targetRotation;
+        toAngleY = angle;
         fromDist = dist;
-        toDist = targetZ;
-        fTurnTime = resetTime;
+        toDist = d;
+        fTurnTime = time;
         fTurnStart = Time.time;
     }
 
     void LateUpdate()
     {
+        if (bUIView && !Control.guiManager.IsHaveOpenGUI())
+        {
+            bUIView = false;
+            TurnTo(fViewAngleY, fViewDist, fTurnTime);
+        }
         if (fTurnStart >= 0f)
         {
             float t = fTurnTime <= 0f ? 1f : Mathf.Clamp01((Time.time - fTurnStart) / fTurnTime);

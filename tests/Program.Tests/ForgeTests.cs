@@ -110,9 +110,13 @@ public class ForgeTests
     public void J9_AGildTableRaisesAPropToGoldOnce()
     {
         DungeonTests.EnterBossLayer();
-        // The way along the layer's edge passes the mystery store, which the player closes.
+        Vector3 behind = Camera.main.transform.position - PlayerManager.currPlayerPos.CurrPosition;
+        // The way along the layer's edge passes the mystery store, which the player closes; the camera, turned to the
+        // player's front while it was open, turns back to the layer's view.
         DungeonTests.Tap(0, 3);
         Tap(Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI).GameObject.transform.FindChild("outRect"));
+        EngineHost.Frames(30);
+        Assert.Equal(behind, Camera.main.transform.position - PlayerManager.currPlayerPos.CurrPosition);
         DungeonTests.Tap(1, 4);
         IGUI gui = Control.guiManager.FindGUI(GUIDef.GUI_GildGUI);
         Props sword = PlayerManager.Equipment[0];
@@ -197,6 +201,16 @@ public class ForgeTests
         Tap(gui.GameObject.transform.FindChild("outRect"));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_StrengthenGUI));
         Assert.Equal(maxAttack + sword.mainAttr[1].iValue / 10, PlayerManager.currPlayerFightAttr.iMaxAttack);
+
+        // The screen turned the camera to the player's front; closed, the camera turns back to the smithy, whose menu
+        // the town shows, and one drag turns to the gate.
+        Transform info = Control.mainGUI.GameObject.transform.FindChild("SceneInfo");
+        EngineHost.Frames(30);
+        Assert.Equal(0f, Control.mySceneManager.mainCameraScript.AngleY);
+        Assert.True(info.FindChild("img_qianghua").gameObject.activeSelf);
+        Assert.False(info.FindChild("Btn_digongdown").gameObject.activeSelf);
+        Game.TurnCamera();
+        Assert.True(info.FindChild("Btn_digongdown").gameObject.activeSelf);
     }
 
     [Fact]
