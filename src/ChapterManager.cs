@@ -122,7 +122,7 @@ public class ChapterManager
         }
     }
 
-    static int[][] ParseAward(string info)
+    internal static int[][] ParseAward(string info)
     {
         List<int[]> list = new List<int[]>();
         int[] values = PropsManager.ParseInts(info.Replace(',', '|'));

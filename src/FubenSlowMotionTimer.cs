@@ -17,7 +17,6 @@ public class FubenSlowMotionTimer : EventTimer
     protected override void OnStart()
     {
         MySceneManager.isSlowMotion = true;
-        MySceneManager.fSlowMotionStartTime = Time.realtimeSinceStartup;
         Time.timeScale = SLOW_TIME_SCALE;
     }
 

@@ -86,14 +86,7 @@ public class NetManager
                 Debuger.LogError("A_E: no template " + kind);
                 continue;
             }
-            if (kind == 1)
-            {
-                PlayerManager.currRecord.ModifyDiamond(count, S._("兑换码"));
-            }
-            else
-            {
-                PropsManager.HandleGetProps(props, true, S._("兑换码"));
-            }
+            PropsManager.HandleGetProps(props, true, S._("兑换码"));
             gains.Add(new UIPropTipsItem.PropTip(props));
         }
         if (gains.Count > 0)

@@ -247,15 +247,18 @@ public class PlayerManager
     }
 
     /// <summary>
-    /// The model parts and the weapon skill (skill slot 0) follow the worn equipment (the skills'
-    /// data starts loading), then the attributes are worked out with full HP and energy.
+    /// The attributes are worked out with full HP and energy (the worn equipment was read just
+    /// before, with LoadEquipmentRecord).
     /// </summary>
     public void InitPlayersData()
     {
-        RefreshEquipment();
         CalcPlayersAttr(ref currPlayer, true);
     }
 
+    /// <summary>
+    /// The model parts and the weapon skill (skill slot 0) follow the worn equipment (the skills'
+    /// data starts loading).
+    /// </summary>
     void RefreshEquipment()
     {
         string[] origion = new string[] { currPlayer.strOrigionWeapon, currPlayer.strOrigionHead, currPlayer.strOrigionCloth };

@@ -379,16 +379,7 @@ public class SceneLayout
                 chest.iSmallType = file.GetByte();
                 chest.Type = (EComsumeType)file.GetByte();
                 chest.iComsumeValue = file.GetInt();
-                List<int[]> award = new List<int[]>();
-                foreach (string item in file.GetString().Split('|'))
-                {
-                    string[] v = item.Split(',');
-                    if (v.Length > 1)
-                    {
-                        award.Add(new int[] { int.Parse(v[0]), int.Parse(v[1]) });
-                    }
-                }
-                chest.award = award.ToArray();
+                chest.award = ChapterManager.ParseAward(file.GetString());
                 allChest[chest.iId] = chest;
             }
         }

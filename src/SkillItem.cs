@@ -4,8 +4,6 @@
 public class SkillItem
 {
     public int iId;
-    public byte iPos;
-    public string strName;
     public string strIcon;
     public int bigType;
     public int smallType;
@@ -16,11 +14,9 @@ public class SkillItem
     public SkillItem(int skillId, byte pos)
     {
         iId = skillId;
-        iPos = pos;
         BaseSkill b = Control.skillManager.GetBaseSkill(skillId);
         if (b != null)
         {
-            strName = b.strName;
             strIcon = b.strIcon;
             bigType = b.bigType;
             smallType = b.smallType;

@@ -164,19 +164,10 @@ public class StrengthenGUI : IGUI
             {
                 return;
             }
-            HandleTempProp();
-            mainProp = dragProps;
+            mainProp = PropsManager.HandleEnchantOrGildPropsChange(mainProp, dragProps);
             UIPackagePropItem.ModifyGameItemAttr(mainItem, mainProp, () => propsInfoItem.ModifyProps(mainProp), false);
             propsInfoItem.ModifyProps(mainProp);
-            if (!mainProp.hadEquipment)
-            {
-                UIPackageItem.focusEquipment = null;
-                PropsManager.DelProp(mainProp);
-            }
-            else
-            {
-                UIPackageItem.focusEquipment = mainProp;
-            }
+            UIPackageItem.focusEquipment = mainProp.hadEquipment ? mainProp : null;
             packageItem.ModifyPropsList();
         }
         else

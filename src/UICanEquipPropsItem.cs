@@ -103,14 +103,7 @@ public class UICanEquipPropsItem : UIBaseItem
     public void InitAttr()
     {
         Free();
-        for (int i = 0; i < PropsManager.AllProps.Count; i++)
-        {
-            Props prop = PropsManager.AllProps[i];
-            if (prop.iBigType == EPropType.ESundries && GetConsumable(prop.iTempleteId) == null)
-            {
-                AddConsumable(new Consumable(prop, PropsManager.GetPropsCount(prop.iTempleteId)));
-            }
-        }
+        AddNewKinds(false);
         PropsManager.onPackageChange += OnPackageChange;
     }
 
@@ -156,6 +149,14 @@ public class UICanEquipPropsItem : UIBaseItem
         {
             consumables[i].Count = PropsManager.GetPropsCount(consumables[i].iTemplate);
         }
+        AddNewKinds(true);
+    }
+
+    /// <summary>
+    /// A cell for each consumable kind in the bag that has none yet, reported when report is set.
+    /// </summary>
+    void AddNewKinds(bool report)
+    {
         for (int i = 0; i < PropsManager.AllProps.Count; i++)
         {
             Props prop = PropsManager.AllProps[i];
@@ -163,7 +164,7 @@ public class UICanEquipPropsItem : UIBaseItem
             {
                 Consumable consumable = new Consumable(prop, PropsManager.GetPropsCount(prop.iTempleteId));
                 AddConsumable(consumable);
-                if (onAddConsumable != null)
+                if (report && onAddConsumable != null)
                 {
                     onAddConsumable(consumable);
                 }

@@ -57,7 +57,6 @@ public class UIPlayerAttrItem : UIBaseItem
 
     public void InitAttr(CombatPartComponent fightAttr)
     {
-        ModifyMainAttr(fightAttr);
         ModifyOtherAttr(fightAttr);
     }
 
