@@ -8,12 +8,12 @@ using Xunit;
 
 public class DungeonTests
 {
-    static Button Btn(string name)
+    internal static Button Btn(string name)
     {
         return Control.guiManagerGameObject.GetComponentsInChildren<Button>().First(b => b.name == name && b.gameObject.activeInHierarchy);
     }
 
-    static void Click(string name)
+    internal static void Click(string name)
     {
         Btn(name).onClick.Invoke();
         EngineHost.Frame();
@@ -103,11 +103,6 @@ public class DungeonTests
         Arrive();
     }
 
-    static int Count(int templateId)
-    {
-        return PropsManager.AllProps.Where(p => p.iTempleteId == templateId).Sum(p => p.iCurrStack);
-    }
-
     /// <summary>Stays in the battle under way until it ends.</summary>
     static void Fight()
     {
@@ -189,14 +184,14 @@ public class DungeonTests
     {
         EnterChapter();
         CombatPartComponent player = PlayerManager.currPlayerFightAttr;
-        int gold = PlayerManager.currRecord.Gold, gems = Count(3001), potions = Count(2001);
+        int gold = PlayerManager.currRecord.Gold, gems = PropsManager.GetPropsCount(3001), potions = PropsManager.GetPropsCount(2001);
 
         Tap(1, 2);
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_QuestionGUI));
         Press("Btn_queren");
         Assert.Equal(gold - 50, PlayerManager.currRecord.Gold);
-        Assert.Equal(gems + 1, Count(3001));
-        Assert.Equal(potions + 2, Count(2001));
+        Assert.Equal(gems + 1, PropsManager.GetPropsCount(3001));
+        Assert.Equal(potions + 2, PropsManager.GetPropsCount(2001));
         Assert.True(EngineHost.RunUntil(() => player.iCurrHp < player.iMaxHp, 150));
 
         Tap(2, 2);
@@ -291,14 +286,14 @@ public class DungeonTests
     {
         EnterChapter();
         PlayerManager.currRecord.ModifyGold(40 - PlayerManager.currRecord.Gold, "test");
-        int gems = Count(3001);
+        int gems = PropsManager.GetPropsCount(3001);
 
         Tap(1, 2);
         Press("Btn_queren");
 
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_TipsInfoGUI));
         Assert.Equal(40, PlayerManager.currRecord.Gold);
-        Assert.Equal(gems, Count(3001));
+        Assert.Equal(gems, PropsManager.GetPropsCount(3001));
         Assert.False(Layout.GetNavNodeInPos(new Vector3(0, 0, 4)).Trigger.hadTrigger);
     }
 
@@ -331,11 +326,7 @@ public class DungeonTests
         EnterBossLayer();
         Tap(0, 0);
         // The player closes the store with a tap above it, then opens and closes the bag.
-        Vector3 above = Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI).GameObject.transform.FindChild("outRect").position;
-        EngineHost.MouseDown(0, above);
-        EngineHost.Frame();
-        EngineHost.MouseUp(0, above);
-        EngineHost.Frame();
+        ForgeTests.Tap(Control.guiManager.FindGUI(GUIDef.GUI_MysteryStoreGUI).GameObject.transform.FindChild("outRect"));
         Assert.False(Control.guiManager.IsHaveOpenGUI());
         Click("Btn_beibao");
         Click("Btn_guanbi");

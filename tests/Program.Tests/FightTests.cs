@@ -7,11 +7,6 @@ using Xunit;
 
 public class FightTests
 {
-    static Button Btn(string name)
-    {
-        return Control.guiManagerGameObject.GetComponentsInChildren<Button>().First(b => b.name == name && b.gameObject.activeInHierarchy);
-    }
-
     /// <summary>
     /// A new player goes into town and, at the dungeon's gate, through the ad screen into the first layer of chapter
     /// 101; the layer's first monster.
@@ -19,9 +14,9 @@ public class FightTests
     static DomeUnitCore EnterChapter()
     {
         Game.ReachTown();
-        Btn("Btn_digongdown").onClick.Invoke();
+        DungeonTests.Btn("Btn_digongdown").onClick.Invoke();
         EngineHost.Frame();
-        Btn("Btn_queren").onClick.Invoke();
+        DungeonTests.Btn("Btn_queren").onClick.Invoke();
         Assert.True(EngineHost.RunUntil(() => PlayerManager.IsInFuben && Control.gameStatus == Control.STATUS_GAMELOOP
             && MySceneManager.sceneCore.GetAllUnitsList().Any(u => u.uType == EUnitType.EMonster), 600));
         return MySceneManager.sceneCore.GetAllUnitsList().First(u => u.uType == EUnitType.EMonster);
@@ -217,7 +212,7 @@ public class FightTests
         CombatPartComponent attr = PlayerManager.currPlayerFightAttr;
         Assert.True(EngineHost.RunUntil(() => attr.iCurrHp < attr.iMaxHp, 300));
         attr.SetAttribute(EnumAttrType.iCurrHp, 1);
-        Btn("Btn_taopao").onClick.Invoke();
+        DungeonTests.Btn("Btn_taopao").onClick.Invoke();
         Assert.True(EngineHost.RunUntil(() => PlayerManager.currPlayerUnit.IsDead, 300));
         Assert.True(EngineHost.RunUntil(() => Control.guiManager.FindGUI(GUIDef.GUI_ReliveGUI) != null, 200));
     }
@@ -229,9 +224,9 @@ public class FightTests
         Engage(monster);
         Die();
         Assert.False(MySceneManager.sceneCore.isInBattle);
-        Assert.Equal("10", Btn("Btn_fuhuo").transform.FindChild("Txt_xiaohao").GetComponent<Text>().text);
+        Assert.Equal("10", DungeonTests.Btn("Btn_fuhuo").transform.FindChild("Txt_xiaohao").GetComponent<Text>().text);
 
-        Btn("Btn_fuhuo").onClick.Invoke();
+        DungeonTests.Btn("Btn_fuhuo").onClick.Invoke();
         EngineHost.Frame();
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_ReliveGUI));
         Assert.Equal(40, PlayerManager.currRecord.Diamond);
@@ -255,7 +250,7 @@ public class FightTests
         attr.SetAttribute(EnumAttrType.iCurrHp, 1);
         Assert.True(EngineHost.RunUntil(() => Control.guiManager.FindGUI(GUIDef.GUI_ReliveGUI) != null, 300));
 
-        Btn("Btn_fuhuo").onClick.Invoke();
+        DungeonTests.Btn("Btn_fuhuo").onClick.Invoke();
         EngineHost.Frame();
         MySceneManager.currSceneLayout.WayToPoint(PlayerManager.currPlayerPos.CurrPosition, trap);
         Assert.True(EngineHost.RunUntil(() => attr.iCurrHp < attr.iMaxHp, 300));
@@ -267,7 +262,7 @@ public class FightTests
         DomeUnitCore monster = EnterChapter();
         Engage(monster);
         Die();
-        Btn("Btn_mianfei_fuhuo").onClick.Invoke();
+        DungeonTests.Btn("Btn_mianfei_fuhuo").onClick.Invoke();
         EngineHost.Frame();
         Assert.False(PlayerManager.currPlayerUnit.IsDead);
         Assert.Equal(50, PlayerManager.currRecord.Diamond);
@@ -279,8 +274,8 @@ public class FightTests
         Engage(monster);
         Die();
         Assert.DoesNotContain(Control.guiManagerGameObject.GetComponentsInChildren<Button>(), b => b.name == "Btn_mianfei_fuhuo");
-        Assert.Equal("20", Btn("Btn_fuhuo").transform.FindChild("Txt_xiaohao").GetComponent<Text>().text);
-        Btn("Btn_bufuhuo").onClick.Invoke();
+        Assert.Equal("20", DungeonTests.Btn("Btn_fuhuo").transform.FindChild("Txt_xiaohao").GetComponent<Text>().text);
+        DungeonTests.Btn("Btn_bufuhuo").onClick.Invoke();
         Text toTown = Control.guiManagerGameObject.GetComponentsInChildren<Text>().Single(t => t.name == "Txt_fanhuizhucheng");
         Assert.True(EngineHost.RunUntil(() => toTown.enabled, 60));
         EngineHost.MouseDown(0, toTown.rectTransform.position);

@@ -250,12 +250,9 @@ public class ForgeTests
     }
 
     /// <summary>A tap (press and release) on a screen object.</summary>
-    static void Tap(Transform t)
+    internal static void Tap(Transform t)
     {
-        EngineHost.MouseDown(0, At(t));
-        EngineHost.Frame();
-        EngineHost.MouseUp(0, At(t));
-        EngineHost.Frame();
+        TownTests.Tap(At(t));
     }
 
     [Fact]

@@ -6,13 +6,6 @@ using Xunit;
 
 public class RecordTests
 {
-    /// <summary>Clicks the shown button of that name on the screens.</summary>
-    static void Click(string name)
-    {
-        Control.guiManagerGameObject.GetComponentsInChildren<Button>().First(b => b.name == name && b.gameObject.activeInHierarchy).onClick.Invoke();
-        EngineHost.Frame();
-    }
-
     /// <summary>A prop as the package shows it: template, count, strengthen level and attributes.</summary>
     static string Show(Props p)
     {
@@ -36,11 +29,11 @@ public class RecordTests
         Assert.False(PlayerManager.IsInFuben);
         Assert.True(Control.mySceneManager.FinishLoadBaseScene);
 
-        Click("Btn_jinruyouxi");
+        DungeonTests.Click("Btn_jinruyouxi");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI));
         Assert.NotEqual(Control.STATUS_GAMELOOP, Control.gameStatus);
         while (Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI) != null)
-            Click("Btn_jixu");
+            DungeonTests.Click("Btn_jixu");
         Assert.True(EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 60));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI));
         Assert.True(Control.mainGUI.isOpen);
@@ -49,9 +42,7 @@ public class RecordTests
     [Fact]
     public void J3_LaterRunLoadsTheRecordAndEntersTown()
     {
-        Game.FreshDataPath();
-        Game.Login();
-        Game.EnterTown();
+        Game.ReachTown();
         Record record = PlayerManager.currRecord;
         record.ModifyGold(123, "test");
         record.ModifyDiamond(-20, "test");
@@ -66,7 +57,7 @@ public class RecordTests
         StoreManager.StartBuyStore(StoreManager.AllStore[0]);
         GpDeviceInterface.SetPayAnswer(-1);
         Control.guiManager.OpenGUI(new AdGUI(chapter));
-        Click("Btn_libao");
+        DungeonTests.Click("Btn_libao");
         EngineHost.Frame();
         int gold = record.Gold, diamond = record.Diamond;
         string bag = string.Join("|", PropsManager.AllProps.Select(Show));
@@ -83,7 +74,7 @@ public class RecordTests
         Assert.True(PlayerManager.currRecord.hadGainFirChargeAward);
         Assert.Equal(chapter.adAward, new[] { AdGUI.iTemplateId, AdGUI.iAwardCount });
 
-        Click("Btn_jinruyouxi");
+        DungeonTests.Click("Btn_jinruyouxi");
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_StoryGUI));
         Assert.True(EngineHost.RunUntil(() => Control.gameStatus == Control.STATUS_GAMELOOP, 60));
         Assert.True(Control.mainGUI.isOpen);
@@ -96,9 +87,7 @@ public class RecordTests
     [InlineData("back")]
     public void J4_PauseQuitOrBackSavesTheRecord(string way)
     {
-        Game.FreshDataPath();
-        Game.Login();
-        Game.EnterTown();
+        Game.ReachTown();
         PlayerManager.currRecord.ModifyGold(321, "test");
         PropsManager.HandleGetProps(2004, 2);
 

@@ -16,7 +16,7 @@ public class TownTests
     }
 
     /// <summary>A tap on the screen (press, then release a frame later).</summary>
-    static void Tap(Vector2 at)
+    internal static void Tap(Vector2 at)
     {
         EngineHost.MouseDown(0, at);
         EngineHost.Frame();
@@ -193,8 +193,7 @@ public class TownTests
         Click(Control.mainGUI, "Btn_beibao");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_GuildGUI));
         EngineHost.Pause(true);
-        Game.Login();
-        Game.EnterTown();
+        Game.ReachTown(false);
         Click(Control.mainGUI, "Btn_beibao");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_PackageGUI));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GuildGUI));
