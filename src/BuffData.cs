@@ -97,13 +97,15 @@ public sealed class HurtBuffElem : BaseElem
 	/// </summary>
 	public HurtBuffElem() : base() { }
     /// <summary>
-    /// Copies formula, tick count and interval into the new element.
+    /// Copies formula, tick count, interval, icon and effects into the new element.
     /// </summary>
     public HurtBuffElem(HurtBuffElem source) : base(source)
     {
         this.formula = source.formula;
         this.work_times = source.work_times;
         this.work_interval = source.work_interval;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -173,13 +175,18 @@ public sealed class ContinuousHurtElem : BaseElem
 	/// </summary>
 	public ContinuousHurtElem() : base() { }
 	/// <summary>
-	/// Copies formula, tick count and interval into the new element.
+	/// Copies formula, tick count, interval, skill filter, stack count, icon and effects into the
+	/// new element.
 	/// </summary>
 	public ContinuousHurtElem(ContinuousHurtElem source) : base(source)
 	{
 		this.formula = source.formula;
 		this.work_times = source.work_times;
 		this.work_interval = source.work_interval;
+		this.work_skills = new List<int>(source.work_skills);
+		this.overlying_count = source.overlying_count;
+		this._tex_id = source._tex_id;
+		this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
 	}
 	public override BaseElem Clone()
 	{
@@ -233,6 +240,17 @@ public sealed class SlowDownElem : BaseElem
 	/// means 20%.
 	/// </summary>
 	public SlowDownElem() : base() { }
+    public SlowDownElem(SlowDownElem source) : base(source)
+    {
+        this.time = source.time;
+        this.rate_value = source.rate_value;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
+    }
+    public override BaseElem Clone()
+    {
+        return new SlowDownElem(this);
+    }
     /// <summary>
     /// Slow and speed-up elements both build a SpeedElemImplement. The element's own type is what
     /// tells the implement which direction to apply.
@@ -283,6 +301,17 @@ public sealed class SpeedUpElem : BaseElem
 	/// change.
 	/// </summary>
 	public SpeedUpElem() : base() { }
+    public SpeedUpElem(SpeedUpElem source) : base(source)
+    {
+        this.time = source.time;
+        this.rate_value = source.rate_value;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
+    }
+    public override BaseElem Clone()
+    {
+        return new SpeedUpElem(this);
+    }
     /// <summary>
     /// Shares SpeedElemImplement with SlowDownElem. Only the element type and rate tell them apart
     /// at runtime.
@@ -339,13 +368,15 @@ public sealed class CureBuffElem : BaseElem
 	/// </summary>
 	public CureBuffElem() : base() { }
     /// <summary>
-    /// Copies formula, tick count and interval into the new element.
+    /// Copies formula, tick count, interval, icon and effects into the new element.
     /// </summary>
     public CureBuffElem(CureBuffElem source) : base(source)
     {
         this.formula = source.formula;
         this.work_times = source.work_times;
         this.work_interval = source.work_interval;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -424,8 +455,8 @@ public sealed class BuffElem : BaseElem
 	/// </summary>
 	public BuffElem() : base() { }
     /// <summary>
-    /// Copies all three formula/attribute pairs and the duration. Enums and strings are copied by
-    /// value or are immutable.
+    /// Copies all three formula/attribute pairs, the duration, icon and effects. Enums and strings
+    /// are copied by value or are immutable.
     /// </summary>
     public BuffElem(BuffElem source) : base(source)
     {
@@ -436,6 +467,8 @@ public sealed class BuffElem : BaseElem
         this.formula2 = source.formula2;
         this.work_attr2 = source.work_attr2;
         this.time = source.time;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
 
     #region 解决兼容性问题
@@ -547,7 +580,7 @@ public sealed class DebuffElem : BaseElem
 	/// </summary>
 	public DebuffElem() : base() { }
     /// <summary>
-    /// Copies all three rate/attribute pairs and the duration.
+    /// Copies all three rate/attribute pairs, the duration, icon and effects.
     /// </summary>
     public DebuffElem(DebuffElem source) : base(source)
     {
@@ -558,6 +591,8 @@ public sealed class DebuffElem : BaseElem
         this.rate_value2 = source.rate_value2;
         this.work_attr2 = source.work_attr2;
         this.time = source.time;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
 
 	/// <summary>
@@ -668,7 +703,8 @@ public sealed class TriggerBuffElem : BaseElem
 	/// </summary>
 	public TriggerBuffElem() : base() { }
     /// <summary>
-    /// Copies formula, attribute, target selector, trigger condition and stack count.
+    /// Copies formula, attribute, target selector, trigger condition, stack count, duration, icon and
+    /// effects.
     /// </summary>
     public TriggerBuffElem(TriggerBuffElem source) : base(source)
     {
@@ -677,6 +713,9 @@ public sealed class TriggerBuffElem : BaseElem
         this.target = source.target;
         this.trigger = source.trigger;
         this.overlying_count = source.overlying_count;
+        this.time = source.time;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -729,6 +768,8 @@ public sealed class StunElem : BaseElem
     public StunElem(StunElem source) : base(source)
     {
         this.time = source.time;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -779,6 +820,8 @@ public sealed class FreezeElem : BaseElem
     public FreezeElem(FreezeElem source) : base(source)
     {
         this.time = source.time;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -827,6 +870,8 @@ public sealed class EnchainElem : BaseElem
     public EnchainElem(EnchainElem source) : base(source)
     {
         this.time = source.time;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -875,6 +920,8 @@ public sealed class SilenceElem : BaseElem
     public SilenceElem(SilenceElem source) : base(source)
     {
         this.time = source.time;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -924,11 +971,13 @@ public sealed class SummonElem : BaseElem
 	/// </summary>
 	public SummonElem() : base() { }
     /// <summary>
-    /// Copies the summon event id into the new element.
+    /// Copies the summon event id, icon and effects into the new element.
     /// </summary>
     public SummonElem(SummonElem source) : base(source)
     {
         this.summon_event_id = source.summon_event_id;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -980,7 +1029,7 @@ public sealed class ShieldElem : BaseElem
 	/// </summary>
 	public ShieldElem() : base() { }
     /// <summary>
-    /// Copies type, formula and duration into the new element.
+    /// Copies type, formula, duration, icon and effects into the new element.
     /// </summary>
     public ShieldElem(ShieldElem source) : base(source)
     {
@@ -989,6 +1038,8 @@ public sealed class ShieldElem : BaseElem
         this.time = source.time;
         // Builds a new list, so editing the clone's target types leaves the source untouched.
         this.work_target_type = new List<int>(source.work_target_type);
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -1063,6 +1114,8 @@ public sealed class ParryShieldElem : BaseElem
         this.rate = source.rate;
         // Copies into a new list so the clone and source do not share skill filters.
         this.work_skills = new List<int>(source.work_skills);
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -1136,6 +1189,9 @@ public sealed class HurtDeepenElem : BaseElem
         // Both filter lists are copied into new lists, keeping clones independent of the source.
         this.work_target_type = new List<int>(source.work_target_type);
         this.work_skills_type = new List<int>(source.work_skills_type);
+        this.time = source.time;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -1199,7 +1255,7 @@ public sealed class BunshinElem : BaseElem
 	/// </summary>
 	public BunshinElem() : base() { }
     /// <summary>
-    /// Copies count, duration and both rates.
+    /// Copies count, duration, both rates, icon and effects.
     /// </summary>
     public BunshinElem(BunshinElem source) : base(source)
     {
@@ -1207,6 +1263,8 @@ public sealed class BunshinElem : BaseElem
         this.time = source.time;
         this.attack_rate = source.attack_rate;
         this.hurt_rate = source.hurt_rate;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {
@@ -1258,12 +1316,14 @@ public sealed class InvisableElem : BaseElem
 	/// </summary>
 	public InvisableElem() : base() { }
     /// <summary>
-    /// Copies duration and exit condition.
+    /// Copies duration, exit condition, icon and effects.
     /// </summary>
     public InvisableElem(InvisableElem source) : base(source)
     {
         this.time = source.time;
         this.disable_req = source.disable_req;
+        this._tex_id = source._tex_id;
+        this._vfx = source._vfx.ConvertAll(v => new VisualEffect(v));
     }
     public override BaseElem Clone()
     {

@@ -46,6 +46,7 @@ public class BaseShift
     {
         this.name = String.Format("{0}副本", source.name);
         this.time = source.time;
+        this.ignore_collision = source.ignore_collision;
     }
     public virtual BaseShift Clone()
     {

@@ -86,6 +86,7 @@ public class Action
     public Action(Action source)
     {
         name = source.name;
+        baseid = source.baseid;
         animation = source.animation;
         animation_count = source.animation_count;
         animation_scale = source.animation_scale;
@@ -93,6 +94,11 @@ public class Action
         time = source.time;
         can_move = source.can_move;
         can_rot = source.can_rot;
+        triger_mode = source.triger_mode;
+        click_valid_time = source.click_valid_time;
+        can_turn = source.can_turn;
+        can_skip = source.can_skip;
+        ignore_collision = source.ignore_collision;
 
         move_speed = source.move_speed;
         interrupt = source.interrupt;
@@ -193,10 +199,12 @@ public class Emiter
         origin_rule = souce.origin_rule;
         emiter_binding = souce.emiter_binding;
         emiter_offset = souce.emiter_offset;
+        emiter_rot = souce.emiter_rot;
         emit_dir = souce.emit_dir;
         emit_count = souce.emit_count;
         emit_interval = souce.emit_interval;
         shape = souce.shape;
+        baseid = souce.baseid;
         width = souce.width;
         length = souce.length;
         start_radius = souce.start_radius;
@@ -320,6 +328,7 @@ public class Collision
         fan_angle = source.fan_angle;
         radius = source.radius;
         max_detecte_count = source.max_detecte_count;
+        max_collide_count = source.max_collide_count;
         detecte_interval = source.detecte_interval;
     }
 
@@ -441,7 +450,7 @@ public class Collision
                     // horizontal part of attacher.forward.
                     test = new Vector2(cos * forward.x - sin * forward.y, cos * forward.y + sin * forward.x);
                     Vector2 left_start = new Vector2(attacher.position.x, attacher.position.z);
-                    Vector2 left_end = left_start + test * collision.radius;
+                    Vector2 left_end = left_start + test * collision.end_radius;
                     if (IsCircleIntersectLineSeg(target_2d, target_radius, left_start, left_end))
                     {
                         return true;
@@ -451,7 +460,7 @@ public class Collision
                     // Rotation by +half_angle for the opposite edge.
                     test = new Vector2(cos * forward.x - sin * forward.y, cos * forward.y + sin * forward.x);
                     Vector2 right_start = new Vector2(attacher.position.x, attacher.position.z);
-                    Vector2 right_end = right_start + test * collision.radius;
+                    Vector2 right_end = right_start + test * collision.end_radius;
                     if (IsCircleIntersectLineSeg(target_2d, target_radius, right_start, right_end))
                     {
                         return true;
@@ -531,6 +540,7 @@ public class Bullet
         visual_effect = new VisualEffect(source.visual_effect);
         sound = new SoundEffect(source.sound);
         shock = new ShockEffect(source.shock);
+        ignore_collision = source.ignore_collision;
         collision = new Collision(source.collision);
         path = new BulletPath(source.path);
         hit = new Hit(source.hit);
@@ -540,6 +550,7 @@ public class Bullet
             extra_bullet_suit = new BulletSuit(source.extra_bullet_suit);
         }
         function = source.function;
+        baseid = source.baseid;
     }
 
     public BulletTarget target = BulletTarget.Enemy;
@@ -1152,6 +1163,9 @@ public class BaseElem
         // The copy gets a derived name, the source name plus a suffix, rather than a new counter
         // value. stuff_count is not advanced.
         name = string.Format("{0}副本", source.name);
+        baseid = source.baseid;
+        squeeze_group = source.squeeze_group;
+        respect_group = source.respect_group;
     }
 
     public virtual BaseElem Clone()
@@ -1195,6 +1209,8 @@ public sealed class HurtElem : BaseElem
     public HurtElem(HurtElem source) : base(source)
     {
         formula = source.formula;
+        hurt_type = source.hurt_type;
+        impact_formula = source.impact_formula;
     }
 
     public override BaseElem Clone()

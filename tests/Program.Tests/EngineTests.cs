@@ -43,6 +43,23 @@ public class EngineTests
     }
 
     [Fact]
+    public void AFanHitsAUnitBesideItsOpeningAsFarAsItReaches()
+    {
+        DomeSceneCore core = EngineScene.Start();
+        // skill 1001's fan opens 120 degrees out to 3; its sphere radius stands at the default 1
+        FightManager.Instance.GetSkill(1001).actions[0].bullet_suits[0].bullet.collision.radius = 1;
+        EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 100, 10);
+        DomeUnitCore ahead = EngineScene.Unit(2, EUnitType.EMonster, 1, new Vector3(0, 0, 2), 1000, 50, 10);
+        // 65 degrees off the front, 2.9 away: its body crosses the fan's edge
+        DomeUnitCore beside = EngineScene.Unit(3, EUnitType.EMonster, 1, new Vector3(2.6f, 0, 1.2f), 1000, 50, 10);
+
+        core.ReceiveAttackInput(1001, 0);
+        EngineHost.Frames(10);
+        Assert.Equal(910, ahead.CombatPart.iCurrHp);
+        Assert.Equal(910, beside.CombatPart.iCurrHp);
+    }
+
+    [Fact]
     public void CritsAndElementsAddToTheDamage()
     {
         EngineScene.Start();
