@@ -271,6 +271,8 @@ public class AssetManager : MonoBehaviour
             {
                 asset_bundle = www.assetBundle;
                 FinishLoadAsset(asset_req, asset_bundle);
+                www.Dispose();
+                www = null;
             }
         }
         else
@@ -291,8 +293,11 @@ public class AssetManager : MonoBehaviour
             }
 
             // The TextAsset is released after the bundle is created from its bytes; on the failure
-            // path data is null here.
-            Resources.UnloadAsset(data);
+            // path data is null and there is nothing to release.
+            if (data != null)
+            {
+                Resources.UnloadAsset(data);
+            }
             data = null;
         }
 

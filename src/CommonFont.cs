@@ -22,16 +22,16 @@ public class CommonFont
 				commonFont = Resources.Load ("Font/Font", typeof(Font)) as Font; ;
 			}
 
-            Size50 = (int)(Utils.scaleX * Size50);
-			Size30 = (int)(Utils.scaleX * Size30);
-			Size28 = (int)(Utils.scaleX * Size28);
-			Size26 = (int)(Utils.scaleX * Size26);
-			Size24 = (int)(Utils.scaleX * Size24);
-			Size22 = (int)(Utils.scaleX * Size22);
-			Size20 = (int)(Utils.scaleX * Size20);
-			Size18 = (int)(Utils.scaleX * Size18);
-			Size16 = (int)(Utils.scaleX * Size16);
-			Size14 = (int)(Utils.scaleX * Size14);
+            Size50 = (int)(Utils.scaleX * 50);
+			Size30 = (int)(Utils.scaleX * 30);
+			Size28 = (int)(Utils.scaleX * 28);
+			Size26 = (int)(Utils.scaleX * 26);
+			Size24 = (int)(Utils.scaleX * 24);
+			Size22 = (int)(Utils.scaleX * 22);
+			Size20 = (int)(Utils.scaleX * 20);
+			Size18 = (int)(Utils.scaleX * 18);
+			Size16 = (int)(Utils.scaleX * 16);
+			Size14 = (int)(Utils.scaleX * 14);
 		} else {
 			commonFont = null;
 		}

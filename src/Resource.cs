@@ -344,6 +344,7 @@ public class Resource: MonoBehaviour {
 			//如果外部文件不存在，则使用工程内文件
 			System.IO.StreamReader reader = null;
 			reader = new System.IO.StreamReader(path + "config.txt");
+			reader.Close();
 		}
 		catch(Exception e)
 		{

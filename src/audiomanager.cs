@@ -249,10 +249,10 @@ public class AudioManager : MonoBehaviour
                         {
                             if (bgMusicChoose.Count < 1)
                                 bgMusicChoose = new List<MusicItem>(bgMusicList);
-                            // Index 0 is always used except in ORDER mode, where the index is
+                            // Index 0 is always used except in RANDOM mode, where the index is
                             // random.
                             int rIdx = 0;
-                            if (musicPlayMode == EMUSIC_PLAY_MODE.EMUSIC_PLAY_ODER)
+                            if (musicPlayMode == EMUSIC_PLAY_MODE.EMUSIC_PLAY_RANDOM)
                                 rIdx = UnityEngine.Random.Range(0, bgMusicChoose.Count);
                             current_scene_music = new MusicItem(bgMusicChoose[rIdx]);
                             bgMusicChoose.RemoveAt(rIdx);
@@ -275,6 +275,9 @@ public class AudioManager : MonoBehaviour
                                 PlayMusic(current_scene_music.name, false, 0f, 0f);
                                 current_scene_music.loopTimes--;
                             }
+                        } else {
+                            // The pick failed to load after it was chosen, so it is skipped too.
+                            current_scene_music.loopTimes = 0;
                         }
                     }
                     current_music = current_scene_music;
@@ -638,10 +641,10 @@ public class AudioManager : MonoBehaviour
 
         if (soundDictionary.ContainsKey(name))
         {
+            // The bundle was unloaded when the clip loaded, so the clip itself is released; the
+            // sources are detached from it first.
+            Resources.UnloadAsset(soundDictionary[name].audioClip);
             soundDictionary[name].audioClip = null;
-            // Unload(true) also destroys the clip loaded from the bundle, so the sources are
-            // detached from it first.
-            soundDictionary[name].assetBundle.Unload(true);
             soundDictionary.Remove(name);
         }
         UnityEngine.Debug.Log("audio unload : " + name);
@@ -658,6 +661,12 @@ public class AudioManager : MonoBehaviour
         {
             if (audio != musicSource)
                 audio.volume = 0f;
+        }
+        // The slots reserved by the dropped sound loads are freed with them.
+        foreach (LoadItem item in loadList)
+        {
+            if (item.source != -1)
+                sourceOccupy[item.source] = false;
         }
         loadList.Clear();
         foreach (AudioSource audio in soundSources)
@@ -746,6 +755,7 @@ public class AudioManager : MonoBehaviour
                     Debug.Log("音频文件 : " + name + " 加载错误!" + (www.error==null? string.Empty : www.error));
                     loadFailedList.Add(name);
                 }
+                www.Dispose();
             }
             else {
                 TextAsset data = (TextAsset)Resources.Load(fileUrl, typeof(TextAsset));
@@ -756,7 +766,7 @@ public class AudioManager : MonoBehaviour
                 else {
                     AssetBundleCreateRequest abRequest = AssetBundle.LoadFromMemoryAsync(data.bytes);
                     yield return abRequest;
-                    if (abRequest!=null) {
+                    if (abRequest.assetBundle != null && abRequest.assetBundle.mainAsset is AudioClip) {
                         AssetBundle ab = abRequest.assetBundle;
                         AudioInfo audioInfo = new AudioInfo();
                         audioInfo.assetBundle = ab;
@@ -770,7 +780,8 @@ public class AudioManager : MonoBehaviour
                         loadFailedList.Add(name);
                     }
                 }
-                Resources.UnloadAsset(data);
+                if (data != null)
+                    Resources.UnloadAsset(data);
                 data = null;
             }
         }

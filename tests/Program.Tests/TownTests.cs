@@ -187,6 +187,20 @@ public class TownTests
     }
 
     [Fact]
+    public void J29_ASceneTrackThatFailsToLoadIsSkippedAndTheListPlaysOn()
+    {
+        Game.FreshDataPath();
+        Game.Login();
+        // The town's list names a track that is not there beside one that is.
+        Control.mySceneManager.strBgMusic = "yx_missing|ui/yx_huicheng";
+        Game.EnterTown();
+        AudioSource music = Control.audioManager.musicSource;
+        Assert.True(EngineHost.RunUntil(() => Playing("ui/yx_huicheng") == music, 300));
+        Assert.True(EngineHost.RunUntil(() => !music.isPlaying, 600));
+        Assert.True(EngineHost.RunUntil(() => Playing("ui/yx_huicheng") == music, 300));
+    }
+
+    [Fact]
     public void AGuideThatHasRunItsTimesStaysOffAfterARestart()
     {
         Game.ReachTown();
