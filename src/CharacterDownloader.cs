@@ -12,6 +12,7 @@ public class CharacterDownloader
 
     private static Dictionary<string, Object[]> characterAnimation = new Dictionary<string, Object[]>();
     private static Dictionary<string, ElementAsset> characterElementAssets = new Dictionary<string, ElementAsset>();
+    private const string MergedMeshName = "merged";
 
     private Vector3 bornPos;
     private Vector3 bornDir;
@@ -107,7 +108,7 @@ public class CharacterDownloader
         }
 
         // Animation names are tracked even when cached, so IsDone waits for each one; a failed
-        // animation load adds no cache entry, so IsDone never passes.
+        // animation load caches a null entry, so IsDone still passes.
         if (animations != null)
         {
             foreach (string animation in animations)
@@ -417,7 +418,8 @@ public class CharacterDownloader
 	 * */
 	public static void Generate(GameObject root, Dictionary<string, CharacterElement> configuration)
     {
-        if (configuration == null || configuration.Count < 1)
+        // A bare root (failed or empty base model) has no skinned mesh to merge the parts into.
+        if (configuration == null || configuration.Count < 1 || root.GetComponent<SkinnedMeshRenderer>() == null)
         {
             return;
         }
@@ -489,9 +491,14 @@ public class CharacterDownloader
         }
 
         SkinnedMeshRenderer rootsmr = root.GetComponent<SkinnedMeshRenderer>();
-        // The old root mesh is destroyed first so each rebuild does not leak a mesh.
-        GameObject.DestroyImmediate(rootsmr.sharedMesh, true);
+        // A mesh merged by an earlier build is destroyed so each rebuild does not leak a mesh; the
+        // first build's mesh is still the cached base model's own and stays.
+        if (rootsmr.sharedMesh != null && rootsmr.sharedMesh.name == MergedMeshName)
+        {
+            GameObject.DestroyImmediate(rootsmr.sharedMesh, true);
+        }
         rootsmr.sharedMesh = new Mesh();
+        rootsmr.sharedMesh.name = MergedMeshName;
         // mergeSubMeshes false keeps one submesh per material; useMatrices false ignores part
         // transforms.
         rootsmr.sharedMesh.CombineMeshes(ciList.ToArray(), false, false);
@@ -636,6 +643,8 @@ public class CharacterDownloader
 
         public override void OnAssetLoadFailed(string error)
         {
+            //失败时置为null，防止角色一直等待
+            characterAnimation.Add(strAssetName, null);
         }
     }
 

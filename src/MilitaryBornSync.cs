@@ -537,8 +537,6 @@ public class ModelViewSync : BornSync
             Texture2D tex = Resource.GetIcon(strSkinTex, 60, 60);
             Utils.ChangeSkinTexture(character, tex);
         }
-        // The model is destroyed at the end of this same call.
-        GameObject.Destroy(character);
     }
 }
 
@@ -730,8 +728,7 @@ public class MyGuide
 
 	/// <summary>
 	/// The format is "type,param|type,param". Trigger is overwritten on each entry, so only the
-	/// last well-formed entry remains. Entries that fail to parse are ignored, and an entry with a
-	/// bad type still replaces Trigger with an incomplete one.
+	/// last well-formed entry remains. Entries that fail to parse are ignored.
 	/// </summary>
 	public void ComputeTrigger (string str_trigger)
 	{
@@ -748,9 +745,10 @@ public class MyGuide
 				continue;
 
 			try {
-				this.Trigger = new MyGuideTrigger ();
-				this.Trigger.Type = (ETrigger)int.Parse (trigger [0]);
-				this.Trigger.Fir_parm = trigger [1];
+				MyGuideTrigger tmp = new MyGuideTrigger ();
+				tmp.Type = (ETrigger)int.Parse (trigger [0]);
+				tmp.Fir_parm = trigger [1];
+				this.Trigger = tmp;
 			} catch (Exception) {
 			}
 		}
