@@ -63,7 +63,7 @@ public class ArchiveGUI : IGUI
 	}
 
     /// <summary>
-    /// The listener is added only when the chapter is finished, and after a claim this runs again,
+    /// The listener is set only when the chapter is finished, and after a claim this runs again,
     /// so the button is hidden or disabled once the reward is taken.
     /// </summary>
     private void CheckChapterAward()
@@ -83,6 +83,7 @@ public class ArchiveGUI : IGUI
                 btn_animation.Play("store_scale");
                 txt_award.enabled = false;
                 btn_awardClick.enabled = true;
+                btn_awardClick.onClick.RemoveAllListeners();
                 btn_awardClick.onClick.AddListener(() =>
                 {
                     //添加关卡奖励

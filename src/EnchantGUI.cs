@@ -177,6 +177,11 @@ public class EnchantGUI : IGUI
             txt_des.text = S._("请放入装备");
             
             ShowEnchantInfo(false);
+            for (int i = 0; i < uiEnchantAttrItem.Length; i++)
+            {
+                uiEnchantAttrItem[i].Nonuse();
+                uiEnchantRateItem[i].Nonuse();
+            }
 
             return;
         }

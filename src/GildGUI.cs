@@ -132,8 +132,7 @@ public class GildGUI : IGUI
             m_DraggingIcon.transform.SetAsLastSibling();
             RawImage image = m_DraggingIcon.AddComponent<RawImage>();
             image.raycastTarget = false;
-            // Uses dragProps, which holds the prop from the last package drag, for the icon.
-            image.texture = dragProps.icon;
+            image.texture = mainProp.icon;
             image.SetNativeSize();
         }
         return true;

@@ -51,7 +51,7 @@ public class MainGUI : IGUI
     /// <summary>
     /// Registered as BuildTrigger.buildTrigger in Init. parms[0] must box an int and parms[1] a
     /// bool, or the casts throw. Calls that arrive outside the game loop or while the scene panel
-    /// is disabled are dropped.
+    /// is missing (inside a fuben, after Close) or disabled are dropped.
     /// </summary>
     public void SceneBuildTrigger(object[] parms)
     {
@@ -59,9 +59,7 @@ public class MainGUI : IGUI
             return;
         if (parms == null || parms.Length < 2)
             return;
-        // sceneInfoItem is null inside a fuben and after Close, so a trigger in that state throws
-        // here.
-        if (!sceneInfoItem.Enable)
+        if (sceneInfoItem == null || !sceneInfoItem.Enable)
             return;
         sceneInfoItem.SceneBuildTrigger((int) parms[0], (bool) parms[1]);
     }

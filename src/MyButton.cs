@@ -111,8 +111,9 @@ public class MyButton
         }
         else if (Control.inputManager.GetMouseButtonUp(0))
         {
-            // A choice button toggles on release only if the pointer is still over it.
-            if (IsPointInCircleRect(rect, pos) && type == TYPE_CHOICE)
+            // A choice button toggles on release only if the press began on it and the pointer is
+            // still over it.
+            if (isClick && IsPointInCircleRect(rect, pos) && type == TYPE_CHOICE)
             {
                 status = (status == STATUS_OPEN) ? STATUS_CLOSE : STATUS_OPEN;
             }
@@ -189,8 +190,8 @@ public class MyButton
                 }
             }
             // No touch over the button was beginning, moving or still, so this is treated as a
-            // release; a choice button toggles here on any touch frame without a press on it.
-            if (needUp)
+            // release; a choice button toggles only when a press on it is released.
+            if (needUp && isClick)
             {
                 isClick = false;
                 if (type == TYPE_CHOICE)

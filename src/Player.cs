@@ -21,7 +21,7 @@ public class Player
         UpdateExperience = 0;
                
         //属性初始化
-        Level = 0; MaxHP = 0; MaxEnergy = 0; MinAttack = 0;
+        MaxHP = 0; MaxEnergy = 0; MinAttack = 0;
         MaxAttack = 0; Defense = 0; Magic = 0; Crit = 0;
         Dodge = 0; RecoveryHP = 0; RecoveryEnergy = 0; ExtraGold = 0;
         ExtraExp = 0; Penetrate = 0; Lucky = 0; CritHurtRate = 0; MoveSpeed = 0;

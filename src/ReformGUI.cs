@@ -118,12 +118,11 @@ public class ReformGUI : IGUI
         //装备需要消耗什么材料，消耗多少
         int consumeValue = 0;
         PropsManager.CheckRemouldConsume(mainProp, ref consumeType, ref consumeValue);
-        // The fee type is clamped so the icon lookup below stays in range. An out-of-range type
-        // shows the nearest icon, while the fee itself is charged on the clamped type.
-        consumeType = (byte)Mathf.Clamp(consumeType, 0, CommonTexture.EconomicIcon.Length - 1);
         ConsumeValue = consumeValue;
 
-        img_consume.sprite = CommonTexture.EconomicIcon[consumeType];
+        // The icon index is clamped so the lookup stays in range: an out-of-range type shows the
+        // nearest icon, while the fee is still checked and charged on the type reported.
+        img_consume.sprite = CommonTexture.EconomicIcon[Mathf.Clamp(consumeType, 0, CommonTexture.EconomicIcon.Length - 1)];
 
         txt_consume.text = ConsumeValue.ToString();
 

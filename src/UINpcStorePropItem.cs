@@ -13,6 +13,7 @@ public class UINpcStorePropItem : UIBaseItem
     private Text txt_money;
 
     private Button btn_click;
+    private bool isSellMode;
 
     public Props prop;
 
@@ -114,7 +115,7 @@ public class UINpcStorePropItem : UIBaseItem
     {
         get
         {
-            return this.selected_flag.gameObject.activeSelf &&
+            return this.isSellMode && this.selected_flag.gameObject.activeSelf &&
                    this.money_flag.gameObject.activeSelf;
         }
     }
@@ -122,6 +123,7 @@ public class UINpcStorePropItem : UIBaseItem
     //是否选择要出售
     public void SetSelected(bool ok, bool to_sell = false)
     {
+        this.isSellMode = to_sell;
         // In sell mode the money mark is shown and hidden along with the selection mark.
         if (to_sell)
         {
