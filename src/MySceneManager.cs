@@ -1183,6 +1183,10 @@ public class MySceneManager : MonoBehaviour
             }
             PlayerPrefs.SetString(RecordId.CONTINUE_SCENE_UNIT_DETAILS, per_unit);
         }
+        else
+        {
+            PlayerPrefs.SetString(RecordId.CONTINUE_SCENE_UNIT_DETAILS, string.Empty);
+        }
         PlayerPrefs.SetString(RecordId.CONTINUE_SCENE_DETAITS, string.Format("{0},{1},{2}",
             PlayerManager.currPlayerPos.CurrPosition.x, PlayerManager.currPlayerPos.CurrPosition.y, PlayerManager.currPlayerPos.CurrPosition.z));
     }

@@ -388,6 +388,7 @@ public class UIFightInfoItem : UIBaseItem
 				// The toggle is hidden while the background resizes and comes back when the
 				// animation finishes, which stops a new toggle from starting mid-animation.
 				tg_show_all_attr.gameObject.SetActive(true);
+				bg_rt.sizeDelta = new Vector2(origionSize.x, fEnnY);
 			}
 			else
 			{

@@ -239,10 +239,10 @@ public class UIFubenInfoItem:UIBaseItem
             case EState.EOpening:
             case EState.ECloseing:
                 {
-                    // per is never negative once the slide starts, so this branch ends the slide
-                    // on the first frame and the Lerp path does not run in practice.
+                    // per runs from 0 to 1 over MOVE_TIME seconds; the slide ends once it
+                    // reaches 1.
                     per = (Time.time - fStartTime) / MOVE_TIME;
-                    if (per >= 0)
+                    if (per >= 1)
                     {
                         if (status == EState.ECloseing)
                         {

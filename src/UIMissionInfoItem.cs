@@ -26,6 +26,7 @@ public class UIMissionInfoItem : UIBaseItem
             for(int i=0;i<list.Count;i++)
             {
                 missionItem.Add(new UIMissionItem(uiLayout, missionLayoutGroup.AddItem().transform));
+                missionItem[missionItem.Count - 1].Modify(list[i].strName, string.Format("{0}/{1}", list[i].iCurrValue, list[i].iNeedValue));
             }
         }
     }

@@ -25,19 +25,22 @@ public class UIMonsterInfoItem : UIBaseItem
         this.uiAttrItem.InitAttr(unit.strName, unit.CombatPart);
         this.txt_exp.text = unit.iDropExp.ToString();
         this.txt_gold.text = unit.iDropGold.ToString();
-        // The icon key is kept so Free can release the same icon that was loaded here.
+        // The icon key is kept so Free can release the same icon that was loaded here; an icon
+        // still held from an earlier unit is released first.
+        this.Free();
         this.strIcon = unit.strIcon;
         this.iamg_photo.texture = Resource.GetIcon(this.strIcon, 60, 60, false, false);
     }
 
     /// <summary>
-    /// Only releases when an icon was loaded, so calling Free before InitAttr does nothing.
+    /// Only releases when an icon is held, so calling Free before InitAttr, or again, does nothing.
     /// </summary>
     public override void Free()
     {
         if (this.strIcon != null)
         {
             Resource.FreeIcon(this.strIcon);
+            this.strIcon = null;
         }
     }
 }

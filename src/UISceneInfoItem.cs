@@ -87,7 +87,7 @@ public class UISceneInfoItem : UIBaseItem
         btn_strengthen.gameObject.SetActive(false);
 
 		SetMoney(PlayerManager.currRecord.Gold,PlayerManager.currRecord.Diamond);
-		// Subscribes to money changes; nothing shown here unsubscribes.
+		// Subscribes to money changes; Free unsubscribes.
 		Record.onMoneyChanged += SetMoney;
 
 		// The drag starts from the camera's current angle.
@@ -140,8 +140,9 @@ public class UISceneInfoItem : UIBaseItem
 		iOrigionAngleY = angle;
 
 		// Free resets the drag and animation state so the new angle is not overwritten by a
-		// running snap.
+		// running snap; the bar still shows the money, so it subscribes again.
 		Free();
+		Record.onMoneyChanged += SetMoney;
 	}
 
 	private void SetMoney(int gold,int diamond){
@@ -175,6 +176,7 @@ public class UISceneInfoItem : UIBaseItem
 
 	public override void Free ()
 	{
+		Record.onMoneyChanged -= SetMoney;
 		autoMove = false;
 		per = 0;
 		startPos = Vector2.zero;

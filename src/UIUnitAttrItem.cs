@@ -32,6 +32,8 @@ public class UIUnitAttrItem : UIBaseItem
     Image imag_weakness;
     int iMinAttack;
     int iMaxAttack;
+    int iCurrHp;
+    int iMaxHp;
     /// <summary>
     /// Every child is found by name under trans, so renaming a node in the prefab breaks the lookup
     /// here.
@@ -62,7 +64,7 @@ public class UIUnitAttrItem : UIBaseItem
         imag_weakness = GameTools.GetComponent<Image>(trans, "Img_ruodiantubiao");
     }
     /// <summary>
-    /// Both calls write the same text field, so the maximum, written last, is what stays on screen.
+    /// The health text shows the current health over the maximum, e.g. "114/120".
     /// </summary>
     public void ModifyHp(int hp,int max)
     {
@@ -121,11 +123,12 @@ public class UIUnitAttrItem : UIBaseItem
                 
                 break;
             case EnumAttrType.iCurrHp:
-                txt_hp_value.text = value.ToString();
+                iCurrHp = value;
+                txt_hp_value.text = string.Format("{0}/{1}", iCurrHp, iMaxHp);
                 break;
-            // Overwrites the current-health text set just before it.
             case EnumAttrType.iMaxHp:
-                txt_hp_value.text = value.ToString();
+                iMaxHp = value;
+                txt_hp_value.text = string.Format("{0}/{1}", iCurrHp, iMaxHp);
                 break;
             case EnumAttrType.iMinAttack:
                 iMinAttack = value;

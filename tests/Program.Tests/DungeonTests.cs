@@ -179,6 +179,24 @@ public class DungeonTests
         Assert.Empty(errors);
     }
 
+    /// <summary>A finger held on a hurt monster opens its panel, which shows the health it has left of its most.</summary>
+    [Fact]
+    public void HoldingOnAHurtMonsterShowsTheHealthItHasLeft()
+    {
+        EnterChapter();
+        DomeUnitCore unit = Units(EUnitType.EMonster).First();
+        CombatPartComponent monster = unit.CombatPart;
+        monster.SetAttribute(EnumAttrType.iCurrHp, monster.iMaxHp - 7);
+        Vector3 screen = Camera.main.WorldToScreenPoint(Layout.GetNavNodeInPos(unit.Position.CurrPosition).pos);
+        EngineHost.MouseDown(0, new Vector2(screen.x, screen.y));
+        EngineHost.Frames(20);
+        EngineHost.MouseUp(0, new Vector2(screen.x, screen.y));
+        EngineHost.Frame();
+        Transform info = Control.mainGUI.GameObject.transform.FindChild("FubenInfo/MonsterInfo");
+        Assert.True(info.gameObject.activeSelf);
+        Assert.Equal((monster.iMaxHp - 7) + "/" + monster.iMaxHp, info.FindChild("Txt_shengmingzhi").GetComponent<Text>().text);
+    }
+
     [Fact]
     public void J24_AChestOpensForItsPriceTheTrapHurtsPickupsAreTakenAndTheWayDownLeadsOn()
     {
@@ -257,6 +275,8 @@ public class DungeonTests
         Assert.Equal(gold + gained, PlayerManager.currRecord.Gold);
         Assert.Equal(EChapterState.EFinish, ChapterManager.GetChapterState(101));
         Assert.Equal(EChapterState.EOpen, ChapterManager.GetChapterState(102));
+        // The town's bar built again is the only one that follows the money.
+        Assert.Single(Record.onMoneyChanged.GetInvocationList());
     }
 
     [Fact]
