@@ -509,8 +509,10 @@ namespace ComponentEngine
 
     public bool CheckTargetArmor(double min, double max)
     {
-      if ((double) this.Entity.CombatPart.iCurrArmor >= min)
-        return (double) this.Entity.CombatPart.iCurrArmor <= max;
+      if (this.currTargetUnit == null)
+        return false;
+      if ((double) this.currTargetUnit.CombatPart.iCurrArmor >= min)
+        return (double) this.currTargetUnit.CombatPart.iCurrArmor <= max;
       return false;
     }
 
@@ -733,7 +735,7 @@ namespace ComponentEngine
       Vector3 offset = this.currUnitCore.Position.CurrPosition - this.masterScript.Position.CurrPosition;
       if ((double) offset.sqrMagnitude < radius * radius)
         return true;
-      Vector3 dis = this.masterScript.Position.CurrPosition - offset.normalized * (float) radius;
+      Vector3 dis = this.masterScript.Position.CurrPosition + offset.normalized * (float) radius;
       this.move_type = AIMoveType.EFollow;
       return this.TravelMove(dis, speed, scale, (byte) action_flag);
     }
@@ -752,7 +754,7 @@ namespace ComponentEngine
         center = this.currTargetUnit.Position.CurrPosition;
       Vector3 end = center + Quaternion.Euler(0.0f, UnityEngine.Random.value * 360f, 0.0f) * Vector3.forward * (UnityEngine.Random.value * (float) radius);
       this.move_type = AIMoveType.EWender;
-      Vector3 pos = this.CheckPos(this.currTargetUnit.Position.CurrPosition, end, this.currUnitCore.RealScale);
+      Vector3 pos = this.CheckPos(center, end, this.currUnitCore.RealScale);
       return this.TravelMove(pos, speed, scale, (byte) action_flag);
     }
 
@@ -776,7 +778,7 @@ namespace ComponentEngine
         return true;
       // The goal distance from the target is radius plus the smaller of 10% of radius and 1:
       // radius 5 gives 5.5, radius 20 gives 21.
-      Vector3 end = this.currTargetUnit.Position.CurrPosition - offset.normalized * (radius + Mathf.Min(0.1f * radius, 1f));
+      Vector3 end = this.currTargetUnit.Position.CurrPosition + offset.normalized * (radius + Mathf.Min(0.1f * radius, 1f));
       this.move_type = AIMoveType.EFlee;
       Vector3 pos = this.CheckPos(this.currTargetUnit.Position.CurrPosition, end, this.currUnitCore.RealScale);
       return this.TravelMove(pos, speed, scale, (byte) action_flag);

@@ -63,8 +63,9 @@ namespace ComponentEngine
 						if (interfaceTable.ContainsKey(itr[0]))
 							continue;
 
+						int iParamLen = int.Parse(itr[1]);
 						interfaceTable.Add(itr[0], int.Parse(itr[2]));
-						paramTable.Add(itr[0], int.Parse(itr[1]));
+						paramTable.Add(itr[0], iParamLen);
 						itr = null;
 					}
 					catch (Exception e)
@@ -145,7 +146,9 @@ namespace ComponentEngine
             parent.nodes = new List<BTNode>();
             foreach (XmlNode node in nodeList)
             {
-                XmlElement element = (XmlElement)node;
+                XmlElement element = node as XmlElement;
+                if (element == null)
+                    continue;
                 // id is required and must be an integer, otherwise the whole tree load fails.
                 int id = int.Parse(element.GetAttribute("id"));
                 EBehaviorNodeType type = GetType(element.GetAttribute("type"));
@@ -275,6 +278,7 @@ namespace ComponentEngine
                     int len_s = 0;
                     for (int i = 1; i < param.Length; i++)
                     {
+                        param[i] = param[i].Trim();
                         if (param[i] == string.Empty)
                             continue;
                         if (param[i].Contains("'"))
@@ -322,7 +326,7 @@ namespace ComponentEngine
                 // When more values are parsed than the table declares, the last numeric value is
                 // taken as the cooldown. Example: the table declares 2, the script gives 3
                 // numbers, so cdTime gets the third number.
-                if (iParamLen < iTotalLen)
+                if (iParamLen < iTotalLen && node.parmV.Length > 0)
                 {//当表中单独配置了一项CD，而解析器中存在参数扩充
                     node.cdTime = (float)node.parmV[node.parmV.Length - 1];//假设CD配置在最后一个参数中
                 }

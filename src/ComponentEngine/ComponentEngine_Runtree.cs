@@ -91,9 +91,9 @@ namespace ComponentEngine
 
                 for (int i = 0; i < nodes.Count; i++)
                 {
-                    // The int overload of Random.Range excludes its upper bound. With weights 3
-                    // and 2 and a total of 5, the draw runs from 1 to 4.
-                    int iRandom = UnityEngine.Random.Range(1, iTotalRate);
+                    // The int overload of Random.Range excludes its upper bound, hence the + 1.
+                    // With weights 3 and 2 and a total of 5, the draw runs from 1 to 5.
+                    int iRandom = UnityEngine.Random.Range(1, iTotalRate + 1);
                     if (iRandom <= nodes[i].weight)
                         return ProcessChild(obj, nodes[i], ref nextNodesToDo, ref nextColdNode);
                     else
@@ -240,8 +240,8 @@ namespace ComponentEngine
         }
 
         /// <summary>
-        /// Does five random swaps of adjacent children. Range(0, Count-2) never picks the last
-        /// pair, and with 2 children only index 0 is possible.
+        /// Does five random swaps of adjacent children. Range(0, Count-1) picks any pair, and
+        /// with 2 children only index 0 is possible.
         /// </summary>
         private void InterruptNode(List<BTNode> nodes)
         {
@@ -251,7 +251,7 @@ namespace ComponentEngine
             BTNode node = null;
             for (int i = 0; i < 5; i++)
             {
-                int first = Random.Range(0, nodes.Count - 2);
+                int first = Random.Range(0, nodes.Count - 1);
                 int second = first + 1;
 
                 node = nodes[first];

@@ -94,6 +94,61 @@ public class EngineTests
     }
 
     [Fact]
+    public void ATreePicksEachChildOfAWeightedOrRandomNode()
+    {
+        EngineScene.Start();
+        EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 100, 10);
+        DomeUnitCore weighted = EngineScene.Unit(2, EUnitType.EMonster, 1, new Vector3(0, 0, 8), 1000, 60, 10);
+        DomeUnitCore random = EngineScene.Unit(3, EUnitType.EMonster, 1, new Vector3(8, 0, 0), 1000, 60, 10);
+        weighted.strAiScript = "guai_03.ai";
+        weighted.StartAiControl();
+        random.strAiScript = "guai_04.ai";
+        random.StartAiControl();
+
+        // guai_03 (a comment among its nodes): SetHp 0.25 or 0.5, weights 1 and 1; guai_04: 0.25, 0.5 or 0.75 at random
+        HashSet<int> weightedHp = new HashSet<int>(), randomHp = new HashSet<int>();
+        for (int i = 0; i < 90; i++)
+        {
+            EngineHost.Frames(1);
+            weightedHp.Add(weighted.CombatPart.iCurrHp);
+            randomHp.Add(random.CombatPart.iCurrHp);
+        }
+        Assert.Contains(500, weightedHp);
+        Assert.Contains(750, randomHp);
+    }
+
+    [Fact]
+    public void AMonsterFleesFromAnArmouredTargetWandersWithoutOneAndFollowsItsMaster()
+    {
+        EngineScene.Start();
+        DomeUnitCore player = EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 100, 10);
+        player.CombatPart.iCurrArmor = 10;
+        DomeUnitCore flee = EngineScene.Unit(2, EUnitType.EMonster, 1, new Vector3(0, 0, 2), 1000, 60, 10);
+        DomeUnitCore wander = EngineScene.Unit(3, EUnitType.EMonster, 1, new Vector3(20, 0, 0), 1000, 60, 10);
+        DomeUnitCore follow = EngineScene.Unit(4, EUnitType.EMonster, 1, new Vector3(0, 0, -10), 1000, 60, 10);
+        follow.iMasterRefId = 1;
+        flee.strAiScript = "guai_05.ai";
+        flee.StartAiControl();
+        wander.strAiScript = "guai_06.ai";
+        wander.StartAiControl();
+        follow.strAiScript = "guai_07.ai";
+        follow.StartAiControl();
+
+        // guai_05 flees to 5 from a target whose armour is 5 to 20; guai_06 wanders within 3 of where it began;
+        // guai_07 comes up to 3 (and its scale) short of its master
+        float fled = 0, wandered = 0;
+        for (int i = 0; i < 60; i++)
+        {
+            EngineHost.Frames(1);
+            fled = Mathf.Max(fled, flee.Transform.position.z);
+            wandered = Mathf.Max(wandered, (wander.Transform.position - new Vector3(20, 0, 0)).magnitude);
+        }
+        Assert.True(fled > 4f);
+        Assert.InRange(wandered, 0.5f, 3.01f);
+        Assert.InRange(follow.Transform.position.z, -5f, -3f);
+    }
+
+    [Fact]
     public void AKilledUnitDiesAndTheDeathDelegateIsCalled()
     {
         DomeSceneCore core = EngineScene.Start();
