@@ -304,6 +304,7 @@ namespace ComponentEngine
         float AnimationLength(string name)
         {
             string clip = name.ToLower();
+            CorrectClipByWeapon(ref clip);
             if (animation_states.ContainsKey(clip))
             {
                 return animation_states[clip].length;
@@ -656,7 +657,7 @@ namespace ComponentEngine
                 else
                 {
                     // _NewSkillAndAction sets current_skill_helper to null when the base id is not
-                    // in the skill. In that case the dereference after these branches throws.
+                    // in the skill. In that case the status is reset below.
                     _NewSkillAndAction(combatAction.skill, combatAction.skill_id, combatAction.iSkillType, combatAction.attack_id, combatAction.action_baseid, combatAction.has_target_pos, combatAction.target_pos);
                 }
             }
@@ -739,7 +740,7 @@ namespace ComponentEngine
             }
 
             //Play the action
-            if (current_skill_helper.current_action_pointer != null)
+            if (current_skill_helper != null && current_skill_helper.current_action_pointer != null)
             {
                 last_attack_id = combatAction.attack_id;
                 current_skill_helper.current_action_pointer.iAttackNumber = combatAction.attack_id;
@@ -944,9 +945,10 @@ namespace ComponentEngine
                 animation = AnimationName.MOUNT_ANIMATION_NAME(animation);
                 var adjustLength = AnimationLength(animation);
                 // Mount clips can have a different length, so the scale is multiplied by the
-                // length ratio to keep timing. For example, an original of 1.2 s and a mount clip
-                // of 0.8 s gives ×1.5. If the mount clip is not found, adjustLength is 0 and the
-                // ratio is infinite.
+                // length ratio to keep timing; both lengths are of the clips with the weapon
+                // suffix that PlayAnimation plays. For example, an original of 1.2 s and a mount
+                // clip of 0.8 s gives ×1.5. If the mount clip is not found, adjustLength is 0 and
+                // the ratio is infinite.
                 animation_scale *= originLength / adjustLength;
             }
 

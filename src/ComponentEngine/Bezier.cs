@@ -101,7 +101,7 @@ public class CRSpline {
 		}
 	}
 
-	// First Derivative (wrong!)
+	// First Derivative, per unit of t over the whole curve
     public Vector3 Velocity(float t)
     {
         // Has no fallback for fewer than four points; then n is zero or negative and the indexing
@@ -113,7 +113,7 @@ public class CRSpline {
         Vector3 p1 = pts[i + 1];
         Vector3 p2 = pts[i + 2];
         Vector3 p3 = pts[i + 3];
-        return 1.5f * (-p0 + 3 * p1 - 3 * p2 + p3) * tt * tt + (2 * p0 - 5 * p1 + 4 * p2 - p3) * tt + 0.5f * p2 - 0.5f * p0;
+        return (1.5f * (-p0 + 3 * p1 - 3 * p2 + p3) * tt * tt + (2 * p0 - 5 * p1 + 4 * p2 - p3) * tt + 0.5f * p2 - 0.5f * p0) * n;
     }
 
     // Debug 2d

@@ -1061,9 +1061,9 @@ namespace ComponentEngine
                     {
                         float e_frame = last_attack.iEndFameno - iCurrSelfFrameNumber;
                         float b_frame = last_attack.iEndFameno - last_attack.iBeginFrameo;
-                        // A late attack is sped up to the remaining share of its length. For
-                        // example, begin 10, end 20 and current frame 15 give 5 / 10 = 0.5.
-                        last_attack.fSpeed = e_frame / b_frame;
+                        // A late attack is sped up to end on its end frame, with at least one frame
+                        // left. For example, begin 10, end 20 and current frame 15 give 10 / 5 = 2.
+                        last_attack.fSpeed = b_frame / Mathf.Max(1f, e_frame);
                     }
                     last_attack.iBeginFrameo = (uint)iCurrSelfFrameNumber;
                     HandleFrameSync(unitCore, last_attack);
@@ -1425,8 +1425,12 @@ namespace ComponentEngine
 
         public void HandleCurrInput()
         {
-            if (currInput == null)
+            // Input that comes with no local player unit has nothing to act on and is dropped.
+            if (currInput == null || localPlayerUnit == null)
+            {
+                currInput = null;
                 return;
+            }
             currInput.iRole = iLocalPlayerRefId;
             if (currInput.Type == InputType.EAttack)
             {

@@ -886,9 +886,9 @@ namespace ComponentEngine
             start_time = Time.time;
             PlayVisualEffect();
 
-            // A positive iValue marks the trigger-built form: one flat bonus under iAffairRefid.
+            // The trigger-built form adds one flat bonus, of either sign, under iAffairRefid.
             // The config form sets iValue to -1 and uses ref ids +1 to +3, one per formula.
-            if (iValue > 0)
+            if (elem_data is TriggerBuffElem)
             {
                 CombatPartComponent.AppendAttrBonus(unit.CombatPart, iAffairRefid, work_attr, iValue);
                 return;
@@ -947,7 +947,7 @@ namespace ComponentEngine
 
         public override void finish()
         {
-            if(iValue > 0)
+            if(elem_data is TriggerBuffElem)
             {
                 CombatPartComponent.RemoveAttrBonus(unit.CombatPart, iAffairRefid, work_attr);
                 return;
@@ -969,7 +969,7 @@ namespace ComponentEngine
         {
             // Only the trigger-built form stacks; re-appending under the same ref id with the new
             // total is expected to replace the earlier amount.
-            if (iValue <= 0)
+            if (!(elem_data is TriggerBuffElem))
                 return;
             iValue = (int)parms[0];
             overlay_time = (int)parms[1];

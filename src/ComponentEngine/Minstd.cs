@@ -16,7 +16,6 @@ namespace ComponentEngine
 		uint minstd_get()
 		{
 			uint hi , lo , test ;
-			// Computes the next value from x but does not write it back to x.
 			uint ret = x;
 
 			hi = ret / Q ;
@@ -26,13 +25,14 @@ namespace ComponentEngine
 
 			test = A * lo - R * hi ;
 
-			// uint can never be below zero, so this branch never runs; an underflow wraps around
-			// instead.
-			if (test < 0)
+			// uint cannot go below zero: when R * hi is the larger product the difference wraps,
+			// and adding M brings it back into range.
+			if (A * lo < R * hi)
 				ret = test + M;
 			else 
 				ret = test ;
 			
+			x = ret;
 			return ret;
 		}
 

@@ -205,10 +205,11 @@ namespace ComponentEngine
 		
 		bool RunStraight()
 		{
-			// State 1 only turns toward the target and never moves or finishes.
+			// State 1 only turns toward the target, a share of the rest each step, and never moves
+			// or finishes.
 			if(iAgileAffect == 1)
 			{
-				trans.rotation = Quaternion.Lerp(startQuaternion, targetQuaternion, Time.deltaTime * fRotateSpeed);
+				trans.rotation = startQuaternion = Quaternion.Lerp(startQuaternion, targetQuaternion, Time.deltaTime * fRotateSpeed);
 				
 				return false;
 			}

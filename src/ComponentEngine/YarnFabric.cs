@@ -108,10 +108,10 @@ namespace ComponentEngine
                     {
                         if (iter.Value.active)
                         {
-                            // A positive squeeze_group also squeezes affairs whose base_type
-                            // equals it, even without a matching mask bit.
+                            // A positive squeeze_group also squeezes affairs of the same group,
+                            // even without a matching mask bit.
                             if (0 != (meta.squeeze_affairs & iter.Value.meta.base_type) ||
-                                (squeeze_group > 0 && squeeze_group == iter.Value.meta.base_type))
+                                (squeeze_group > 0 && squeeze_group == iter.Value.squeeze_group))
                             {
                                 squeezed_affairs.Add(iter);
                                 iterators.Add(iter.Key);

@@ -55,14 +55,14 @@ public class EngineScene : MonoBehaviour
         return core;
     }
 
-    public static DomeUnitCore Unit(int id, EUnitType type, short camp, Vector3 pos, int hp, int atk, int def)
+    public static DomeUnitCore Unit(int id, EUnitType type, short camp, Vector3 pos, int hp, int atk, int def,
+        string clips = "m_u_daiji1:1,m_u_xingzou:1,m_u_gongji1:0.6,m_u_shouji1:0.3:Once,m_u_shouji2:0.3:Once,m_u_siwang1:0.6:Once")
     {
         GameObject go = new GameObject("u" + id);
         go.transform.position = pos;
         go.AddComponent<CharacterController>();
         Animation anim = go.AddComponent<Animation>();
-        typeof(Animation).GetField("clips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(anim,
-            "m_u_daiji1:1,m_u_xingzou:1,m_u_gongji1:0.6,m_u_shouji1:0.3:Once,m_u_shouji2:0.3:Once,m_u_siwang1:0.6:Once");
+        typeof(Animation).GetField("clips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(anim, clips);
         DomeUnitCore u = type == EUnitType.EMonster
             ? DomeUnitBuilder.BuildMonsterUnit(id, type, camp, go, 1)
             : DomeUnitBuilder.BuildUnit(id, id, type, camp, go);

@@ -8,7 +8,14 @@ public class EngineTests
     [Fact]
     public void UnitsAreAddedAndAUnitWalksToItsGoal()
     {
+        EngineScene.Start().FreeData();
         DomeSceneCore core = EngineScene.Start();
+        // input before the local player is added is dropped and the scene ticks on
+        core.ReceiveAttackInput(1001, 0);
+        EngineHost.Frames(5);
+        core.ReceiveMoveInput(Vector3.zero, new Vector3(0, 0, -5));
+        EngineHost.Frames(5);
+        Assert.Equal(3, core.iCurrSelfFrameNumber);
         DomeUnitCore player = EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 100, 10);
         DomeUnitCore monster = EngineScene.Unit(2, EUnitType.EMonster, 1, new Vector3(0, 0, 6), 500, 50, 10);
         Assert.Same(player, core.LocalPlayerUnit);
@@ -43,6 +50,36 @@ public class EngineTests
     }
 
     [Fact]
+    public void AnAttackOnAnActionItsSkillLacksEndsAndTheNextMovePlays()
+    {
+        DomeSceneCore core = EngineScene.Start();
+        DomeUnitCore monster = EngineScene.Unit(2, EUnitType.EMonster, 1, Vector3.zero, 500, 50, 10);
+        core.AppendFrameAction(new List<FrameSync> {
+            new FrameAttackSync(2, 0) { iSkillId = 2001, iActionBaseId = 9 },
+            new FrameMoveSync(2, 3, Vector3.zero, new Vector3(5, 0, 0), EMoveType.EJump) });
+        EngineHost.Frames(15);
+        Assert.Equal(ActorStatus.Free, monster.Action.current_status);
+        Assert.Equal(new Vector3(5, 0, 0), monster.Position.CurrPosition);
+    }
+
+    [Fact]
+    public void AMountedAttackPlaysTheMountClipOfTheWeaponAtTheLengthsRatio()
+    {
+        DomeSceneCore core = EngineScene.Start();
+        DomeUnitCore player = EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 100, 10,
+            "m_u_daiji1_2:1,m_u_gongji1_2:0.6,m_u_zqgongji1_2:0.3");
+        player.strWeaponFlag = "2";
+        core.ModifyMountStatus(1, 0, new GameObject("mount"), null);
+        core.ReceiveAttackInput(1001, 0);
+        EngineHost.Frames(5);
+        // 0.6 s clip, 0.3 s mount clip: three frames (0.1 s) play 0.05 s of it
+        AnimationState state = player.BaseGameObject.GetComponent<Animation>()["m_u_zqgongji1_2"];
+        float time = state.time;
+        EngineHost.Frames(3);
+        Assert.Equal(0.05f, state.time - time, 3);
+    }
+
+    [Fact]
     public void CritsAndElementsAddToTheDamage()
     {
         EngineScene.Start();
@@ -65,6 +102,21 @@ public class EngineTests
     }
 
     [Fact]
+    public void ATriggeredBuffWithANegativeValueStacksToItsLimit()
+    {
+        EngineScene.Start();
+        DomeUnitCore player = EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 10, 10);
+        DomeUnitCore monster = EngineScene.Unit(2, EUnitType.EMonster, 1, new Vector3(0, 0, 6), 500, 50, 10);
+        TriggerBuffElem weaken = new TriggerBuffElem { formula = "-3", work_attr = EnumAttrType.iDefense, target = BulletTarget.Self, trigger = ElemTriggerType.EHurt, overlying_count = 2 };
+        monster.CombatPart.ElemModify(weaken.CreateImplemention(0, monster, monster, null, null), true);
+        HurtElem hurt = new HurtElem { formula = "atk" };
+        SkillHelper helper = new SkillHelper(new Skill(), player, 7, 0, 0, false, Vector3.zero);
+        for (int i = 0; i < 3; i++)
+            monster.CombatPart.ElemModify(hurt.CreateImplemention(0, player, monster, helper, null), true);
+        Assert.Equal(10 - 3 - 3, monster.CombatPart.iDefense);
+    }
+
+    [Fact]
     public void AStunHoldsForItsTimeAndEnds()
     {
         DomeSceneCore core = EngineScene.Start();
@@ -74,6 +126,13 @@ public class EngineTests
         Assert.NotEqual(0u, player.GetAffairState(-1));
         EngineHost.Frames(25);
         Assert.Equal(0u, player.GetAffairState(-1));
+
+        // a freeze of the stun's squeeze group takes its place
+        stun.squeeze_group = 1;
+        player.CombatPart.ElemModify(stun.CreateImplemention((uint)core.iCurrSelfFrameNumber, player, player, null, null), true);
+        FreezeElem freeze = new FreezeElem { time = 0.5f, squeeze_group = 1 };
+        player.CombatPart.ElemModify(freeze.CreateImplemention((uint)core.iCurrSelfFrameNumber, player, player, null, null), true);
+        Assert.Equal((uint)1 << 14, player.GetAffairState(-1));
     }
 
     [Fact]
