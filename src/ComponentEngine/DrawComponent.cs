@@ -333,13 +333,14 @@ namespace ComponentEngine
         public void ModifyGuildInfo(string name, string duty, string icon)
         {
             // Frees the old icon only when the key changes, so repeating the same icon keeps its
-            // reference.
+            // reference; a freed icon is no longer drawn or freed again.
             if (strGuildTex != null && strGuildTex != icon && guildTex != null)
             {
                 ComponentResource.FreeIcon(strGuildTex);
+                guildTex = null;
             }
-            // With no guild name, the icon key and texture from before stay in place; only the
-            // text is cleared, and drawing is skipped because of the empty name.
+            // With no guild name, an icon kept above stays in place; only the text is cleared, and
+            // drawing is skipped because of the empty name.
             if ((name == null) || (name == string.Empty))
             {
                 strGuildName = string.Empty;
@@ -408,9 +409,12 @@ namespace ComponentEngine
                 return;
             }
 
-            // Both reversed in place on the caller's arrays. Titles are stacked bottom-up in
-            // ModifyNameRect, so after reversing, the last title given sits closest to the name.
+            // Both reversed, names in place on the caller's array, icons once cut or padded with
+            // nulls to the names' length so each stays with its title. Titles are stacked
+            // bottom-up in ModifyNameRect, so after reversing, the last title given sits closest
+            // to the name.
             System.Array.Reverse(names);
+            System.Array.Resize(ref icons, names.Length);
             System.Array.Reverse(icons);
 
             titles = new Title[names.Length];
@@ -420,9 +424,8 @@ namespace ComponentEngine
                 // '|' separates icon keys, so it is stripped from the display text.
                 titles[i].strName = names[i].Replace("|", string.Empty);
                 titles[i].rect = GetStringWidthAndHeight(titles[i].strName, myNameStyle);
-                // Titles past the end of icons stay text-only; icons must be non-null when names
-                // is non-empty.
-                if (icons.Length > i)
+                // Titles past the end of icons stay text-only.
+                if (icons[i] != null)
                 {
                     string[] strIcon = icons[i].Split('|');
 
@@ -615,7 +618,7 @@ namespace ComponentEngine
             scoreTexRect.x = fCenterX - fScoreWidth * 0.5f;
             scoreNumberRect.x = scoreTexRect.x + scoreTexRect.width;
             scoreNumberRect.y = fMaxHeight - scoreNumberRect.height;
-            scoreTexRect.y = scoreNumberRect.y + (scoreTexRect.height - scoreNumberRect.height) * 0.5f;
+            scoreTexRect.y = scoreNumberRect.y + (scoreNumberRect.height - scoreTexRect.height) * 0.5f;
         }
 
         private void ModifyNameRect()

@@ -233,8 +233,9 @@ namespace ComponentEngine
                     fValue = value;
                     if (isNeedFade)
                     {
-                        // Fade-in from hidden starts at alpha 0, with renderers re-enabled first
-                        // so the fade is visible.
+                        // Fade-in from hidden starts at alpha 0, with renderers re-enabled and
+                        // non-listed shaders swapped to a transparent one first so the fade is
+                        // visible.
                         for (int i = 0; i < allRenderers.Count; i++)
                         {
                             if (allRenderers[i] == null)
@@ -247,6 +248,11 @@ namespace ComponentEngine
 
                             for (int j = 0; j < allRenderers[i].materials.Length; j++)
                             {
+                                if (needChangeShader[i][j])
+                                {
+                                    allRenderers[i].materials[j].shader = Shader.Find("TalraLia/Unlit/Transparent(color)");
+                                }
+
                                 oldColors[i][j] = allRenderers[i].materials[j].GetColor(colorProperty[i][j]);
                                 oldColors[i][j].a = 0;
                             }
@@ -388,6 +394,11 @@ namespace ComponentEngine
 
                         for(int j = 0; j < allRenderers[i].materials.Length; ++j)
                         {
+                            if (needChangeShader[i][j])
+                            {
+                                allRenderers[i].materials[j].shader = Shader.Find("TalraLia/Unlit/Transparent(color)");
+                            }
+
                             oldColors[i][j] = allRenderers[i].materials[j].GetColor(colorProperty[i][j]);
                             oldColors[i][j].a = fValue;
                             allRenderers[i].materials[j].SetColor(colorProperty[i][j], oldColors[i][j]);
@@ -403,8 +414,8 @@ namespace ComponentEngine
             else
             {
                 state = STATE_EMERGE;
-                // Original shaders are restored only when fully visible; partial alpha keeps the
-                // transparent shader.
+                // Original shaders are restored only when fully visible; partial alpha keeps or
+                // takes the transparent shader.
                 if (fValue == 1)
                 {
                     for (int i = 0; i < allRenderers.Count; i++)
@@ -451,6 +462,11 @@ namespace ComponentEngine
 
                         for (int j = 0; j < allRenderers[i].materials.Length; j++)
                         {
+                            if (needChangeShader[i][j])
+                            {
+                                allRenderers[i].materials[j].shader = Shader.Find("TalraLia/Unlit/Transparent(color)");
+                            }
+
                             if (fValue > defaultColorA[i][j])
                             {
                                 oldColors[i][j].a = defaultColorA[i][j];

@@ -108,4 +108,40 @@ public class EngineTests
         Assert.Equal(new[] { monster }, dead);
         Assert.Equal(ActorStatus.PlayDeath, monster.Action.current_status);
     }
+
+    [Fact]
+    public void AUnitHiddenAtOnceFadesBackInSeeThroughAndThenTakesItsOwnShaderAgain()
+    {
+        EngineScene.Start();
+        DomeUnitCore player = EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 100, 10);
+        Shader opaque = Shader.Find("Mobile/Diffuse");
+        Material mat = new Material { shader = opaque };
+        player.BaseGameObject.AddComponent<MeshRenderer>().materials = new[] { mat };
+        player.RoleTransparent.Init(player.Transform);
+
+        player.Hide(false, 0f, 1, false);
+        player.RoleTransparent.Emerge(true);
+        EngineHost.Frames(30);
+        Assert.Equal("TalraLia/Unlit/Transparent(color)", mat.shader.name);
+        Assert.Equal(0.5f, mat.GetColor("_Color").a, 1);
+        EngineHost.Frames(40);
+        Assert.Same(opaque, mat.shader);
+    }
+
+    [Fact]
+    public void AGuildIconLetGoWhenThePlayerLeavesItsGuildIsNotLetGoAgain()
+    {
+        DomeSceneCore core = EngineScene.Start();
+        List<string> freed = new List<string>();
+        ComponentResource.GetIcon = (id, w, h, m, t) => new Texture2D(w, h, TextureFormat.ARGB32, false, false);
+        ComponentResource.FreeIcon = n => freed.Add(n);
+        EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 100, 10);
+        DomeUnitCore other = EngineScene.Unit(2, EUnitType.EPlayer, 0, new Vector3(0, 0, 4), 1000, 100, 10);
+
+        other.Draw.ModifyGuildInfo("Dawn", "Leader", "flag");
+        other.Draw.ModifyGuildInfo(string.Empty, string.Empty, null);
+        core.RemoveUnitImmediate(2);
+        EngineHost.Frames(5);
+        Assert.Equal(new[] { "flag" }, freed);
+    }
 }
