@@ -250,6 +250,7 @@ public class MainGUI : IGUI
         {
             sceneInfoItem.Free();
             sceneInfoItem.Enable = false;
+            Record.onMoneyChanged -= sceneInfoItem.SetMoney;
             sceneInfoItem = null;
         }
         for (int i = 0; i < unitPromptList.Count; i++)

@@ -87,7 +87,7 @@ public class UISceneInfoItem : UIBaseItem
         btn_strengthen.gameObject.SetActive(false);
 
 		SetMoney(PlayerManager.currRecord.Gold,PlayerManager.currRecord.Diamond);
-		// Subscribes to money changes; Free unsubscribes.
+		// Subscribes to money changes; MainGUI's Close unsubscribes.
 		Record.onMoneyChanged += SetMoney;
 
 		// The drag starts from the camera's current angle.
@@ -140,12 +140,11 @@ public class UISceneInfoItem : UIBaseItem
 		iOrigionAngleY = angle;
 
 		// Free resets the drag and animation state so the new angle is not overwritten by a
-		// running snap; the bar still shows the money, so it subscribes again.
+		// running snap.
 		Free();
-		Record.onMoneyChanged += SetMoney;
 	}
 
-	private void SetMoney(int gold,int diamond){
+	public void SetMoney(int gold,int diamond){
 		txtGoldNumber.text = gold.ToString();
 		txtDiamondNumber.text = diamond.ToString();
 	}
@@ -176,7 +175,6 @@ public class UISceneInfoItem : UIBaseItem
 
 	public override void Free ()
 	{
-		Record.onMoneyChanged -= SetMoney;
 		autoMove = false;
 		per = 0;
 		startPos = Vector2.zero;
