@@ -176,12 +176,12 @@ public class EngineTests
         EngineScene.Unit(1, EUnitType.EPlayer, 0, Vector3.zero, 1000, 100, 10);
         DomeUnitCore weighted = EngineScene.Unit(2, EUnitType.EMonster, 1, new Vector3(0, 0, 8), 1000, 60, 10);
         DomeUnitCore random = EngineScene.Unit(3, EUnitType.EMonster, 1, new Vector3(8, 0, 0), 1000, 60, 10);
-        weighted.strAiScript = "guai_03.ai";
+        weighted.strAiScript = "test_weighted.ai";
         weighted.StartAiControl();
-        random.strAiScript = "guai_04.ai";
+        random.strAiScript = "test_random.ai";
         random.StartAiControl();
 
-        // guai_03 (a comment among its nodes): SetHp 0.25 or 0.5, weights 1 and 1; guai_04: 0.25, 0.5 or 0.75 at random
+        // test_weighted (a comment among its nodes): SetHp 0.25 or 0.5, weights 1 and 1; test_random: 0.25, 0.5 or 0.75 at random
         HashSet<int> weightedHp = new HashSet<int>(), randomHp = new HashSet<int>();
         for (int i = 0; i < 90; i++)
         {
@@ -203,15 +203,15 @@ public class EngineTests
         DomeUnitCore wander = EngineScene.Unit(3, EUnitType.EMonster, 1, new Vector3(20, 0, 0), 1000, 60, 10);
         DomeUnitCore follow = EngineScene.Unit(4, EUnitType.EMonster, 1, new Vector3(0, 0, -10), 1000, 60, 10);
         follow.iMasterRefId = 1;
-        flee.strAiScript = "guai_05.ai";
+        flee.strAiScript = "test_flee.ai";
         flee.StartAiControl();
-        wander.strAiScript = "guai_06.ai";
+        wander.strAiScript = "test_wander.ai";
         wander.StartAiControl();
-        follow.strAiScript = "guai_07.ai";
+        follow.strAiScript = "test_follow.ai";
         follow.StartAiControl();
 
-        // guai_05 flees to 5 from a target whose armour is 5 to 20; guai_06 wanders within 3 of where it began;
-        // guai_07 comes up to 3 (and its scale) short of its master
+        // test_flee flees to 5 from a target whose armour is 5 to 20; test_wander wanders within 3 of where it began;
+        // test_follow comes up to 3 (and its scale) short of its master
         float fled = 0, wandered = 0;
         for (int i = 0; i < 60; i++)
         {

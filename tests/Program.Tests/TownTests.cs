@@ -187,7 +187,7 @@ public class TownTests
     }
 
     [Fact]
-    public void J29_ASceneTrackThatFailsToLoadIsSkippedAndTheListPlaysOn()
+    public void ASceneTrackThatFailsToLoadIsSkippedAndTheListPlaysOn()
     {
         Game.FreshDataPath();
         Game.Login();
