@@ -72,7 +72,7 @@ namespace ComponentEngine
       this.counterDict = new Dictionary<int, int>();
       this.cdTimeDict = new Dictionary<int, float>();
       this.scene = DomeSceneCore.Instance;
-      this.localPlayer = (long) this.currUnitCore.iRealId == (long) this.scene.LocalPlayerId;
+      this.localPlayer = this.currUnitCore.iRealId == this.scene.LocalPlayerId;
       this.moveToMonsterBornPos = (this.scene.eSceneType == ESceneType.ECheckpoint || this.scene.eSceneType == ESceneType.ETeamFuben || this.scene.eSceneType == ESceneType.ETrial || this.scene.eSceneType == ESceneType.EPrerogativeFuben || this.scene.eSceneType == ESceneType.EQiYuFuBen || this.scene.eSceneType == ESceneType.EDiChengFuBen || this.scene.eSceneType == ESceneType.EZuoQiFuBen);
       DomeComponentMeta.RegistryObject(this);
       this.bCamp = this.currUnitCore.bCamp;
@@ -147,14 +147,14 @@ namespace ComponentEngine
     public override void Deactivated()
     {
       base.Deactivated();
-      if ((UnityEngine.Object) this.chaseChecker != (UnityEngine.Object) null)
-        UnityEngine.Object.Destroy((UnityEngine.Object) this.chaseChecker.gameObject);
-      if ((UnityEngine.Object) this.alertChecker != (UnityEngine.Object) null)
+      if (this.chaseChecker != null)
+        UnityEngine.Object.Destroy(this.chaseChecker.gameObject);
+      if (this.alertChecker != null)
       {
-        this.alertChecker.transform.parent = (Transform)null;
-        UnityEngine.Object.Destroy((UnityEngine.Object) this.alertChecker.gameObject);
+        this.alertChecker.transform.parent = null;
+        UnityEngine.Object.Destroy(this.alertChecker.gameObject);
       }
-      DomeComponentMeta.UnRegistryObject((DomeComponent) this);
+      DomeComponentMeta.UnRegistryObject(this);
     }
 
     public void FixedUpdated(DomeSceneCore scene)
@@ -162,14 +162,14 @@ namespace ComponentEngine
       // A positive pause loses 0.1 per fixed tick, so the default 0.5 lasts five ticks. This
       // happens before the born-animation check, so the pause keeps counting down while the
       // animation plays.
-      if ((double) this.AI_PAUSE >= 0.0)
+      if (this.AI_PAUSE >= 0f)
         this.AI_PAUSE -= 0.1f;
       if (this.Entity.Action.IsPlayBornAnimation)
         return;
       // Ticks are throttled by real time: the queue is advanced at most once per
       // BehaviorTreeManager.LIMIT_TIME seconds, so game-time pauses do not stretch it. A pause of
       // exactly -1 is never decremented, so it holds the AI until TriggerAiPause is called again.
-      if ((double) this.AI_PAUSE > 0.0 || (double) this.AI_PAUSE == -1.0 || (this.bt == null || scene.GamePause || (double) Time.realtimeSinceStartup - (double) this.fRunTime <= (double) BehaviorTreeManager.LIMIT_TIME))
+      if (this.AI_PAUSE > 0f || this.AI_PAUSE == -1f || (this.bt == null || scene.GamePause || (double) Time.realtimeSinceStartup - (double) this.fRunTime <= (double) BehaviorTreeManager.LIMIT_TIME))
         return;
       this.fRunTime = Time.realtimeSinceStartup;
       // The tree is evaluated again only when the queue is empty. A queued sequence therefore
@@ -353,7 +353,7 @@ namespace ComponentEngine
       {
         case 1:
           // A local player's list uses Hatreder's own ordering instead of HatrederSort.
-          if ((long)this.currUnitCore.iRealId == (long)DomeSceneCore.Instance.LocalPlayerId)
+          if (this.currUnitCore.iRealId == DomeSceneCore.Instance.LocalPlayerId)
           {
             this.hatreds.Sort();
           }
@@ -411,7 +411,7 @@ namespace ComponentEngine
           }
           break;
         case 2:
-          if ((long)this.currUnitCore.iRealId == (long)DomeSceneCore.Instance.LocalPlayerId)
+          if (this.currUnitCore.iRealId == DomeSceneCore.Instance.LocalPlayerId)
           {
             this.friends.Sort();
           }
@@ -566,7 +566,7 @@ namespace ComponentEngine
     {
       if (this.currTargetUnit == null)
         return false;
-      if ((int) this.currTargetUnit.iSmallType == pro)
+      if (this.currTargetUnit.iSmallType == pro)
         return true;
       return false;
     }
@@ -636,23 +636,22 @@ namespace ComponentEngine
       if (this.currTargetUnit == null)
         return false;
       bool checkMinRange = false;
-      if ((double) radius <= 0.0)
+      if (radius <= 0f)
       {
         radius = this.fMaxSkillRange;
-        if ((double) this.fMinSkillRange > 0.0)
+        if (this.fMinSkillRange > 0f)
           checkMinRange = true;
       }
       float range = radius + this.currUnitCore.RealScale;
-      if ((double) range <= 0.0)
+      if (range <= 0f)
         return true;
       if (this.InRange(this.currUnitCore.Position.CurrPosition, this.currTargetUnit.Position.CurrPosition, range))
       {
         if (checkMinRange)
         {
-          double minAttackRange = (double) this.fMinSkillRange;
-          if (minAttackRange <= 0.0)
+          if (this.fMinSkillRange <= 0f)
             return true;
-          if (this.InRange(this.currUnitCore.Position.CurrPosition, this.currTargetUnit.Position.CurrPosition, (float) minAttackRange))
+          if (this.InRange(this.currUnitCore.Position.CurrPosition, this.currTargetUnit.Position.CurrPosition, this.fMinSkillRange))
             return false;
         }
         return true;
@@ -695,7 +694,7 @@ namespace ComponentEngine
       if (radius == -1.0)
       {
         radius = (double) this.fMaxSkillRange;
-        if ((double) this.fMinSkillRange > 0.0)
+        if (this.fMinSkillRange > 0f)
           checkMinRange = true;
       }
       if (this.currTargetUnit.Position == null)
@@ -707,8 +706,7 @@ namespace ComponentEngine
       {
         if (!checkMinRange)
           return true;
-        double minAttackRange = (double) this.fMinSkillRange;
-        if (minAttackRange <= 0.0 || !this.InRange(this.currUnitCore.Position.CurrPosition, this.currTargetUnit.Position.CurrPosition, (float) minAttackRange))
+        if (this.fMinSkillRange <= 0f || !this.InRange(this.currUnitCore.Position.CurrPosition, this.currTargetUnit.Position.CurrPosition, this.fMinSkillRange))
           return true;
       }
       // The goal sits slightly inside reach: reach radius minus the smaller of 20% and 1. A reach
@@ -794,7 +792,7 @@ namespace ComponentEngine
     {
       if (this.skillDatas.Count > 0)
       {
-        this.selectSkill = (SkillData) null;
+        this.selectSkill = null;
         foreach (SkillData current in this.skillDatas)
         {
           if (current.iBaseSkillId == skill)
@@ -807,7 +805,7 @@ namespace ComponentEngine
           this.selectSkill = this.skillDatas[skill - 1];
         if (this.selectSkill != null)
         {
-          if (this.localPlayer && ((int) this.currUnitCore.CombatPart.iCurrEnergy < this.selectSkill.iCostEnergy || (double) Time.time - (double) this.selectSkill.lastColdTime < (double) this.selectSkill.fCurrColdTime))
+          if (this.localPlayer && (this.currUnitCore.CombatPart.iCurrEnergy < this.selectSkill.iCostEnergy || (double) Time.time - (double) this.selectSkill.lastColdTime < (double) this.selectSkill.fCurrColdTime))
             this.selectSkill = this.skillDatas[0];
         }
         else
@@ -834,7 +832,7 @@ namespace ComponentEngine
       frameAttackSync.hadTargetPos = true;
       if (this.currTargetUnit != null)
         frameAttackSync.goalPos = this.currTargetUnit.Position.CurrPosition;
-      if (this.currUnitCore.DoAction((FrameSync) frameAttackSync, DomeSceneCore.Instance))
+      if (this.currUnitCore.DoAction(frameAttackSync, DomeSceneCore.Instance))
       {
         ++this.currUnitCore.AttackNumber;
         node.isStart = true;
@@ -858,8 +856,8 @@ namespace ComponentEngine
     {
       DomeSceneCore.Instance.EventTriggerDelegate(EEventType.EBornMonster, new object[2]
       {
-        (object) summonId,
-        (object) flag
+        summonId,
+        flag
       });
       return true;
     }
@@ -896,7 +894,7 @@ namespace ComponentEngine
     {
       FrameDeathSync frameDeathSync = new FrameDeathSync(this.currUnitCore.iRealId, (uint) DomeSceneCore.Instance.iCurrSelfFrameNumber);
       frameDeathSync.iBigType = (byte) 5;
-      this.currUnitCore.DoAction((FrameSync) frameDeathSync, DomeSceneCore.Instance);
+      this.currUnitCore.DoAction(frameDeathSync, DomeSceneCore.Instance);
       return true;
     }
 
@@ -1004,7 +1002,7 @@ namespace ComponentEngine
       CombatStandbyAction combatStandbyAction = new CombatStandbyAction();
       combatStandbyAction.iBeginFrameno = (uint) DomeSceneCore.Instance.iCurrSelfFrameNumber;
       combatStandbyAction.Init(1);
-      return this.currUnitCore.AttachAction((ActionBase) combatStandbyAction, combatStandbyAction.iBeginFrameno, combatStandbyAction.iExpectedFrameno);
+      return this.currUnitCore.AttachAction(combatStandbyAction, combatStandbyAction.iBeginFrameno, combatStandbyAction.iExpectedFrameno);
     }
 
     public bool TrueNode()
@@ -1033,11 +1031,11 @@ namespace ComponentEngine
       travelAction.actionFlag = action_flag;
       travelAction.isAiControl = true;
       // A speed of zero or less falls back to the unit's move speed scaled by 0.001.
-      if ((double) travelAction.fSpeed <= 0.0)
+      if (travelAction.fSpeed <= 0f)
         travelAction.fSpeed = this.Entity.CombatPart.fMoveSpeed * 0.001f;
       travelAction.goalPos = dis;
       travelAction.CheckTravelTime();
-      if (this.currUnitCore.AttachAction((ActionBase) travelAction, travelAction.iBeginFrameno, travelAction.iExpectedFrameno))
+      if (this.currUnitCore.AttachAction(travelAction, travelAction.iBeginFrameno, travelAction.iExpectedFrameno))
         this.is_move_end = false;
       return false;
     }
@@ -1096,7 +1094,7 @@ namespace ComponentEngine
       }
       if (!(unit == this.currTargetUnit))
         return;
-      this.currTargetUnit = (DomeUnitCore) null;
+      this.currTargetUnit = null;
     }
 
     public void UnitAdded(DomeUnitCore unit, DomeSceneCore unitManager)

@@ -1414,18 +1414,17 @@ namespace ComponentEngine
         /// Applies a hit's shifts toward dst_pos and its animation, like PlayHit, but it does not
         /// depend on triger_shifts. It returns current_movehelper, not the new hit helper.
         /// </summary>
-        public CurveHelper PlayShift(Hit source_hit, Vector3 hit_pos, Vector3 dst_pos, DomeUnitCore attacker)
+        public CurveHelper PlayShift(Hit hit, Vector3 hit_pos, Vector3 dst_pos, DomeUnitCore attacker)
         {
             if (current_status == ActorStatus.PlayDeath) return null;
-            PlayHitVisualEffect(source_hit);
-            HitHelper hit_helper = new HitHelper(source_hit, Time.time);
+            PlayHitVisualEffect(hit);
+            HitHelper hit_helper = new HitHelper(hit, Time.time);
             hit_helper.unit = unit;
             if(current_status != ActorStatus.PlayAction && current_status != ActorStatus.PlaySpecifiedAnimation)
             {
                 unit.TurnToDir(hit_pos - dst_pos);
 
             }
-            Hit hit = source_hit;
             float shift_time_len = 0;
             // Static unit types such as towers, collections, safe zones and statues never move or
             // react.
@@ -1445,7 +1444,7 @@ namespace ComponentEngine
                     shift_implements.Add(implement);
                 }
 
-                if(source_hit.anim != HitAnim.None)
+                if(hit.anim != HitAnim.None)
                 {
                     switch (hit.anim)
                     {
@@ -1834,7 +1833,7 @@ namespace ComponentEngine
                     UpdateAction();
                     // Only actions with no vertical offset fall through to gravity. A jumping
                     // action's arc controls height on its own.
-                    if ((current_action) && current_action.action != null && (current_action.action as Action).offset.y == 0)
+                    if ((current_action) && current_action.action != null && current_action.action.offset.y == 0)
                         break;
                     else
                         return;

@@ -767,7 +767,7 @@ namespace ComponentEngine
             if (final_target == null)
                 return;
 
-            double value = System.Convert.ToDouble(FightManager.CalculatorValue(formula, attack, final_target, null, null, 0));
+            double value = FightManager.CalculatorValue(formula, attack, final_target, null, null, 0);
             if (ComponentUtils.IsZero(value))
                 return;
 
@@ -899,7 +899,7 @@ namespace ComponentEngine
             // so each bonus added here is removed there.
             if (formula != string.Empty && formula != "-1")
             {
-                value = System.Convert.ToDouble(FightManager.CalculatorValue(formula, unit, unit, null, null, 0));
+                value = FightManager.CalculatorValue(formula, unit, unit, null, null, 0);
                 if (!ComponentUtils.IsZero(value))
                 {
                     ceil_value = Mathf.CeilToInt((float)value);
@@ -911,7 +911,7 @@ namespace ComponentEngine
             }
             if (formula1 != string.Empty && formula1 != "-1")
             {
-                value = System.Convert.ToDouble(FightManager.CalculatorValue(formula1, unit, unit, null, null, 0));
+                value = FightManager.CalculatorValue(formula1, unit, unit, null, null, 0);
                 if (!ComponentUtils.IsZero(value))
                 {
                     ceil_value = Mathf.CeilToInt((float)value);
@@ -923,7 +923,7 @@ namespace ComponentEngine
             }
             if (formula2 != string.Empty && formula2 != "-1")
             {
-                value = System.Convert.ToDouble(FightManager.CalculatorValue(formula2, unit, unit, null, null, 0));
+                value = FightManager.CalculatorValue(formula2, unit, unit, null, null, 0);
                 if (!ComponentUtils.IsZero(value))
                 {
                     ceil_value = Mathf.CeilToInt((float)value);

@@ -194,7 +194,7 @@ namespace ComponentEngine
                         GameObject model = asset as GameObject;
                         if (model && visual.bone)
                         {
-                            visual.instance = Object.Instantiate(model) as GameObject;
+                            visual.instance = Object.Instantiate(model);
                             visual.instance.transform.parent = visual.bone;
                             visual.instance.transform.localPosition = Vector3.zero;
                             visual.instance.transform.localRotation = Quaternion.identity;

@@ -317,10 +317,9 @@ namespace ComponentEngine
 
             foreach (KeyValuePair<Interval<uint>, YarnData> squeezed in squeezed_affairs)
             {
-                YarnData value = squeezed.Value;
                 // The same YarnData object is reused, so anyone else holding it also sees it as
                 // inactive.
-                value.active = false;
+                squeezed.Value.active = false;
                 affairs_.Add(squeezed.Key.Start, now, squeezed.Value);
             }
             squeezed_affairs.Clear();
@@ -333,8 +332,7 @@ namespace ComponentEngine
 
             foreach (KeyValuePair<Interval<uint>, YarnData> squeezed in squeezed_actions)
             {
-                YarnData value = squeezed.Value;
-                value.active = false;
+                squeezed.Value.active = false;
                 actions_.Add(squeezed.Key.Start, now, squeezed.Value);
             }
             squeezed_actions.Clear();
@@ -380,7 +378,7 @@ namespace ComponentEngine
             {
                 foreach (KeyValuePair<Interval<uint>, YarnData> iter in result)
                 {
-                    if (iter.Value.userdata == (object)ActionBase)
+                    if (iter.Value.userdata == ActionBase)
                     {
                         if (iter.Value.active)
                         {
@@ -410,8 +408,7 @@ namespace ComponentEngine
                     {
                         if (iter.Value.active)
                         {
-                            YarnData value = iter.Value;
-                            value.active = false;
+                            iter.Value.active = false;
                             return true;
                         }
                         return false;
@@ -433,8 +430,7 @@ namespace ComponentEngine
                     {
                         if (iter.Value.active)
                         {
-                            YarnData value = iter.Value;
-                            value.active = false;
+                            iter.Value.active = false;
                             return true;
                         }
                         return false;
