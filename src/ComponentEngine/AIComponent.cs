@@ -129,7 +129,7 @@ namespace ComponentEngine
           ++this.curr_navigate_index;
           if (this.curr_navigate_index < this.navigate_points.Length)
             break;
-          this.curr_navigate_index = -100;
+          this.curr_navigate_index = FINISH_NAVIGATE_FLAG;
           DomeSceneCore.Instance.CheckCondition(EConditionType.EFinishEscort, new double[1] { this.currUnitCore.iBaseId });
           break;
         case AIMoveType.EBackToBorn:
@@ -670,7 +670,7 @@ namespace ComponentEngine
 
     public bool Navigate(float speed = -1f, float scale = 1f, int action_flag = 1)
     {
-      if (this.curr_navigate_index == -100)
+      if (this.curr_navigate_index == FINISH_NAVIGATE_FLAG)
         return false;
       if (!this.is_move_end)
         return true;
@@ -927,7 +927,7 @@ namespace ComponentEngine
         return true;
       }
       this.move_type = AIMoveType.EBackToBorn;
-      return this.TravelMove(this.backToBornPos, 0.0f, 1f, (byte) 1);
+      return this.TravelMove(this.backToBornPos, 0.0f, 1f, (byte)ACTION_FLAG.BASIC);
     }
 
     public bool ResetCd()

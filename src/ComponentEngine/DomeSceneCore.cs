@@ -356,7 +356,7 @@ namespace ComponentEngine
             else
             {
                 // Monsters with a small type below 3 never become the nearest boss.
-                if (unit.iSmallType < 3)
+                if (unit.iSmallType < (int)EMonsterType.EBoss)
                     return;
                 if (unit == nearestBoss)
                     return;
@@ -939,7 +939,7 @@ namespace ComponentEngine
                                 last_move.startPos = moveSync.startPos;
                                 last_move.needToFace = true;
                                 last_move.faceDir = moveSync.dir;
-                                last_move.actionFlag = 1;
+                                last_move.actionFlag = (byte)ACTION_FLAG.BASIC;
                                 last_move.fAnimationSpeed = 1f;
                             }
                             break;
@@ -1665,7 +1665,7 @@ namespace ComponentEngine
                 {
                     return unit.CombatPart.IsBrokenArmor;
                 }
-                if (bullet.target != BulletTarget.Enemy || unit.uType == EUnitType.EMonster && unit.iSmallType == 1)
+                if (bullet.target != BulletTarget.Enemy || unit.uType == EUnitType.EMonster && unit.iSmallType == (int)EMonsterType.EElite)
                 {
                     return unit.CombatPart.IsBrokenArmor;
                 }
@@ -1680,7 +1680,7 @@ namespace ComponentEngine
                 {
                     return true;
                 }
-                if (unit.uType == EUnitType.EMonster && unit.iSmallType == 1)
+                if (unit.uType == EUnitType.EMonster && unit.iSmallType == (int)EMonsterType.EElite)
                 {
                     return true;
                 }

@@ -205,7 +205,7 @@ namespace ComponentEngine
 
             // Monsters with small type 3 or above lose the health bar; their name is still
             // governed by isShowName.
-            if (unitType == EUnitType.EMonster && unit.iSmallType >= 3)    // 只有普通的小怪才显示名字、血量
+            if (unitType == EUnitType.EMonster && unit.iSmallType >= (int)EMonsterType.EBoss)    // 只有普通的小怪才显示名字、血量
             {
                 isShowHp = false;
             }

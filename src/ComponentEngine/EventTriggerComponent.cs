@@ -75,8 +75,8 @@ namespace ComponentEngine
         {
             if (unit.bCamp != triggerCamp)
                 return;
-            // A type of 0 means any type, and a small type of -1 means any small type.
-            if (triggerType != 0 && unit.uType != triggerType)
+            // A type of EUT_NONE means any type, and a small type of -1 means any small type.
+            if (triggerType != EUnitType.EUT_NONE && unit.uType != triggerType)
                 return;
             if (triggerSType != -1 && unit.iSmallType != triggerSType)
                 return;

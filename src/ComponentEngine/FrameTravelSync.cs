@@ -13,7 +13,7 @@ namespace ComponentEngine
         public Vector3 faceDir;             //到达后的朝向
         public float fSpeed;
         public float fAnimationSpeed = 1f;
-        public byte actionFlag = 1;
+        public byte actionFlag = (byte)ACTION_FLAG.BASIC;
         public bool needToFace;
         public bool isLocalPlayer;
         public bool isAiControl;

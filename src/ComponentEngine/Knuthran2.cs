@@ -65,7 +65,7 @@ namespace ComponentEngine
 
         double knuthran2_get_double()
         {
-            return knuthran2_get() / 2147483647.0;
+            return knuthran2_get() / (double)MM;
         }
 
         void knuthran2_set(uint s)

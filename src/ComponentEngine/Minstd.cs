@@ -38,7 +38,7 @@ namespace ComponentEngine
 
 		double minstd_get_double()
 		{
-			return minstd_get() / 2147483647.0;
+			return minstd_get() / (double)M;
 		}
 
 		void minstd_set(uint s)

@@ -45,7 +45,7 @@ namespace ComponentEngine
         /// <summary>
         /// 1 is a run, 2 a sprint and 3 a move after an attack.
         /// </summary>
-        public byte actionFlag = 1; //1)跑步 .... 2)屁跑(冲刺) ...... 3)烂鞋(攻击后移动)
+        public byte actionFlag = (byte)ACTION_FLAG.BASIC; //1)跑步 .... 2)屁跑(冲刺) ...... 3)烂鞋(攻击后移动)
 
         public TravelAction(DomeUnitCore actor, FrameTravelSync data)
         {
