@@ -120,7 +120,7 @@ public class MilitaryBornSync : BornSync
                 MySceneManager.sceneCore.unitDisplayManager.SetViewer(character.transform);
 
                 /* 人物脚底特效 */
-                VisualManager.Instance.PlaySpecialEffectBundle(MySceneManager.sceneCore.unitDisplayManager.Trans, "tijiwu", null, "Root", -1);
+                VisualManager.Instance.PlaySpecialEffectBundle(MySceneManager.sceneCore.unitDisplayManager.Viewer, "tijiwu", null, "Root", -1);
 
                 DomeSceneCore.fightManager.Actors.AddLast(unit);
 
@@ -192,11 +192,11 @@ public class MilitaryBornSync : BornSync
 
             // Units without a controller play the effect at scale 1, since RealScale only applies
             // to controller-driven units.
-            VisualManager.Instance.PlayEffectBundle(unit.Transform, unit.Action.Bones, unit.iBlindVisual, VisualType.EOther, unit.Controller != null ? unit.RealScale : 1); 
+            VisualManager.Instance.PlayEffectBundle(unit.Transform, unit.Action.Bones, unit.blindVisual, VisualType.EOther, unit.Controller != null ? unit.RealScale : 1); 
             /* 出生表现 */
             if (IsNewBorn)
             {
-                VisualManager.Instance.PlayEffectBundle(unit.Transform, unit.Action.Bones, unit.iBornVisual, VisualType.EOther, unit.Controller != null ? unit.RealScale : 1);
+                VisualManager.Instance.PlayEffectBundle(unit.Transform, unit.Action.Bones, unit.bornVisual, VisualType.EOther, unit.Controller != null ? unit.RealScale : 1);
             }
 
             /* 死亡状态 */
@@ -315,12 +315,12 @@ public class MilitaryBornSync : BornSync
         unit.strSkinTex = data.strSkinTex;
 
         //表现特效相关
-        unit.iBlindVisual = Control.skillManager.GetVisualEffect(data.iBlindVisual);
+        unit.blindVisual = Control.skillManager.GetVisualEffect(data.iBlindVisual);
         unit.iBornAction = data.iBornAction;
-        unit.iBornVisual = Control.skillManager.GetVisualEffect(data.iBornVisual);
-        unit.iHitVisual = Control.skillManager.GetVisualEffect(data.iHitVisual);
-        unit.iNormalDeathVisual = Control.skillManager.GetVisualEffect(data.iNormalDeathVisual);
-        unit.iCritDeathVisual = Control.skillManager.GetVisualEffect(data.iCritDeathVisual);
+        unit.bornVisual = Control.skillManager.GetVisualEffect(data.iBornVisual);
+        unit.hitVisual = Control.skillManager.GetVisualEffect(data.iHitVisual);
+        unit.normalDeathVisual = Control.skillManager.GetVisualEffect(data.iNormalDeathVisual);
+        unit.critDeathVisual = Control.skillManager.GetVisualEffect(data.iCritDeathVisual);
         
         unit.patrols = data.patrols;
         unit.strWeaponFlag = data.strWeaponFlag;

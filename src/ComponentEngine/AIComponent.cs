@@ -562,11 +562,11 @@ namespace ComponentEngine
       return false;
     }
 
-    public bool CheckTargetMonsterType(int pro = -1)
+    public bool CheckTargetMonsterType(int small_type = -1)
     {
       if (this.currTargetUnit == null)
         return false;
-      if (this.currTargetUnit.iSmallType == pro)
+      if (this.currTargetUnit.iSmallType == small_type)
         return true;
       return false;
     }
@@ -676,9 +676,9 @@ namespace ComponentEngine
         return true;
       if (this.navigate_points == null || this.navigate_points.Length < 1 || this.curr_navigate_index >= this.navigate_points.Length)
         return false;
-      Vector3 dis = this.navigate_points[this.curr_navigate_index];
+      Vector3 goal = this.navigate_points[this.curr_navigate_index];
       this.move_type = AIMoveType.ENavigate;
-      return this.TravelMove(dis, speed, scale, (byte) action_flag);
+      return this.TravelMove(goal, speed, scale, (byte) action_flag);
     }
 
     /// <summary>
@@ -712,9 +712,9 @@ namespace ComponentEngine
       // The goal sits slightly inside reach: reach radius minus the smaller of 20% and 1. A reach
       // of 3 aims at 2.4 and a reach of 10 at 9. With a minimum range in use, the goal is at min
       // range plus the target's scale.
-      Vector3 dis = this.currTargetUnit.AroundPos.GetPos(this.currUnitCore, checkMinRange ? this.fMinSkillRange + this.currTargetUnit.RealScale : (float) (reachRadius - (double) Mathf.Min((float) reachRadius * 0.2f, 1f)));
+      Vector3 goal = this.currTargetUnit.AroundPos.GetPos(this.currUnitCore, checkMinRange ? this.fMinSkillRange + this.currTargetUnit.RealScale : (float) (reachRadius - (double) Mathf.Min((float) reachRadius * 0.2f, 1f)));
       this.move_type = AIMoveType.EPurse;
-      return this.TravelMove(dis, speed, scale, (byte) action_flag);
+      return this.TravelMove(goal, speed, scale, (byte) action_flag);
     }
 
     /// <summary>
@@ -733,9 +733,9 @@ namespace ComponentEngine
       Vector3 offset = this.currUnitCore.Position.CurrPosition - this.masterScript.Position.CurrPosition;
       if ((double) offset.sqrMagnitude < radius * radius)
         return true;
-      Vector3 dis = this.masterScript.Position.CurrPosition + offset.normalized * (float) radius;
+      Vector3 goal = this.masterScript.Position.CurrPosition + offset.normalized * (float) radius;
       this.move_type = AIMoveType.EFollow;
-      return this.TravelMove(dis, speed, scale, (byte) action_flag);
+      return this.TravelMove(goal, speed, scale, (byte) action_flag);
     }
 
     public bool FollowOrder(double radius = 10.0)
@@ -1015,13 +1015,13 @@ namespace ComponentEngine
     /// units, is_move_end becomes false once the action attaches, and later calls return early
     /// until FinishMove sets it back.
     /// </summary>
-    private bool TravelMove(Vector3 dis, float speed, float scale, byte action_flag)
+    private bool TravelMove(Vector3 goal, float speed, float scale, byte action_flag)
     {
       // A local player outside a local instance is moved through the normal input path instead of
       // a TravelAction. In that case is_move_end is left unchanged.
       if (this.localPlayer && !DomeSceneCore.Instance.IsLocalFuben)
       {
-        DomeSceneCore.Instance.ReceiveMoveInput(this.currUnitCore.Position.CurrPosition, dis, EMoveType.EWaypoint, true);
+        DomeSceneCore.Instance.ReceiveMoveInput(this.currUnitCore.Position.CurrPosition, goal, EMoveType.EWaypoint, true);
         return false;
       }
       TravelAction travelAction = new TravelAction(this.currUnitCore);
@@ -1033,14 +1033,14 @@ namespace ComponentEngine
       // A speed of zero or less falls back to the unit's move speed scaled by 0.001.
       if (travelAction.fSpeed <= 0f)
         travelAction.fSpeed = this.Entity.CombatPart.fMoveSpeed * 0.001f;
-      travelAction.goalPos = dis;
+      travelAction.goalPos = goal;
       travelAction.CheckTravelTime();
       if (this.currUnitCore.AttachAction(travelAction, travelAction.iBeginFrameno, travelAction.iExpectedFrameno))
         this.is_move_end = false;
       return false;
     }
 
-    public void UnitDied(DomeUnitCore unit, DomeSceneCore unitManager)
+    public void UnitDied(DomeUnitCore unit, DomeSceneCore scene)
     {
       if (unit == null)
         return;
@@ -1065,7 +1065,7 @@ namespace ComponentEngine
         this.UnitRemoved(unit, DomeSceneCore.Instance);
     }
 
-    public void UnitRemoved(DomeUnitCore unit, DomeSceneCore unitManager)
+    public void UnitRemoved(DomeUnitCore unit, DomeSceneCore scene)
     {
       if (unit == null)
         return;
@@ -1097,7 +1097,7 @@ namespace ComponentEngine
       this.currTargetUnit = null;
     }
 
-    public void UnitAdded(DomeUnitCore unit, DomeSceneCore unitManager)
+    public void UnitAdded(DomeUnitCore unit, DomeSceneCore scene)
     {
       if (!this.IsInAlertRange(unit))
         return;
@@ -1162,7 +1162,7 @@ namespace ComponentEngine
     /// <summary>
     /// A revived unit is re-added only if it is in alert and chase range at that moment.
     /// </summary>
-    public void UnitRelive(DomeUnitCore unit, DomeSceneCore unitManager)
+    public void UnitRelive(DomeUnitCore unit, DomeSceneCore scene)
     {
       this.UnitAdded(unit, DomeSceneCore.Instance);
     }

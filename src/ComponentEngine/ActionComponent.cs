@@ -807,9 +807,9 @@ namespace ComponentEngine
             beginHide = false;
             if (death.iSmallType == 1)
             {
-                if (unit.iCritDeathVisual != null)
+                if (unit.critDeathVisual != null)
                 {
-                    VisualManager.Instance.PlayEffectBundle(transform, bones, unit.iCritDeathVisual, VisualType.EAction,unit.RealScale);
+                    VisualManager.Instance.PlayEffectBundle(transform, bones, unit.critDeathVisual, VisualType.EAction,unit.RealScale);
                     if (unit.uType != EUnitType.EPlayer)
                     {
                         DomeSceneCore.Instance.RemoveUnitImmediate(Entity.iRealId);
@@ -825,9 +825,9 @@ namespace ComponentEngine
             }
             else
             {
-                if (unit.iNormalDeathVisual != null)
+                if (unit.normalDeathVisual != null)
                 {
-                    VisualManager.Instance.PlayEffectBundle(transform, bones, unit.iNormalDeathVisual, VisualType.EAction,unit.RealScale);
+                    VisualManager.Instance.PlayEffectBundle(transform, bones, unit.normalDeathVisual, VisualType.EAction,unit.RealScale);
                 }
                 death_animation = "siwang1";
             }
@@ -1373,9 +1373,9 @@ namespace ComponentEngine
                 materials[i].SetColor("_RimColor", flash_color);
             }
             flash_time = Time.time;
-            if (unit.iHitVisual != null)
+            if (unit.hitVisual != null)
             {
-                VisualManager.Instance.PlayEffectBundle(transform, bones, unit.iHitVisual, VisualType.EHit, unit.RealScale);
+                VisualManager.Instance.PlayEffectBundle(transform, bones, unit.hitVisual, VisualType.EHit, unit.RealScale);
             }
             if (hit == null) return;
 
@@ -1914,17 +1914,17 @@ namespace ComponentEngine
             }
             else
             {
-                float playerHeight = 0;
+                float groundOffset = 0;
                 ray.origin = transform.position;
                 ray.direction = -Vector3.up;
                 RaycastHit hitInfo;
                 if (Physics.Raycast(ray, out hitInfo))
                 {
-                    playerHeight = hitInfo.point.y - transform.position.y;
+                    groundOffset = hitInfo.point.y - transform.position.y;
                 }
-                shadow.transform.localPosition = new Vector3(0, 0.056f + playerHeight, 0);
+                shadow.transform.localPosition = new Vector3(0, 0.056f + groundOffset, 0);
                 Color c = shadowRender.material.GetColor("_TintColor");
-                c.a = SHADOW_ALPHA - Mathf.Abs(playerHeight) / 5;
+                c.a = SHADOW_ALPHA - Mathf.Abs(groundOffset) / 5;
                 c.a = Mathf.Clamp(c.a, 0, SHADOW_ALPHA);
                 shadowRender.material.SetColor("_TintColor", c);
             }

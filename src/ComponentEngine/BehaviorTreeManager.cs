@@ -59,14 +59,14 @@ namespace ComponentEngine
 				{
 					try
 					{
-						string[] itr = input.Split('|');
-						if (interfaceTable.ContainsKey(itr[0]))
+						string[] fields = input.Split('|');
+						if (interfaceTable.ContainsKey(fields[0]))
 							continue;
 
-						int iParamLen = int.Parse(itr[1]);
-						interfaceTable.Add(itr[0], int.Parse(itr[2]));
-						paramTable.Add(itr[0], iParamLen);
-						itr = null;
+						int iParamLen = int.Parse(fields[1]);
+						interfaceTable.Add(fields[0], int.Parse(fields[2]));
+						paramTable.Add(fields[0], iParamLen);
+						fields = null;
 					}
 					catch (Exception e)
 					{
@@ -153,9 +153,9 @@ namespace ComponentEngine
                 int id = int.Parse(element.GetAttribute("id"));
                 EBehaviorNodeType type = GetType(element.GetAttribute("type"));
                 int weight = 0;
-                string itr = element.GetAttribute("weight");
-                if (itr != null && itr != string.Empty)
-                    weight = int.Parse(itr);
+                string weightText = element.GetAttribute("weight");
+                if (weightText != null && weightText != string.Empty)
+                    weight = int.Parse(weightText);
 
                 BTNode child = new BTNode();
                 child.id = id;
@@ -189,7 +189,7 @@ namespace ComponentEngine
                 else
                     ReadXmlNode(child, node.ChildNodes, ref temp_id);
 
-                itr = null;
+                weightText = null;
             }
 
             return iTotalWeight;

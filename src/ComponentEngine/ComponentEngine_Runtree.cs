@@ -72,7 +72,7 @@ namespace ComponentEngine
             {
                 // Shuffles the shared child list in place, so the new order persists into the next
                 // run.
-                InterruptNode(nodes);//每次随机重排子节点
+                ShuffleNodes(nodes);//每次随机重排子节点
 
                 foreach (BTNode child in nodes)
                 {
@@ -112,7 +112,7 @@ namespace ComponentEngine
             }
             else if (node.type == EBehaviorNodeType.SequenceRandom)//随机
             {
-                InterruptNode(nodes);//每次随机重排子节点
+                ShuffleNodes(nodes);//每次随机重排子节点
 
                 foreach (BTNode child in nodes)
                 {
@@ -158,16 +158,16 @@ namespace ComponentEngine
                     all[i] = ProcessChild(obj, nodes[i], ref nextNodesToDo, ref nextColdNode);
                 }
 
-                int iTotalRate = 0;
+                int iSuccessCount = 0;
                 for (int i = 0; i < all.Length; i++)
                 {
                     if (all[i] == true)
-                        ++iTotalRate;
+                        ++iSuccessCount;
                 }
 
                 // Here node.weight is the minimum number of children that must succeed. Example:
                 // with weight 2 and 3 children, 2 successes return true.
-                if (iTotalRate >= node.weight)
+                if (iSuccessCount >= node.weight)
                 {
                     return true;
                 }
@@ -243,7 +243,7 @@ namespace ComponentEngine
         /// Does five random swaps of adjacent children. Range(0, Count-1) picks any pair, and
         /// with 2 children only index 0 is possible.
         /// </summary>
-        private void InterruptNode(List<BTNode> nodes)
+        private void ShuffleNodes(List<BTNode> nodes)
         {
             if (nodes.Count < 2)
                 return;

@@ -494,21 +494,21 @@ namespace ComponentEngine
         {
             if (unit == null)
                 return;
-            DomeUnitCore csc = (DomeUnitCore)unit;
-            if (csc == null)
+            DomeUnitCore unitCore = (DomeUnitCore)unit;
+            if (unitCore == null)
                 return;
-            csc.BaseGameObject.SetActive(false);
-            if (csc.Draw)
-                csc.Draw.IsDeath = true;
-            if (!unitToDel.ContainsKey(csc))
+            unitCore.BaseGameObject.SetActive(false);
+            if (unitCore.Draw)
+                unitCore.Draw.IsDeath = true;
+            if (!unitToDel.ContainsKey(unitCore))
             {
                 // Stores the time the destroy countdown starts. In ESceneType.EScene it is
                 // backdated by DIE_TO_DESTROY, so the next FixedUpdate already finds it due. The
                 // immediate path stores -1, which the next FixedUpdate takes as due at once.
-                unitToDel.Add(csc, immediate ? -1 : Time.time + ((eSceneType == ESceneType.EScene) ? -DIE_TO_DESTROY : 0.0f));
+                unitToDel.Add(unitCore, immediate ? -1 : Time.time + ((eSceneType == ESceneType.EScene) ? -DIE_TO_DESTROY : 0.0f));
                 if (unitRemoveDelegate != null)
                 {
-                    unitRemoveDelegate(csc.iRealId);
+                    unitRemoveDelegate(unitCore.iRealId);
                 }
             }
 
@@ -518,11 +518,11 @@ namespace ComponentEngine
             {
                 foreach (DomeComponent c in unitRemovedEvent)
                 {
-                    (c as DomeUnitRemovedEvent).UnitRemoved(csc, this);
+                    (c as DomeUnitRemovedEvent).UnitRemoved(unitCore, this);
                 }
             }
-            fightManager.Actors.Remove(csc);
-            ModifyNearestBoss(csc, true);
+            fightManager.Actors.Remove(unitCore);
+            ModifyNearestBoss(unitCore, true);
         }
 
         private void RemoveUnitLink(DomeComponentManager unit)
@@ -986,8 +986,8 @@ namespace ComponentEngine
         /// </summary>
         void HandleRoleMoveAndAttackSync(DomeUnitCore unitCore, FrameTravelSync last_move, FrameAttackSync last_attack)
         {
-            bool HadDoneMove = false;
-            bool HadDoneAttack = false;
+            bool doMove = false;
+            bool doAttack = false;
             if (last_attack != null)
             {
                 last_attack.ComputeEndFrameo(unitCore);
@@ -1002,25 +1002,25 @@ namespace ComponentEngine
                             ComponentUtils.GetTerrainPos(ref last_move.goalPos, unitCore.RealScale);
                             unitCore.SetPosition(last_move.goalPos, last_move.faceDir);
                         }
-                        HadDoneAttack = true;
+                        doAttack = true;
                     }
                     else
                     {
                         unitCore.AddAttackCache(last_attack);
-                        HadDoneMove = true;
+                        doMove = true;
                     }
                 }
                 else
                 {
-                    HadDoneAttack = true;
+                    doAttack = true;
                 }
             }
             else if (last_move != null)
             {
-                HadDoneMove = true;
+                doMove = true;
             }
 
-            if (HadDoneMove)
+            if (doMove)
             {
                 //当前位置
                 Vector3 ground = last_move.startPos - unitCore.Position.CurrPosition;
@@ -1051,7 +1051,7 @@ namespace ComponentEngine
                 last_move.iBeginFrameo = (uint)iCurrSelfFrameNumber;
                 HandleFrameSync(unitCore, last_move);
             }
-            else if (HadDoneAttack)
+            else if (doAttack)
             {
                 // The attack still plays if its end frame is no more than RECTIFY_FRAMEO frames in
                 // the past. Otherwise it is cached.
@@ -1259,20 +1259,20 @@ namespace ComponentEngine
 
         }
 
-        public void SetSceneBlockModel(int refid, GameObject ob, EEventStatus state, int activeFrame)
+        public void SetSceneBlockModel(int eventId, GameObject model, EEventStatus state, int activeFrame)
         {
-            if (sceneWallData.ContainsKey(refid))
+            if (sceneWallData.ContainsKey(eventId))
             {
-                sceneWallData[refid].SetModel(ob);
-                sceneWallData[refid].SetStatus(state, activeFrame);
+                sceneWallData[eventId].SetModel(model);
+                sceneWallData[eventId].SetStatus(state, activeFrame);
             }
         }
 
-        public void SetSceneEventModel(int refid, GameObject ob)
+        public void SetSceneEventModel(int eventId, GameObject model)
         {
-            if (sceneEventState.ContainsKey(refid))
+            if (sceneEventState.ContainsKey(eventId))
             {
-                sceneEventState[refid].SetModel(ob.transform);
+                sceneEventState[eventId].SetModel(model.transform);
             }
         }
 
@@ -1458,8 +1458,8 @@ namespace ComponentEngine
                     // A move clears the local player's queued attacks.
                     localPlayerUnit.AttackQueue.Clear();
                 }
-                FrameMoveSync remoteInput = new FrameMoveSync(LocalPlayerId, (uint)this.iCurrSelfFrameNumber, currInput.startMovePos, currInput.goalPos, currInput.iMoveType);
-                if (localPlayerUnit.DoAction(remoteInput, this))
+                FrameMoveSync moveSync = new FrameMoveSync(LocalPlayerId, (uint)this.iCurrSelfFrameNumber, currInput.startMovePos, currInput.goalPos, currInput.iMoveType);
+                if (localPlayerUnit.DoAction(moveSync, this))
                 {
                     localPlayerMove = currInput;
                     InputCache.Enqueue(currInput);

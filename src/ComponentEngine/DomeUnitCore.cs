@@ -58,11 +58,11 @@ namespace ComponentEngine
         public int iDropExp;
         public int iBornAction;
 
-        public VisualEffect iHitVisual;         //受击表现
-        public VisualEffect iNormalDeathVisual; //死亡表现
-        public VisualEffect iCritDeathVisual;   //暴击死亡表现
-        public VisualEffect iBornVisual;        //出生表现
-        public VisualEffect iBlindVisual;       //绑定表现
+        public VisualEffect hitVisual;         //受击表现
+        public VisualEffect normalDeathVisual; //死亡表现
+        public VisualEffect critDeathVisual;   //暴击死亡表现
+        public VisualEffect bornVisual;        //出生表现
+        public VisualEffect blindVisual;       //绑定表现
 
         public bool IsDead;
         public bool IsInSafeZone;

@@ -132,9 +132,9 @@ namespace ComponentEngine
 
             if (titles != null)
             {
-                foreach (Title tmpIcon in titles)
+                foreach (Title title in titles)
                 {
-                    tmpIcon.Free();
+                    title.Free();
                 }
             }
 
@@ -397,9 +397,9 @@ namespace ComponentEngine
         {
             if (titles != null && titles.Length > 0)
             {
-                foreach (Title tmp in titles)
+                foreach (Title title in titles)
                 {
-                    tmp.Free();
+                    title.Free();
                 }
                 titles = null;
             }
@@ -520,7 +520,7 @@ namespace ComponentEngine
             }
             // Visibility is checked before any layout, so off-screen units skip all rect math as
             // well as drawing.
-            IsHeadVisibleToCamera();
+            UpdateHeadVisibleToCamera();
             if (!isHeadVisibleToCamera)
                 return;
             ModifyNameRect();
@@ -552,13 +552,13 @@ namespace ComponentEngine
                 return false;
             }
 
-            Vector3 viewportLowerLeft = camera.WorldToViewportPoint(position);
+            Vector3 viewportPoint = camera.WorldToViewportPoint(position);
 
             // z > 0 rejects points behind the camera; the strict 0..1 bounds also hide anchors
             // exactly on the screen edge.
-            if (viewportLowerLeft.z > 0.0f &&
-                viewportLowerLeft.x > 0.0f && viewportLowerLeft.x < 1.0f &&
-                viewportLowerLeft.y > 0.0f && viewportLowerLeft.y < 1.0f)
+            if (viewportPoint.z > 0.0f &&
+                viewportPoint.x > 0.0f && viewportPoint.x < 1.0f &&
+                viewportPoint.y > 0.0f && viewportPoint.y < 1.0f)
             {
                 return true;
             }
@@ -574,7 +574,7 @@ namespace ComponentEngine
         }
 
 
-        private void IsHeadVisibleToCamera()
+        private void UpdateHeadVisibleToCamera()
         {
             isHeadVisibleToCamera = false;
             // The local player's labels are always shown, even off-screen or with InUiShowDis off.
@@ -844,16 +844,16 @@ namespace ComponentEngine
                 if (tex != null && tex.Length > 0)
                 {
                     GUI.BeginGroup(rect);
-                    Rect rect2 = new Rect(0f, 0f, 0f, rect.height);
+                    Rect iconRect = new Rect(0f, 0f, 0f, rect.height);
                     for (int j = 0; j < tex.Length; j++)
                     {
                         if (tex[j] == null)
                         {
                             continue;
                         }
-                        rect2.width = tex[j].width * ComponentUtils.imageScaleX;
-                        GUI.DrawTexture(rect2, tex[j]);
-                        rect2.x += rect2.width;
+                        iconRect.width = tex[j].width * ComponentUtils.imageScaleX;
+                        GUI.DrawTexture(iconRect, tex[j]);
+                        iconRect.x += iconRect.width;
 
                     }
                     GUI.EndGroup();

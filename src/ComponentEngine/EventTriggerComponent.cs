@@ -16,7 +16,7 @@ namespace ComponentEngine
         private float triggerRadius;
         private EUnitType triggerType;
         private byte triggerCamp;
-        private EventCore unitCore;
+        private EventCore eventCore;
         public EventTriggerComponent()
         {
         }
@@ -62,7 +62,7 @@ namespace ComponentEngine
 
         public override void Activated()
         {
-            unitCore = (EventCore)Entity;
+            eventCore = (EventCore)Entity;
             DomeComponentMeta.RegistryObject(this);
         }
 
@@ -98,7 +98,7 @@ namespace ComponentEngine
             }
         }
 
-        public void UnitRemoved(DomeUnitCore unit, DomeSceneCore unitManager)
+        public void UnitRemoved(DomeUnitCore unit, DomeSceneCore scene)
         {
             if (unit == null)
             {
@@ -107,12 +107,12 @@ namespace ComponentEngine
             RemoveUnit(unit);
         }
 
-        public void UnitAdded(DomeUnitCore unit, DomeSceneCore unitManager)
+        public void UnitAdded(DomeUnitCore unit, DomeSceneCore scene)
         {
             AddUnit(unit);
         }
 
-        public void UnitDied(DomeUnitCore unit, DomeSceneCore unitManager)
+        public void UnitDied(DomeUnitCore unit, DomeSceneCore scene)
         {
             if (unit == null)
             {
@@ -123,24 +123,24 @@ namespace ComponentEngine
 
         public void FixedUpdated(DomeSceneCore scene)
         {
-            if (unitCore.Transform == null || unitCore.iState != EEventStatus.EActive)
+            if (eventCore.Transform == null || eventCore.iState != EEventStatus.EActive)
                 return;
-            Vector3 unitPos = unitCore.Transform.position;
+            Vector3 eventPos = eventCore.Transform.position;
 
-            Vector3 vTmp;
+            Vector3 offset;
             foreach (KeyValuePair<DomeUnitCore, GameObject> unit in Trigger)
             {
                 if (unit.Value == null)
                     continue;
-                vTmp = unitPos - unit.Value.transform.position;
+                offset = eventPos - unit.Value.transform.position;
                 // Distance is measured on the horizontal plane only, so height differences are
                 // ignored.
-                vTmp.y = 0;
-                if (vTmp.sqrMagnitude <= triggerRadius * triggerRadius)
+                offset.y = 0;
+                if (offset.sqrMagnitude <= triggerRadius * triggerRadius)
                 {
                     // Fires once per fixed step at most, however many units are in range, and
                     // keeps firing while a unit stays in range and the event is active.
-                    unitCore.Trigger();
+                    eventCore.Trigger();
                     break;
                 }
             }

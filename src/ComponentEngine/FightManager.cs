@@ -187,30 +187,30 @@ namespace ComponentEngine
 
         static double Variable(string name, DomeUnitCore attacker, DomeUnitCore target, int extra)
         {
-            CombatPartComponent a = attacker != null ? attacker.CombatPart : null;
-            CombatPartComponent t = target != null ? target.CombatPart : null;
+            CombatPartComponent attackerPart = attacker != null ? attacker.CombatPart : null;
+            CombatPartComponent targetPart = target != null ? target.CombatPart : null;
             switch (name.ToLower())
             {
                 case "atk":
-                    return a == null ? 0 : UnityEngine.Random.Range(a.iMinAttack, Mathf.Max(a.iMinAttack, a.iMaxAttack) + 1);
+                    return attackerPart == null ? 0 : UnityEngine.Random.Range(attackerPart.iMinAttack, Mathf.Max(attackerPart.iMinAttack, attackerPart.iMaxAttack) + 1);
                 case "minatk":
-                    return a == null ? 0 : a.iMinAttack;
+                    return attackerPart == null ? 0 : attackerPart.iMinAttack;
                 case "maxatk":
-                    return a == null ? 0 : a.iMaxAttack;
+                    return attackerPart == null ? 0 : attackerPart.iMaxAttack;
                 case "magic":
-                    return a == null ? 0 : a.iMagic;
+                    return attackerPart == null ? 0 : attackerPart.iMagic;
                 case "hp":
-                    return t == null ? 0 : t.iCurrHp;
+                    return targetPart == null ? 0 : targetPart.iCurrHp;
                 case "maxhp":
-                    return t == null ? 0 : t.iMaxHp;
+                    return targetPart == null ? 0 : targetPart.iMaxHp;
                 case "energy":
-                    return t == null ? 0 : t.iCurrEnergy;
+                    return targetPart == null ? 0 : targetPart.iCurrEnergy;
                 case "maxenergy":
-                    return t == null ? 0 : t.iMaxEnergy;
+                    return targetPart == null ? 0 : targetPart.iMaxEnergy;
                 case "def":
-                    return t == null ? 0 : t.iDefense;
+                    return targetPart == null ? 0 : targetPart.iDefense;
                 case "armor":
-                    return t == null ? 0 : t.iCurrArmor;
+                    return targetPart == null ? 0 : targetPart.iCurrArmor;
                 case "extra":
                     return extra;
             }

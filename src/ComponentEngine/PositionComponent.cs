@@ -468,17 +468,17 @@ namespace ComponentEngine
 		/// </summary>
 		public static bool FindNavPath(Vector3 start, Vector3 target, out Vector3[] points)
 		{
-			Vector3 tempTree = start;
-			ComponentUtils.GetTerrainPos(ref tempTree);
+			Vector3 groundPos = start;
+			ComponentUtils.GetTerrainPos(ref groundPos);
 			NavMeshHit startH;
-			if(!NavMesh.SamplePosition(tempTree, out startH, 5f, NavMesh.AllAreas))
-			    NavMesh.FindClosestEdge(tempTree, out startH, NavMesh.AllAreas);
+			if(!NavMesh.SamplePosition(groundPos, out startH, 5f, NavMesh.AllAreas))
+			    NavMesh.FindClosestEdge(groundPos, out startH, NavMesh.AllAreas);
 			
-			tempTree = target;
-			ComponentUtils.GetTerrainPos(ref tempTree);
+			groundPos = target;
+			ComponentUtils.GetTerrainPos(ref groundPos);
 			NavMeshHit targetH;
-			if(!NavMesh.SamplePosition(tempTree, out targetH, 10f, NavMesh.AllAreas))
-			    NavMesh.FindClosestEdge(tempTree, out targetH, NavMesh.AllAreas);
+			if(!NavMesh.SamplePosition(groundPos, out targetH, 10f, NavMesh.AllAreas))
+			    NavMesh.FindClosestEdge(groundPos, out targetH, NavMesh.AllAreas);
 			
 			NavMeshPath path = new NavMeshPath();
 			if(!float.IsInfinity(targetH.position.x) && !float.IsInfinity(targetH.position.y)

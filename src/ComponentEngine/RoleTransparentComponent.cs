@@ -70,7 +70,7 @@ namespace ComponentEngine
         /// <summary>
         /// Target alpha of the current or pending fade, 0 to 1.
         /// </summary>
-        private float fValue = 1f;
+        private float fTargetAlpha = 1f;
 
         private bool isDestroyAfterHide = false;
 
@@ -136,15 +136,15 @@ namespace ComponentEngine
                 case STATE_HIDE:
                     // Already hidden: a higher target fades back up, a lower one fades further
                     // down, an equal one only triggers destroy-after-hide.
-                    if (value > fValue)
+                    if (value > fTargetAlpha)
                     {
-                        fValue = value;
+                        fTargetAlpha = value;
 
                         state = STATE_EMERGING;
                     }
-                    else if (value < fValue)
+                    else if (value < fTargetAlpha)
                     {
-                        fValue = value;
+                        fTargetAlpha = value;
 
                         state = STATE_HIDING;
                     }
@@ -156,7 +156,7 @@ namespace ComponentEngine
                     break;
                 
                 case STATE_HIDING:
-                    fValue = value;
+                    fTargetAlpha = value;
                     if (isNeedFade)
                         return;
 
@@ -164,7 +164,7 @@ namespace ComponentEngine
                     break;
 
                 case STATE_EMERGE:
-                    fValue = value;
+                    fTargetAlpha = value;
                     if (isNeedFade)
                     {
                         // Before fading out, swap non-listed shaders to a transparent one and
@@ -205,7 +205,7 @@ namespace ComponentEngine
                     break;
 
                 case STATE_EMERGING:
-                    fValue = value;
+                    fTargetAlpha = value;
                     if (isNeedFade)
                     {
                         state = STATE_HIDING;
@@ -230,7 +230,7 @@ namespace ComponentEngine
             switch (state)
             {
                 case STATE_HIDE:
-                    fValue = value;
+                    fTargetAlpha = value;
                     if (isNeedFade)
                     {
                         // Fade-in from hidden starts at alpha 0, with renderers re-enabled and
@@ -267,7 +267,7 @@ namespace ComponentEngine
                     break;
 
                 case STATE_HIDING:
-                    fValue = value;
+                    fTargetAlpha = value;
                     if (isNeedFade)
                     {
                         state = STATE_EMERGING;
@@ -280,10 +280,10 @@ namespace ComponentEngine
 
                 case STATE_EMERGE:
                     // Already visible at or above the requested alpha: nothing to do.
-                    if (fValue >= value)
+                    if (fTargetAlpha >= value)
                         break;
 
-                    fValue = value;
+                    fTargetAlpha = value;
                     if (isNeedFade)
                     {
                         for (int i = 0; i < allRenderers.Count; i++)
@@ -311,7 +311,7 @@ namespace ComponentEngine
                     break;
 
                 case STATE_EMERGING:
-                    fValue = value;
+                    fTargetAlpha = value;
                     if (isNeedFade)
                         return;
 
@@ -340,7 +340,7 @@ namespace ComponentEngine
             if (isHide)
             {
                 // Fully hidden disables renderers rather than writing alpha 0.
-                if (fValue == 0)
+                if (fTargetAlpha == 0)
                 {
                     foreach (var obj in allRenderers)
                     {
@@ -374,7 +374,7 @@ namespace ComponentEngine
                             }
 
                             oldColors[i][j] = allRenderers[i].materials[j].GetColor(colorProperty[i][j]);
-                            oldColors[i][j].a = fValue;
+                            oldColors[i][j].a = fTargetAlpha;
                             allRenderers[i].materials[j].SetColor(colorProperty[i][j], oldColors[i][j]);
                         }
                     }
@@ -400,7 +400,7 @@ namespace ComponentEngine
                             }
 
                             oldColors[i][j] = allRenderers[i].materials[j].GetColor(colorProperty[i][j]);
-                            oldColors[i][j].a = fValue;
+                            oldColors[i][j].a = fTargetAlpha;
                             allRenderers[i].materials[j].SetColor(colorProperty[i][j], oldColors[i][j]);
                         }
                     }
@@ -416,7 +416,7 @@ namespace ComponentEngine
                 state = STATE_EMERGE;
                 // Original shaders are restored only when fully visible; partial alpha keeps or
                 // takes the transparent shader.
-                if (fValue == 1)
+                if (fTargetAlpha == 1)
                 {
                     for (int i = 0; i < allRenderers.Count; i++)
                     {
@@ -432,13 +432,13 @@ namespace ComponentEngine
                         {
                             // Alpha is capped at the material's original alpha so a fade never
                             // brightens beyond it.
-                            if (fValue > defaultColorA[i][j])
+                            if (fTargetAlpha > defaultColorA[i][j])
                             {
                                 oldColors[i][j].a = defaultColorA[i][j];
                             }
                             else
                             {
-                                oldColors[i][j].a = fValue;
+                                oldColors[i][j].a = fTargetAlpha;
                             }
                             allRenderers[i].materials[j].SetColor(colorProperty[i][j], oldColors[i][j]);
                             if (needChangeShader[i][j])
@@ -467,13 +467,13 @@ namespace ComponentEngine
                                 allRenderers[i].materials[j].shader = Shader.Find("TalraLia/Unlit/Transparent(color)");
                             }
 
-                            if (fValue > defaultColorA[i][j])
+                            if (fTargetAlpha > defaultColorA[i][j])
                             {
                                 oldColors[i][j].a = defaultColorA[i][j];
                             }
                             else
                             {
-                                oldColors[i][j].a = fValue;
+                                oldColors[i][j].a = fTargetAlpha;
                             }
                             allRenderers[i].materials[j].SetColor(colorProperty[i][j], oldColors[i][j]);
                         }
@@ -574,7 +574,7 @@ namespace ComponentEngine
                                 oldColors[i][j].a += Time.deltaTime * FADE_SPEED;
                                 // A material stops once it reaches its original or target alpha;
                                 // the state completes only when none are still changing.
-                                if (oldColors[i][j].a >= defaultColorA[i][j] || oldColors[i][j].a > fValue)
+                                if (oldColors[i][j].a >= defaultColorA[i][j] || oldColors[i][j].a > fTargetAlpha)
                                     continue;
 
                                 isComplete = false;
@@ -600,7 +600,7 @@ namespace ComponentEngine
                                 oldColors[i][j].a -= Time.deltaTime * FADE_SPEED;
                                 // Stops writing once below the target; the final value is applied
                                 // by ChangeState(true).
-                                if (oldColors[i][j].a < fValue)
+                                if (oldColors[i][j].a < fTargetAlpha)
                                     continue;
 
                                 isComplete = false;

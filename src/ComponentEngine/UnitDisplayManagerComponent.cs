@@ -40,7 +40,7 @@ namespace ComponentEngine
             viewer = trans;
         }
 
-        public Transform Trans
+        public Transform Viewer
         {
             get { return viewer; }
         }

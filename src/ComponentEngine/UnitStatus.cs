@@ -18,7 +18,7 @@ namespace ComponentEngine
         /// </summary>
         public void SetDeathVisual(VisualEffect visual)
         {
-            unit.iNormalDeathVisual = visual;
+            unit.normalDeathVisual = visual;
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace ComponentEngine
         /// </summary>
         public void SetDamageVisual(VisualEffect visual)
         {
-            unit.iHitVisual = visual;
+            unit.hitVisual = visual;
         }
     }
 }

@@ -60,7 +60,7 @@ namespace ComponentEngine
         /// the trees and handed back through the lists so the caller can re-add them with
         /// AttachSqueezedAffairs or AttachSqueezedActions.
         /// </summary>
-        public uint AttachAffair(ref List<KeyValuePair<Interval<uint>, YarnData>> squeezed_affairs, ref List<KeyValuePair<Interval<uint>, YarnData>> squeezed_actions, uint now, Interval<uint> spec, YarnMeta meta, int respect_group, int squeeze_group, AffairBase AffairBase)
+        public uint AttachAffair(ref List<KeyValuePair<Interval<uint>, YarnData>> squeezed_affairs, ref List<KeyValuePair<Interval<uint>, YarnData>> squeezed_actions, uint now, Interval<uint> spec, YarnMeta meta, int respect_group, int squeeze_group, AffairBase affair)
         {
             if (TestAffairRespects(spec, meta, respect_group))
                 return 0;
@@ -147,11 +147,11 @@ namespace ComponentEngine
             // history without setting state bits or blocking anything.
             if (!squeeze && spec.End >= now)
             {
-                affairs_.Add(spec.Start, spec.End, new YarnData(meta, respect_group, squeeze_group, AffairBase));
+                affairs_.Add(spec.Start, spec.End, new YarnData(meta, respect_group, squeeze_group, affair));
             }
             else
             {
-                affairs_.Add(spec.Start, spec.End, new YarnData(meta, respect_group, squeeze_group, AffairBase, false));
+                affairs_.Add(spec.Start, spec.End, new YarnData(meta, respect_group, squeeze_group, affair, false));
             }
 
             return (uint)ret;
@@ -161,7 +161,7 @@ namespace ComponentEngine
         /// Works like AttachAffair, but actions have no groups, and a retroactive start is cut by
         /// squeezing actions as well as squeezing affairs. Only actions are squeezed at now.
         /// </summary>
-        public uint AttachAction(ref List<KeyValuePair<Interval<uint>, YarnData>> squeezed_actions, uint now, Interval<uint> spec, YarnMeta meta, ActionBase ActionBase)
+        public uint AttachAction(ref List<KeyValuePair<Interval<uint>, YarnData>> squeezed_actions, uint now, Interval<uint> spec, YarnMeta meta, ActionBase action)
         {
             if (TestActionRespects(spec, meta))
                 return 0;
@@ -238,11 +238,11 @@ namespace ComponentEngine
             if (!squeeze && spec.End >= now)
             {
                 // Groups are stored as 0, so group rules never match actions.
-                actions_.Add(spec.Start, spec.End, new YarnData(meta, 0, 0, ActionBase));
+                actions_.Add(spec.Start, spec.End, new YarnData(meta, 0, 0, action));
             }
             else
             {
-                actions_.Add(spec.Start, spec.End, new YarnData(meta, 0, 0, ActionBase, false));
+                actions_.Add(spec.Start, spec.End, new YarnData(meta, 0, 0, action, false));
             }
             return (uint)ret;
         }
@@ -343,7 +343,7 @@ namespace ComponentEngine
         /// replaced by an inactive copy spanning low to min(end, now); if it is inactive, returns
         /// false.
         /// </summary>
-        public bool SqueezeAffair(uint low, uint now, AffairBase AffairBase)
+        public bool SqueezeAffair(uint low, uint now, AffairBase affair)
         {
             Interval<uint> interval = new Interval<uint>(low, uint.MaxValue);
             IEnumerable<KeyValuePair<Interval<uint>, YarnData>> result = affairs_.GetIntervalsOverlappingWith(interval);
@@ -353,14 +353,14 @@ namespace ComponentEngine
                 {
                     // This compares object references, so an owner registered twice matches
                     // whichever entry the tree yields first.
-                    if (iter.Value.userdata == AffairBase)
+                    if (iter.Value.userdata == affair)
                     {
                         if (iter.Value.active)
                         {
                             affairs_.Delete(iter.Key);
                             // The new interval starts at low, not the old start, so low should be
                             // the entry's own start.
-                            affairs_.Add(low, Math.Min(iter.Key.End, now), new YarnData(iter.Value.meta, iter.Value.respect_group, iter.Value.squeeze_group, AffairBase, false));
+                            affairs_.Add(low, Math.Min(iter.Key.End, now), new YarnData(iter.Value.meta, iter.Value.respect_group, iter.Value.squeeze_group, affair, false));
                             return true;
                         }
                         return false;
@@ -370,7 +370,7 @@ namespace ComponentEngine
             return false;
         }
 
-        public bool SqueezeAction(uint low, uint now, ActionBase ActionBase)
+        public bool SqueezeAction(uint low, uint now, ActionBase action)
         {
             Interval<uint> interval = new Interval<uint>(low, uint.MaxValue);
             IEnumerable<KeyValuePair<Interval<uint>, YarnData>> result = actions_.GetIntervalsOverlappingWith(interval);
@@ -378,12 +378,12 @@ namespace ComponentEngine
             {
                 foreach (KeyValuePair<Interval<uint>, YarnData> iter in result)
                 {
-                    if (iter.Value.userdata == ActionBase)
+                    if (iter.Value.userdata == action)
                     {
                         if (iter.Value.active)
                         {
                             actions_.Delete(iter.Key);
-                            actions_.Add(low, Math.Min(iter.Key.End, now), new YarnData(iter.Value.meta, iter.Value.respect_group, iter.Value.squeeze_group, ActionBase, false));
+                            actions_.Add(low, Math.Min(iter.Key.End, now), new YarnData(iter.Value.meta, iter.Value.respect_group, iter.Value.squeeze_group, action, false));
                             return true;
                         }
                         return false;
@@ -396,7 +396,7 @@ namespace ComponentEngine
         /// <summary>
         /// Only clears the active flag; the interval stays in the tree with its full length.
         /// </summary>
-        public bool FinishAffair(uint low, AffairBase AffairBase)
+        public bool FinishAffair(uint low, AffairBase affair)
         {
             Interval<uint> interval = new Interval<uint>(low, uint.MaxValue);
             IEnumerable<KeyValuePair<Interval<uint>, YarnData>> result = affairs_.GetIntervalsOverlappingWith(interval);
@@ -404,7 +404,7 @@ namespace ComponentEngine
             {
                 foreach (KeyValuePair<Interval<uint>, YarnData> iter in result)
                 {
-                    if (iter.Value.userdata == AffairBase)
+                    if (iter.Value.userdata == affair)
                     {
                         if (iter.Value.active)
                         {
@@ -418,7 +418,7 @@ namespace ComponentEngine
             return false;
         }
 
-        public bool FinishAction(uint low, ActionBase ActionBase)
+        public bool FinishAction(uint low, ActionBase action)
         {
             Interval<uint> interval = new Interval<uint>(low, uint.MaxValue);
             IEnumerable<KeyValuePair<Interval<uint>, YarnData>> result = actions_.GetIntervalsOverlappingWith(interval);
@@ -426,7 +426,7 @@ namespace ComponentEngine
             {
                 foreach (KeyValuePair<Interval<uint>, YarnData> iter in result)
                 {
-                    if (iter.Value.userdata == ActionBase)
+                    if (iter.Value.userdata == action)
                     {
                         if (iter.Value.active)
                         {
@@ -444,11 +444,11 @@ namespace ComponentEngine
         /// Inactive entries are skipped, so finished or squeezed yarns keep their span but add no
         /// bits.
         /// </summary>
-        private uint GetYarnStateBits(IntervalTree<uint, YarnData> affairs, uint when)
+        private uint GetYarnStateBits(IntervalTree<uint, YarnData> tree, uint when)
         {
             uint flags = 0;
             Interval<uint> interval = new Interval<uint>(when, when);
-            IEnumerable<KeyValuePair<Interval<uint>, YarnData>> result = affairs.GetIntervalsOverlappingWith(interval);
+            IEnumerable<KeyValuePair<Interval<uint>, YarnData>> result = tree.GetIntervalsOverlappingWith(interval);
             if (result != null)
             {
                 foreach (KeyValuePair<Interval<uint>, YarnData> iter in result)
@@ -460,10 +460,10 @@ namespace ComponentEngine
             return flags;
         }
 
-        private bool DetachYarn(IntervalTree<uint, YarnData> affairs, uint low)
+        private bool DetachYarn(IntervalTree<uint, YarnData> tree, uint low)
         {
             Interval<uint> interval = new Interval<uint>(low, low);
-            return affairs.Delete(interval);
+            return tree.Delete(interval);
         }
     }
 
