@@ -3,18 +3,6 @@ using System.Collections.Generic;
 
 namespace ComponentEngine
 {
-    sealed public class AiNode
-    {
-        public ActionBase linkAction;
-        public BTNode btNode;
-    }
-
-    sealed public class ConditionNode
-    {
-        public bool result;
-        public int iNodeId;
-    }
-
     /// <summary>
     /// Tracks angles around an actor, keyed by role id, so that nearby roles can be spread out
     /// around it.

@@ -1,0 +1,8 @@
+namespace ComponentEngine
+{
+    sealed public class AiNode
+    {
+        public ActionBase linkAction;
+        public BTNode btNode;
+    }
+}

@@ -1,0 +1,8 @@
+namespace ComponentEngine
+{
+    sealed public class ConditionNode
+    {
+        public bool result;
+        public int iNodeId;
+    }
+}
