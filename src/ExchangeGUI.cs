@@ -77,7 +77,7 @@ public class ExchangeGUI : IGUI
                     {
                         // After sending, the button is hidden and the wait image shown until the
                         // countdown ends, which blocks repeat sends.
-                        Control.netManager.A_E(inputField.text);
+                        Control.netManager.SendRedeemCode(inputField.text);
                         btn_queren.gameObject.SetActive(false);
                         img_wait.gameObject.SetActive(true);
                         fStartTime = Time.time;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Redeem codes. A_E sends a code to the award server (config "award_url") as
+/// Redeem codes. SendRedeemCode sends a code to the award server (config "award_url") as
 /// GET award_url?code=&lt;code&gt;&amp;device=&lt;device id&gt;; Update, called every frame, waits for the
 /// answer and applies it. The answer is "0#&lt;awards&gt;" for a good code, where awards are
 /// "templateId,count" joined by '|' (template 1 is diamonds), or "&lt;negative&gt;#&lt;reason&gt;" for a
@@ -18,7 +18,7 @@ public class NetManager
     /// <summary>
     /// Sets the award server's address (from config.txt).
     /// </summary>
-    public static void A_IU(string url)
+    public static void SetAwardUrl(string url)
     {
         awardUrl = url;
     }
@@ -26,14 +26,14 @@ public class NetManager
     /// <summary>
     /// Sends a redeem code; a code sent while another is still on its way is dropped.
     /// </summary>
-    public void A_E(string code)
+    public void SendRedeemCode(string code)
     {
         if (request != null)
         {
             return;
         }
         string url = string.Format("{0}?code={1}&device={2}", awardUrl, Uri.EscapeDataString(code), Uri.EscapeDataString(Config.DEVICE_ID ?? string.Empty));
-        Debuger.Log("A_E " + url);
+        Debuger.Log("SendRedeemCode " + url);
         request = new WWW(url);
     }
 
@@ -47,7 +47,7 @@ public class NetManager
         request = null;
         if (!string.IsNullOrEmpty(done.error))
         {
-            Debuger.LogError("A_E " + done.error);
+            Debuger.LogError("SendRedeemCode " + done.error);
             Control.guiManager.OpenGUI(new TipsInfoGUI(2f, S._("网络连接失败,请稍后重试!")));
         }
         else
@@ -62,7 +62,7 @@ public class NetManager
     /// </summary>
     void ApplyAward(string answer)
     {
-        Debuger.Log("A_E answer " + answer);
+        Debuger.Log("SendRedeemCode answer " + answer);
         string[] val = answer.Split('#');
         if (val.Length < 2 || val[0] != "0" || val[1] == string.Empty)
         {
@@ -83,7 +83,7 @@ public class NetManager
             Props props = PropsManager.CreateProps(kind, count, false);
             if (props == null)
             {
-                Debuger.LogError("A_E: no template " + kind);
+                Debuger.LogError("SendRedeemCode: no template " + kind);
                 continue;
             }
             PropsManager.HandleGetProps(props, true, S._("兑换码"));

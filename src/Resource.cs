@@ -383,7 +383,7 @@ public class Resource: MonoBehaviour {
 		Config.CHANNEL_NAME = (string)dic["channel_name"];
 		Config.EXTERNAL_RES = int.Parse((string)dic["extra_res"]) == 1? true :false;
 		Config.DEVICE_ID = DeviceInterface.GetDeviceID();
-		NetManager.A_IU((string)dic["award_url"]);
+		NetManager.SetAwardUrl((string)dic["award_url"]);
 		Config.enablePay = int.Parse((string)dic["enable_pay"]) == 1? true :false;
 		MainGUI.EnableAssist = int.Parse((string)dic["enable_assit"]) == 1? true :false;
 		Config.EnableGuide = int.Parse((string)dic["enable_guide"]) == 1? true :false;

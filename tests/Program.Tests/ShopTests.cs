@@ -105,7 +105,7 @@ public class ShopTests
         string dir = AppContext.BaseDirectory.Replace(Path.Combine("tests", "Program.Tests"), Path.Combine("stubs", "AwardServer"));
         Process server = Process.Start(new ProcessStartInfo("dotnet") { ArgumentList = { Path.Combine(dir, "AwardServer.dll"), port.ToString(), file }, RedirectStandardOutput = true });
         server.StandardOutput.ReadLine();
-        NetManager.A_IU("http://127.0.0.1:" + port + "/award");
+        NetManager.SetAwardUrl("http://127.0.0.1:" + port + "/award");
         return server;
     }
 
