@@ -457,7 +457,7 @@ public class CharacterDownloader
                 {
                     continue;
                 }
-                smr.materials[i].SetColor("_RimColor", (Color)ce.rimColor);
+                smr.materials[i].SetColor("_RimColor", ce.rimColor);
             }
 
             lstMat.AddRange(smr.materials);

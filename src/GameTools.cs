@@ -8,7 +8,7 @@ public static class GameTools
     //添加子物体
     public static GameObject AddChild(Transform parent, GameObject prefab)
     {
-        GameObject go = GameObject.Instantiate(prefab) as GameObject;
+        GameObject go = GameObject.Instantiate(prefab);
 
         if (go != null && parent != null)
         {

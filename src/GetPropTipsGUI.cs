@@ -81,7 +81,7 @@ public class GetPropTipsGUI : IGUI
 
         if (listShowProps.Count > 0)
         {
-            GameObject singleProp = GameObject.Instantiate(gainModel.gameObject) as GameObject;
+            GameObject singleProp = GameObject.Instantiate(gainModel.gameObject);
             singleProp.gameObject.SetActive(true);
             singleProp.transform.SetParent(trans, false);
             item = new UIPropTipsItem(this, singleProp.transform);

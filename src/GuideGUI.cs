@@ -43,8 +43,7 @@ public class GuideGUI : IGUI
     {
         if (parms == null)
             return;
-        string txt = parms[1];
-        strDes = txt;
+        strDes = parms[1];
         rect_des = StringToRect(parms[2]);
         rect_area = StringToRect(parms[3]);
         rect_flag = StringToRect(parms[4]);

@@ -53,7 +53,7 @@ public class ReformGUI : IGUI
 
         //显示背包中的种类
         packageItem.InitAttr(true, false);
-        dragDropController = ((Component)trans).GetComponent<DragDropController>();
+        dragDropController = trans.GetComponent<DragDropController>();
         dragDropController.ModifyArea();
         dragDropController.onBeginDrag = OnBeginDrag;
         dragDropController.onDrop = OnDrop;

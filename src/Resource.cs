@@ -193,12 +193,10 @@ public class Resource: MonoBehaviour {
 			}
 			// The fallback texture may itself be null, yet it is still cached, so later misses
 			// return null from the cache.
-			GameResource res2 = new GameResource(tex,10);
-			allResource.Add(id,res2);
+			allResource.Add(id,new GameResource(tex,10));
 		}else
 		{
-			GameResource res3 = new GameResource(tex,10);
-			allResource.Add(id,res3);
+			allResource.Add(id,new GameResource(tex,10));
 		}
 		return tex;	
 	}

@@ -402,7 +402,7 @@ public class Collision
             case CollisionShape.Circular:
                 {
                     // Ring test on the XZ plane only, so height differences never affect a hit.
-                    float power = (new Vector2(target.transform.position.x - attacher.position.x, target.transform.position.z - attacher.position.z)).sqrMagnitude;
+                    float sqr_dist = (new Vector2(target.transform.position.x - attacher.position.x, target.transform.position.z - attacher.position.z)).sqrMagnitude;
                     // The inner bound shrinks by the target footprint and may go negative when the
                     // target is larger than the hole.
                     float start = collision.start_radius - target_radius;
@@ -411,19 +411,19 @@ public class Collision
                     // negative threshold that every squared distance passes. Example: start_radius
                     // 1, target_radius 1.5 gives start -0.5, threshold -0.25, so the hole is
                     // ignored.
-                    return power <= end * Mathf.Abs(end) && power >= start * Mathf.Abs(start);
+                    return sqr_dist <= end * Mathf.Abs(end) && sqr_dist >= start * Mathf.Abs(start);
                 }
             case CollisionShape.Fan:
                 {
                     Vector2 self_2d = new Vector2(attacher.position.x, attacher.position.z);
                     Vector2 target_2d = new Vector2(target.transform.position.x, target.transform.position.z);
                     Vector2 target_offset = target_2d - self_2d;
-                    float power = target_offset.sqrMagnitude;
+                    float sqr_dist = target_offset.sqrMagnitude;
                     float start = collision.start_radius - target_radius;
                     float end = collision.end_radius + target_radius;
                     // Same padded ring test as the circular shape; anything outside the ring is
                     // rejected before any angle work.
-                    if (power > end * Mathf.Abs(end) || power < start * Mathf.Abs(start))
+                    if (sqr_dist > end * Mathf.Abs(end) || sqr_dist < start * Mathf.Abs(start))
                     {
                         return false;
                     }
@@ -440,17 +440,16 @@ public class Collision
                     {
                         return true;
                     }
-                    Vector2 right = new Vector2(attacher.right.x, attacher.right.z);
-                    Vector2 test = Vector2.up;
+                    Vector2 edge_dir = Vector2.up;
                     float half_rad = Mathf.Deg2Rad * half_angle;
                     float sin = Mathf.Sin(-half_rad);
                     float cos = Mathf.Cos(-half_rad);
                     // Standard 2D rotation of forward by -half_angle, giving one edge direction of
                     // the fan. forward is not normalised here, so the ray length also follows the
                     // horizontal part of attacher.forward.
-                    test = new Vector2(cos * forward.x - sin * forward.y, cos * forward.y + sin * forward.x);
+                    edge_dir = new Vector2(cos * forward.x - sin * forward.y, cos * forward.y + sin * forward.x);
                     Vector2 left_start = new Vector2(attacher.position.x, attacher.position.z);
-                    Vector2 left_end = left_start + test * collision.end_radius;
+                    Vector2 left_end = left_start + edge_dir * collision.end_radius;
                     if (IsCircleIntersectLineSeg(target_2d, target_radius, left_start, left_end))
                     {
                         return true;
@@ -458,9 +457,9 @@ public class Collision
                     sin = Mathf.Sin(half_rad);
                     cos = Mathf.Cos(half_rad);
                     // Rotation by +half_angle for the opposite edge.
-                    test = new Vector2(cos * forward.x - sin * forward.y, cos * forward.y + sin * forward.x);
+                    edge_dir = new Vector2(cos * forward.x - sin * forward.y, cos * forward.y + sin * forward.x);
                     Vector2 right_start = new Vector2(attacher.position.x, attacher.position.z);
-                    Vector2 right_end = right_start + test * collision.end_radius;
+                    Vector2 right_end = right_start + edge_dir * collision.end_radius;
                     if (IsCircleIntersectLineSeg(target_2d, target_radius, right_start, right_end))
                     {
                         return true;

@@ -164,9 +164,9 @@ public class AudioManager : MonoBehaviour
 
     public void LoadSoundValue()
     {
-        bool bSoundFlags = Config.GetIsMusic();
+        bool bMusicFlags = Config.GetIsMusic();
         bool bEffectFlags = Config.GetIsSoundEffect();
-        if (bSoundFlags)
+        if (bMusicFlags)
         {
             musicVolume = 1.0f;
         }
@@ -735,7 +735,7 @@ public class AudioManager : MonoBehaviour
                 if (www.error == null)
                 {
                     try {
-                        AssetBundle ab = ((WWW)www).assetBundle;
+                        AssetBundle ab = www.assetBundle;
                         AudioInfo audioInfo = new AudioInfo();
                         audioInfo.assetBundle = ab;
                         audioInfo.audioClip = ab.mainAsset as AudioClip;

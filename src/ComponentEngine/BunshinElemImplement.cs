@@ -59,7 +59,7 @@ namespace ComponentEngine
             DomeSceneCore scene = DomeSceneCore.Instance;
             for (int i = 0; i < num; ++i)
             {
-                GameObject model = Object.Instantiate(unit.BaseGameObject) as GameObject;
+                GameObject model = Object.Instantiate(unit.BaseGameObject);
                 // The unit's own checkers (its AI's alert and chase areas) are not the copy's.
                 foreach (DisChecker checker in model.GetComponentsInChildren<DisChecker>())
                 {
