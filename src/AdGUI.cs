@@ -95,7 +95,7 @@ public class AdGUI : IGUI
 
     public override void Init()
     {
-        iUiId = 125;
+        iUiId = GUIDef.GUI_AdGUI;
 
         propItem = new UIPackagePropItem(this, GameTools.GetComponent<Transform>(trans, "AwardProp"));
         propItem.Nonuse();

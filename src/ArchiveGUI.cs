@@ -40,7 +40,7 @@ public class ArchiveGUI : IGUI
 	
 	public override void Init()
 	{
-        iUiId = 107;
+        iUiId = GUIDef.GUI_ArchiveGUI;
 
 		chapterItemList = new Dictionary<int, UIChapterItem>();
         scroller = GameTools.GetComponent<UIMultiScroller>(trans, "ChapterList");

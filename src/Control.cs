@@ -739,7 +739,7 @@ public class Control : MonoBehaviour
                                             int kind = int.Parse(itemId[0]);
                                             int count = int.Parse(itemId[1]);
                                             Props props = PropsManager.CreateProps(kind, count, false);
-                                            if (kind == 1)
+                                            if (kind == (int)EComsumeType.EDiamond)
                                             {
                                                 PlayerManager.currRecord.ModifyDiamond(count, S._("视频广告"));
                                             }

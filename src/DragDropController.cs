@@ -13,7 +13,7 @@ public class DragDropController : MonoBehaviour, IDropHandler, IBeginDragHandler
     public delegate void OnDropDelegate(int index, int pos);
 
     /// <summary>
-    /// Not referenced in the shown code.
+    /// The direction of a drag that a screen keeps: into the bag from another panel, or out of the bag.
     /// </summary>
     public const int OTHER_TO_PACKAGE = 0;
     public const int PACKAGE_TO_OTHER = 1;

@@ -62,7 +62,7 @@ public class EnchantGUI : IGUI
 
     public override void Init()
     {
-        iUiId = 108;
+        iUiId = GUIDef.GUI_EnchantGUI;
         isFullScreen = true;
         // Random mask for the stored cost; see ConsumeValue.
         RandomValue = UnityEngine.Random.Range(0, 5000);
@@ -336,7 +336,7 @@ public class EnchantGUI : IGUI
         }
 
         
-        iCurrDragDir = 0;
+        iCurrDragDir = DragDropController.OTHER_TO_PACKAGE;
 
         m_DraggingIcon = new GameObject("icon");
         // Added last under the canvas so the icon draws on top; raycastTarget is off so it does
@@ -357,7 +357,7 @@ public class EnchantGUI : IGUI
             return;
         }
 
-        if (iCurrDragDir == 1)
+        if (iCurrDragDir == DragDropController.PACKAGE_TO_OTHER)
         {
             if (pos != DragDropController.DROP_AREA )
             {
@@ -469,12 +469,12 @@ public class EnchantGUI : IGUI
     {
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 {
                     Control.guiManager.CloseGUI(iUiId);
                 }
                 break;
-            case 103:
+            case MainGUI.EVENT_OPEN_StoreGUI:
                 {
                     Control.guiManager.OpenGUI(new StoreGUI(null));
                 }
@@ -537,7 +537,7 @@ public class EnchantGUI : IGUI
             // open.
             if (RectTransformUtility.RectangleContainsScreenPoint(outRect, clickPos))
             {
-                GUIEvent(0);
+                GUIEvent(GData.EVENT_CLOSE_GUI);
             }
         }
     }

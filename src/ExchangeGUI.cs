@@ -30,7 +30,7 @@ public class ExchangeGUI : IGUI
 	
 	public override void Init()
 	{
-        iUiId = 129;
+        iUiId = GUIDef.GUI_ExchangeGUI;
 
         outRect = GameTools.GetComponent<RectTransform>(trans, "img_dadikuang");
 
@@ -61,12 +61,12 @@ public class ExchangeGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu");
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 {
                     Control.guiManager.CloseGUI(iUiId);
                 }
                 break;
-            case 12901:
+            case EVENT_EXCHANGE:
                 {
                     // Empty input gets a tip and nothing is sent.
                     if (inputField.text == null || inputField.text == string.Empty)

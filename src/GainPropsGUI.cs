@@ -52,7 +52,7 @@ public class GainPropsGUI : IGUI
         propsGroup = GameTools.GetComponent<VerticalLayoutGroup>(trans, "PropsList");
         verticalGroup = GameTools.GetComponent<UILayoutGroup>(trans, "PropsList");
         btn_queren = GameTools.GetComponent<Button>(trans, "Btn_queren");
-        btn_queren.onClick.AddListener(() => GUIEvent(0) );
+        btn_queren.onClick.AddListener(() => GUIEvent(GData.EVENT_CLOSE_GUI) );
 
         LoadIcon();
 
@@ -102,7 +102,7 @@ public class GainPropsGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu");
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
         }

@@ -69,7 +69,7 @@ public class GildGUI : IGUI
                     return;
                 }
                 // Quality 2 or higher needs no gilding, so the button only shows a tip.
-                if (mainProp.Quality >= 2)
+                if (mainProp.Quality >= Props.QUALITY_GOLD)
                 {
                     Control.guiManager.OpenGUI(new TipsInfoGUI(2, S._("不需要镀金")));
                     return;
@@ -86,7 +86,7 @@ public class GildGUI : IGUI
                 {
                     effect_trans.gameObject.SetActive(false);
                 }
-                mainProp.Quality = 2;
+                mainProp.Quality = Props.QUALITY_GOLD;
                 propsInfoItem.ModifyProps(mainProp);
                 mainItem.SetQualityIcon(CommonTexture.QualityIcon[mainProp.Quality]);
                 Control.audioManager.PlaySound("ui/sg_yx_shengji");
@@ -104,7 +104,7 @@ public class GildGUI : IGUI
             // A release inside outRect closes the screen.
             if (RectTransformUtility.RectangleContainsScreenPoint(outRect, clickPos))
             {
-                GUIEvent(0);
+                GUIEvent(GData.EVENT_CLOSE_GUI);
             }
         }
     }
@@ -126,7 +126,7 @@ public class GildGUI : IGUI
             {
                 return false;
             }
-            iCurrDragDir = 0;
+            iCurrDragDir = DragDropController.OTHER_TO_PACKAGE;
             m_DraggingIcon = new GameObject("icon");
             m_DraggingIcon.transform.SetParent(Canvas.transform, false);
             m_DraggingIcon.transform.SetAsLastSibling();
@@ -142,7 +142,7 @@ public class GildGUI : IGUI
     {
         if (iCurrDragDir < 0)
             return;
-        if (iCurrDragDir == 1)
+        if (iCurrDragDir == DragDropController.PACKAGE_TO_OTHER)
         {
             // Package items only count when dropped on the gild area.
             if (pos != DragDropController.DROP_AREA)
@@ -162,7 +162,7 @@ public class GildGUI : IGUI
                 propsInfoItem.ModifyProps(mainProp);
             }, false);
             // The gild button shows only while gilding is still possible for the slotted prop.
-            if(!hadFinishGild && mainProp.Quality < 2)
+            if(!hadFinishGild && mainProp.Quality < Props.QUALITY_GOLD)
             {
                 btn_gild.gameObject.SetActive(true);
             }
@@ -211,10 +211,10 @@ public class GildGUI : IGUI
     {
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
-            case GUIDef.GUI_PauseGUI:
+            case MainGUI.EVENT_OPEN_StoreGUI:
                 Control.guiManager.OpenGUI(new StoreGUI(null));
                 break;
         }

@@ -89,7 +89,7 @@ public class GuideGUI : IGUI
         btn_ok.onClick.AddListener(() =>
         {
             MySceneManager.isTouchGUIButton = true;
-            GUIEvent(0);
+            GUIEvent(GData.EVENT_CLOSE_GUI);
         });
 
         rt_BtnOk = btn_ok.GetComponent<RectTransform>();
@@ -154,7 +154,7 @@ public class GuideGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu");
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
         }

@@ -68,7 +68,7 @@ public abstract class IGUI
         isFocus = ok;
         raycaster.enabled = ok;
         raycaster.ignoreReversedGraphics = ok;
-        if (iUiId == MainGUI.EVENT_FLEE)
+        if (iUiId == GUIDef.GUI_MainGUI)
             return;
         canvas.sortingOrder = ok ? 1 : 0;
     }

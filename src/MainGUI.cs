@@ -355,9 +355,8 @@ public class MainGUI : IGUI
 
     public override void Init()
     {
-        // Main screen id equals EVENT_FLEE (101); IGUI.SetFoucs checks this id to leave this
-        // canvas's sort order alone.
-        iUiId = EVENT_FLEE;
+        // IGUI.SetFoucs checks the main screen's id to leave this canvas's sort order alone.
+        iUiId = GUIDef.GUI_MainGUI;
         unitPromptList = new List<UIBattlePromptItem>();
         toRemovePromptList = new List<UIBattlePromptItem>();
         gainPropList = new List<UIGainPropItem>();
@@ -415,19 +414,19 @@ public class MainGUI : IGUI
                 int state = int.Parse(input_field.text);
                 switch (state)
                 {
-                    case 109:
+                    case GUIDef.GUI_GildGUI:
                         Control.guiManager.OpenGUI(new GildGUI(null));
                         break;
-                    case 108:
+                    case GUIDef.GUI_EnchantGUI:
                         Control.guiManager.OpenGUI(new EnchantGUI());
                         break;
-                    case 120:
+                    case GUIDef.GUI_StrengthenGUI:
                         Control.guiManager.OpenGUI(new StrengthenGUI());
                         break;
-                    case 117:
+                    case GUIDef.GUI_ReformGUI:
                         Control.guiManager.OpenGUI(new ReformGUI());
                         break;
-                    case 121:
+                    case GUIDef.GUI_ReliveGUI:
                         Control.guiManager.OpenGUI(new ReliveGUI());
                         break;
                     default:

@@ -28,7 +28,7 @@ public class MapGUI : IGUI
 
     public override void Init()
     {
-        iUiId = 113;
+        iUiId = GUIDef.GUI_MapGUI;
         outRect = GameTools.GetComponent<RectTransform>(trans, "Img_dikuang");
         btn_ok = GameTools.GetComponent<Toggle>(trans, "Tog_fangda");
         btn_ok.gameObject.SetActive(true);
@@ -51,7 +51,7 @@ public class MapGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu");
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 // Closes the screen first, then restores the minimap unit marks that MainGUI hid
                 // before opening it.
                 Control.guiManager.CloseGUI(iUiId);
@@ -74,7 +74,7 @@ public class MapGUI : IGUI
                 // screens, as long as this one has focus.
                 if (!RectTransformUtility.RectangleContainsScreenPoint(outRect, clickPos))
                 {
-                    GUIEvent(0);
+                    GUIEvent(GData.EVENT_CLOSE_GUI);
                 }
             }
         }

@@ -150,7 +150,7 @@ public class MilitaryBornSync : BornSync
                 SceneLayout.AddOtherUnit(unit);
                 // Small type 3 is treated as the boss. It is registered with BossBornTrigger and
                 // frozen near the end of "daodi" instead of playing the spawn animation.
-                if (unit.iSmallType == 3)
+                if (unit.iSmallType == (int)EMonsterType.EBoss)
                 {
                     BossBornTrigger.boss = unit;
                     unit.Action.FreezeAnimation("daodi", 0.98f);
@@ -217,7 +217,7 @@ public class MilitaryBornSync : BornSync
 			case ECollectionType.ETrap:
                 // Layer 17 puts the trap on the trigger ray layer, and the base animation layer is
                 // reset to match.
-                character.layer = 17;//RayLayer.Trigger
+                character.layer = (int)RayLayer.Trigger;
                 unit.Action.ResetBaseLayer();
 
                 // Traps and pickups leave their nav nodes blank, which keeps them passable. Every

@@ -1275,7 +1275,7 @@ public class MySceneManager : MonoBehaviour
                 {
                     // Only units of small type 7 that are currently visible to the camera are
                     // removed. The energy is charged even if none are found.
-                    if (iter.Key.iSmallType != 7) {
+                    if (iter.Key.iSmallType != (int)ECollectionType.ETrap) {
                         continue;
                     }
                     if (!iter.Key.IsVisibleToCamera)

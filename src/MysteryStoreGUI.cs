@@ -35,7 +35,7 @@ public class MysteryStoreGUI : IGUI
     }
     public override void Init()
     {
-        iUiId = 115;
+        iUiId = GUIDef.GUI_MysteryStoreGUI;
         isFullScreen = true;
         steryMoudle = trans.FindChild("SteryMoudle");
         multiScroller = GameTools.GetComponent<UIMultiScroller>(steryMoudle, "StorePropList");
@@ -214,7 +214,7 @@ public class MysteryStoreGUI : IGUI
             index = int.Parse(strs[1]);
 
             iDragIndex = index;
-            iCurrDragDir = 0;
+            iCurrDragDir = DragDropController.OTHER_TO_PACKAGE;
             m_DraggingIcon = new GameObject("icon");
             m_DraggingIcon.transform.SetParent(Canvas.transform, false);
             m_DraggingIcon.transform.SetAsLastSibling();
@@ -240,7 +240,7 @@ public class MysteryStoreGUI : IGUI
             return;
         }
 
-        if (iCurrDragDir == 0)
+        if (iCurrDragDir == DragDropController.OTHER_TO_PACKAGE)
         {
             if (pos == DragDropController.DRAG_AREA)
             {
@@ -294,10 +294,10 @@ public class MysteryStoreGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu", 0, 0);
         switch(eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
-            case 103://商店
+            case MainGUI.EVENT_OPEN_StoreGUI://商店
                 Control.guiManager.OpenGUI(new StoreGUI(null));
                 break;
         }
@@ -316,7 +316,7 @@ public class MysteryStoreGUI : IGUI
             if (RectTransformUtility.RectangleContainsScreenPoint(outRect,clickPos))
             {
                 MySceneManager.isTouchGUIButton = true;
-                GUIEvent(0);
+                GUIEvent(GData.EVENT_CLOSE_GUI);
             }
         }
 	}

@@ -41,7 +41,7 @@ public class PackageGUI : IGUI
     static Color txtColor = new Color(0.75f, 0.75f, 0.75f, 1.0f);
 	public override void Init ()
 	{
-        iUiId = 116;
+        iUiId = GUIDef.GUI_PackageGUI;
         isFullScreen = true;
         equipmentItem = new UIEquipmentItem(this, trans.FindChild("EquipmentItem"));
 
@@ -72,7 +72,7 @@ public class PackageGUI : IGUI
         txt_setting.text = S._("设置");
 
         btn_close = GameTools.GetComponent<Button>(trans, "Btn_guanbi");
-        btn_close.onClick.AddListener(() => { MySceneManager.isTouchGUIButton = true; GUIEvent(0); });
+        btn_close.onClick.AddListener(() => { MySceneManager.isTouchGUIButton = true; GUIEvent(GData.EVENT_CLOSE_GUI); });
 	}
     /// <summary>
     /// Tabs are switched with click false, so no button sound plays when the screen opens.
@@ -105,10 +105,10 @@ public class PackageGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu", 0, 0);
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
-            case 103://商店
+            case MainGUI.EVENT_OPEN_StoreGUI://商店
                 Control.guiManager.OpenGUI(new StoreGUI(null));
                 break;
         }

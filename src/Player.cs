@@ -342,7 +342,7 @@ public class Player
                             // iFirParm. This needs hadSkills to already contain at least one item;
                             // otherwise the throw is caught after the slot and model have already
                             // been set.
-                            if (_Equipment.iSmallType == 0)
+                            if (_Equipment.iSmallType == (int)EEquipmentType.EWeapon)
                             {
                                 hadSkills[0] = new SkillItem(_Equipment.iFirParm, (byte)0);
                             }

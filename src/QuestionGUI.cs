@@ -32,8 +32,8 @@ public class BackToTownQuestion : IGUIEvent
 	}
 	public void ProcessCancel ()
 	{
-		// 102 is the id of the dialog screen that every question closes.
-		Control.guiManager.CloseGUI(102);
+		// Every question closes the dialog screen.
+		Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
 }
 public class ContinueLastChapterQuestion : IGUIEvent
@@ -46,7 +46,7 @@ public class ContinueLastChapterQuestion : IGUIEvent
     public void ProcessCancel()
     {
         Control.mySceneManager.HandleCurrChapterToGet(false);
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
 }
 public class ExistGameQuestion : IGUIEvent
@@ -57,7 +57,7 @@ public class ExistGameQuestion : IGUIEvent
 	}
 	public void ProcessCancel ()
 	{
-		Control.guiManager.CloseGUI(102);
+		Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
 }
 
@@ -70,7 +70,7 @@ public class FinishFasterChapterQuestion : IGUIEvent
     {
         BackToTownQuestion.iTemplate = -1;
         Control.guiManager.OpenGUI(new PackageGUI(true));
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
     public void ProcessCancel()
     {
@@ -84,7 +84,7 @@ public class GotoNextLayerQuestion : IGUIEvent
     }
     public void ProcessCancel()
     {
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
 }
 
@@ -101,11 +101,11 @@ public class GoToStoreQuestion : IGUIEvent
     public void ProcessOK()
     {
         Control.guiManager.OpenGUI(new StoreGUI(ui_event));
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
     public void ProcessCancel()
     {
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
 }
 /// <summary>
@@ -131,7 +131,7 @@ public class OnKeySellQuestion : IGUIEvent
     }
     public void ProcessCancel()
     {
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
 }
 public class OpenTreasureChestQuestion : IGUIEvent
@@ -158,11 +158,11 @@ public class OpenTreasureChestQuestion : IGUIEvent
         // usable.
         chest.hadTrigger = true;
         SceneLayout.TriggerUnit(unit);
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
     public void ProcessCancel()
     {
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
 }
 
@@ -181,11 +181,11 @@ public class ToDelPropsQuestion : IGUIEvent
     {
         //选择装备
         Control.guiManager.OpenGUI(new PackageGUI(false, OnPackageGUIClose));
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
     public void ProcessCancel()
     {
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
     public void OnPackageGUIClose()
     {
@@ -217,7 +217,7 @@ public class UnlockPackageQuestion : IGUIEvent
     }
     public void ProcessCancel()
     {
-        Control.guiManager.CloseGUI(102);
+        Control.guiManager.CloseGUI(GUIDef.GUI_QuestionGUI);
     }
 }
 /// <summary>
@@ -303,7 +303,7 @@ public class QuestionGUI : IGUI
     /// </summary>
     public override void Init()
     {
-        iUiId = 102;
+        iUiId = GUIDef.GUI_QuestionGUI;
 
         txt_no_tex = GameTools.GetComponent<Text>(trans, "Txt_maizuanshitishi");
 

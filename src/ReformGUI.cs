@@ -39,7 +39,7 @@ public class ReformGUI : IGUI
 
     public override void Init()
     {
-        iUiId = 117;
+        iUiId = GUIDef.GUI_ReformGUI;
         isFullScreen = true;
         itemList = new List<UIReformAttrItem>();
         reformMoudle = trans.FindChild("ReformMoudle");
@@ -182,7 +182,7 @@ public class ReformGUI : IGUI
             // The close handler fires only when the press lands inside outRect, the backdrop area.
             if (RectTransformUtility.RectangleContainsScreenPoint(outRect, clickPos))
             {
-                GUIEvent(0);
+                GUIEvent(GData.EVENT_CLOSE_GUI);
             }
         }
     }
@@ -306,7 +306,7 @@ public class ReformGUI : IGUI
         {//改造区域起拖
             // There is nothing to drag out of an empty slot.
             if (mainProp == null) return false;
-            iCurrDragDir = 0;
+            iCurrDragDir = DragDropController.OTHER_TO_PACKAGE;
             m_DraggingIcon = new GameObject("icon");
             m_DraggingIcon.transform.SetParent(Canvas.transform, false);
             m_DraggingIcon.transform.SetAsLastSibling();
@@ -330,7 +330,7 @@ public class ReformGUI : IGUI
     {
         if (iCurrDragDir < 0) return;
 
-        if( iCurrDragDir == 1 )
+        if( iCurrDragDir == DragDropController.PACKAGE_TO_OTHER )
         {//背包中起拖
             if (pos != DragDropController.DROP_AREA)
             {
@@ -408,10 +408,10 @@ public class ReformGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu", 0, 0);
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
-            case 103:
+            case MainGUI.EVENT_OPEN_StoreGUI:
                 Control.guiManager.OpenGUI(new StoreGUI(null));
                 break;
         }  

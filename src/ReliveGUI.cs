@@ -60,7 +60,7 @@ public class ReliveGUI : IGUI
 
     public override void Init()
     {
-        iUiId = 121;
+        iUiId = GUIDef.GUI_ReliveGUI;
         isFullScreen = true;
         // XOR mask for the revival price, kept the same way as in ReformGUI.
         RandomValue = Random.Range(0, 50000);
@@ -226,7 +226,7 @@ public class ReliveGUI : IGUI
             case EVENT_RELIVE:
                 //检测是否具有足够钻石，如果有，那么复活
 
-                if (!PropsManager.CheckHadEnoughProps(1, Consume, true, new OnUIClose(OnStoreUiClose)))
+                if (!PropsManager.CheckHadEnoughProps((int)EComsumeType.EDiamond, Consume, true, new OnUIClose(OnStoreUiClose)))
                     break;
                 DoRelive();
                 break;
@@ -241,7 +241,7 @@ public class ReliveGUI : IGUI
     public void OnStoreUiClose()
     {
         //检测是否具有足够钻石，如果有，那么复活
-        if (!PropsManager.CheckHadEnoughProps(1, Consume, false))
+        if (!PropsManager.CheckHadEnoughProps((int)EComsumeType.EDiamond, Consume, false))
             return;
         //复活逻辑
         DoRelive();
@@ -250,7 +250,7 @@ public class ReliveGUI : IGUI
     void DoRelive()
     {
         Control.playerManager.HandleRelivePlayer();
-        // Currency type 1 is charged here, the same type as in the check above.
+        // Diamonds are charged here, the same type as in the check above.
         PlayerManager.currRecord.ModifyDiamond(-Consume, S._("复活"));
         MySceneManager.currSceneLayout.WayToPoint(PlayerManager.currPlayerPos.CurrPosition, SceneLayout.curr_enter_battle_pos);
     }

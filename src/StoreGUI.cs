@@ -26,7 +26,7 @@ public class StoreGUI : IGUI
             AddStoreItem(StoreManager.AllStore[i]);
         }
         btn_close = GameTools.GetComponent<Button>(trans, "Btn_guanbi");
-        btn_close.onClick.AddListener(() => GUIEvent(0));
+        btn_close.onClick.AddListener(() => GUIEvent(GData.EVENT_CLOSE_GUI));
     }
 
     /// <summary>
@@ -59,7 +59,7 @@ public class StoreGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu");
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
         }

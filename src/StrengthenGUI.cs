@@ -137,7 +137,7 @@ public class StrengthenGUI : IGUI
         {
             return false;
         }
-        iCurrDragDir = 0;
+        iCurrDragDir = DragDropController.OTHER_TO_PACKAGE;
         m_DraggingIcon = new GameObject("icon");
         m_DraggingIcon.transform.SetParent(Canvas.transform, false);
         m_DraggingIcon.transform.SetAsLastSibling();
@@ -158,7 +158,7 @@ public class StrengthenGUI : IGUI
         {
             return;
         }
-        if (iCurrDragDir == 1)
+        if (iCurrDragDir == DragDropController.PACKAGE_TO_OTHER)
         {
             if (pos != DragDropController.DROP_AREA || dragProps.iBigType != EPropType.Equipment)
             {
@@ -202,7 +202,7 @@ public class StrengthenGUI : IGUI
         Control.audioManager.PlaySound("ui/yx_anniu", 0, 0);
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
             case EVENT_STRENGTHEN:
@@ -231,7 +231,7 @@ public class StrengthenGUI : IGUI
             clickPos = Control.inputManager.MousePosition;
             if (RectTransformUtility.RectangleContainsScreenPoint(outRect, clickPos))
             {
-                GUIEvent(0);
+                GUIEvent(GData.EVENT_CLOSE_GUI);
             }
         }
     }

@@ -26,7 +26,7 @@ public class TipsInfoGUI : IGUI
         iUiId = GUIDef.GUI_TipsInfoGUI;
         btn_tips = GameTools.GetComponent<Button>(trans, "Btn_tishikuang");
         btn_tips.GetComponent<Image>().sprite = CommonTexture.TipsInfoBG;
-        btn_tips.onClick.AddListener(() => GUIEvent(0));
+        btn_tips.onClick.AddListener(() => GUIEvent(GData.EVENT_CLOSE_GUI));
         txt_tips = GameTools.GetComponent<Text>(btn_tips.transform, "Txt_tishi");
         txt_tips.text = strMsg;
         fStartTime = Time.time;
@@ -36,7 +36,7 @@ public class TipsInfoGUI : IGUI
     {
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
         }
@@ -49,7 +49,7 @@ public class TipsInfoGUI : IGUI
     {
         if (fShowTime >= 0 && Time.time - fStartTime >= fShowTime)
         {
-            GUIEvent(0);
+            GUIEvent(GData.EVENT_CLOSE_GUI);
         }
     }
 }

@@ -19,7 +19,7 @@ public class TouchMoveGUI : IGUI
     {
         switch (eventType)
         {
-            case 0:
+            case GData.EVENT_CLOSE_GUI:
                 Control.guiManager.CloseGUI(iUiId);
                 break;
         }
@@ -33,7 +33,7 @@ public class TouchMoveGUI : IGUI
         }
         if (Control.inputManager.GetMouseButtonUp(0))
         {
-            GUIEvent(0);
+            GUIEvent(GData.EVENT_CLOSE_GUI);
         }
     }
 }

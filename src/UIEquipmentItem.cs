@@ -38,8 +38,8 @@ public class UIEquipmentItem : UIBaseItem {
         packageItem.onSelectedItem = OnPackageItemSelected;
         // Eight worn-gear slots; the index of each slot has to match an index into
         // PlayerManager.Equipment and the iSmallType of a piece of equipment.
-        equipmentItem = new UIPackagePropItem[8];
-        equipmentTrans = new Transform[8];
+        equipmentItem = new UIPackagePropItem[PlayerManager.EQUIPMENT_COUNT];
+        equipmentTrans = new Transform[PlayerManager.EQUIPMENT_COUNT];
         equipmentTrans[0] = GameTools.GetComponent<Transform>(equipmentsTrans, "Img_wuqidikuang");
         equipmentTrans[1] = GameTools.GetComponent<Transform>(equipmentsTrans, "Img_toukuidikuang");
         equipmentTrans[2] = GameTools.GetComponent<Transform>(equipmentsTrans, "Img_sihizhuangdikuang");
@@ -192,7 +192,7 @@ public class UIEquipmentItem : UIBaseItem {
                 return false;
             }
             iDragIndex = index;
-            iCurrDragDir = 0;
+            iCurrDragDir = DragDropController.OTHER_TO_PACKAGE;
             m_DraggingIcon = new GameObject("icon");
             m_DraggingIcon.transform.SetParent(uiLayout.Canvas.transform, false);
             m_DraggingIcon.transform.SetAsLastSibling();
@@ -211,7 +211,7 @@ public class UIEquipmentItem : UIBaseItem {
         if (iCurrDragDir < 0) {
             return;
         }
-        if (iCurrDragDir == 0) {
+        if (iCurrDragDir == DragDropController.OTHER_TO_PACKAGE) {
             if (pos != DragDropController.DROP_AREA) {
                 Debuger.Log("装备间拖无效");
                 return;

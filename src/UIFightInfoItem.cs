@@ -346,12 +346,12 @@ public class UIFightInfoItem : UIBaseItem
 		{
 			// The flee bar drains over FLEE_TIME seconds from full; with FLEE_TIME 3, one and a
 			// half seconds after pressing it shows half. Once it reaches zero the timer is reset
-			// to -1 before raising GUI event 101, so the event fires only once per flee.
+			// to -1 before raising EVENT_FLEE, so the event fires only once per flee.
 			imag_flee.fillAmount = 1f - (Time.time - startFlee) / FLEE_TIME;
 			if (imag_flee.fillAmount <= 0f)
 			{
 				startFlee = -1f;
-				uiLayout.GUIEvent(101);
+				uiLayout.GUIEvent(MainGUI.EVENT_FLEE);
 			}
 		}
 		for (int i = 0; i < skillItems.Count; i++)

@@ -304,7 +304,7 @@ public class UIFubenInfoItem:UIBaseItem
                 // pick shows a prompt and stays in targeting mode.
                 switch(curr_special_elem_id)
                 {
-                    case 3: //宝箱
+                    case MySceneManager.OPEN_CHEST: //宝箱
                         if(node.Trigger != null && node.Trigger is ChestsTrigger)
                         {
                             node.Trigger.OnTrigger(node.unitCore);
@@ -314,7 +314,7 @@ public class UIFubenInfoItem:UIBaseItem
                         else
                             Control.mainGUI.AppendUnitPromptMsg(PlayerManager.currPlayerUnit, new NormalPromptMsg(S._("请选择一个宝箱"), Color.red));
                         break;
-                    case 5: //传送
+                    case MySceneManager.ASSIGN_TRANSFER: //传送
                         if(node.State == ENodeStatus.EBlank)
                         {
                             Control.mySceneManager.FadeInOut(false);

@@ -177,7 +177,7 @@ public class UIPackageItem : UIBaseItem
             return false;
         }
         dragged = propsList[index];
-        dragDir = 1;
+        dragDir = DragDropController.PACKAGE_TO_OTHER;
         icon = new GameObject("icon");
         icon.transform.SetParent(uiLayout.Canvas.transform, false);
         icon.transform.SetAsLastSibling();
@@ -219,7 +219,7 @@ public class UIPackageItem : UIBaseItem
             Control.guiManager.OpenGUI(new TipsInfoGUI(2f, S._("没有可出售的物品")));
             return;
         }
-        Control.guiManager.OpenGUI(new QuestionGUI(string.Format(S._("确定出售{0}件物品?"), list.Count), new OnKeySellQuestion(list, gold), 2, gold));
+        Control.guiManager.OpenGUI(new QuestionGUI(string.Format(S._("确定出售{0}件物品?"), list.Count), new OnKeySellQuestion(list, gold), (int)EComsumeType.EGold, gold));
     }
 
     /// <summary>

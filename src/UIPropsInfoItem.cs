@@ -28,8 +28,8 @@ public class UIPropsInfoItem : UIBaseItem
 
 	public UIPropsInfoItem(IGUI gui, Transform trans):base(gui,trans){
 
-		// Sell price widgets are shown only when this panel belongs to the GUI whose iUiId is 115.
-		showSellValue = gui.iUiId == 115;
+		// Sell price widgets are shown only when this panel belongs to the mystery store.
+		showSellValue = gui.iUiId == GUIDef.GUI_MysteryStoreGUI;
 
 		fenge_you = GameTools.GetComponent<Image>(trans, "Img_fengefuyou");
 		fenge_zuo = GameTools.GetComponent<Image>(trans, "Img_fengefuzuo");

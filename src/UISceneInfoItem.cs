@@ -211,7 +211,7 @@ public class UISceneInfoItem : UIBaseItem
 				autoMove = false;
 				// Normalizes the target, e.g. -540 becomes -180 and then stays -180 after %; 540
 				// becomes 180.
-				if(iTargetAngleY < -360){
+				if(iTargetAngleY < -MAX_ANGLE){
 					iTargetAngleY += MAX_ANGLE;
 				}
 				
