@@ -202,17 +202,17 @@ public class AssetManager : MonoBehaviour
                     }
                 }
             }
-            bool bCharacterNotExist = false;
+            bool bDownloadStarted = false;
             if (born is ModifyElementsSync)
             {
-                bCharacterNotExist = characterDownloader.DownloadElements(born.elements);
+                bDownloadStarted = characterDownloader.DownloadElements(born.elements);
             }
             else {
-                bCharacterNotExist = characterDownloader.DownloadCharacter(born.strModelName, born.strAnimations, born.elements, born.bornPos);
+                bDownloadStarted = characterDownloader.DownloadCharacter(born.strModelName, born.strAnimations, born.elements, born.bornPos);
             }
 
             //下载失败直接出列吧,出队列,防止进度条卡住
-            if (!bCharacterNotExist)
+            if (!bDownloadStarted)
             {
                 bornQueue.Dequeue();
             }

@@ -52,7 +52,7 @@ public class CharacterDownloader
             return false;
         }
 
-        bool bCharacterNotExist = true;
+        bool bLoadStarted = true;
 
         currentCharacterBase = baseModel;
         currentCharacterAnimation.Clear();
@@ -77,10 +77,10 @@ public class CharacterDownloader
                         strPath = Resource.S_DIR + "ef/sk/";
                     }
 
-                    bCharacterNotExist = AssetManager.Instance.LoadAsset(req, strPath);
+                    bLoadStarted = AssetManager.Instance.LoadAsset(req, strPath);
 
                     //下载失败,设置标志位
-                    if (!bCharacterNotExist)
+                    if (!bLoadStarted)
                     {
                         kvp.Value.NotFoundAsset = true;
                     }
@@ -98,10 +98,10 @@ public class CharacterDownloader
                 return true;
             }
             CharacterBaseAssetRequest cArequest = new CharacterBaseAssetRequest(currentCharacterBase, currentCharacterBase);
-            bCharacterNotExist = AssetManager.Instance.LoadAsset(cArequest, Resource.S_DIR + "a/");
+            bLoadStarted = AssetManager.Instance.LoadAsset(cArequest, Resource.S_DIR + "a/");
 
             //任何一个组件不存在则不继续下载
-            if (!bCharacterNotExist)
+            if (!bLoadStarted)
             {
                 return false;
             }
@@ -117,7 +117,7 @@ public class CharacterDownloader
                 if (!characterAnimation.ContainsKey(animation))
                 {
                     CharacterAnimationAssetRequest cAAR = new CharacterAnimationAssetRequest(animation, animation);
-                    bCharacterNotExist = AssetManager.Instance.LoadAsset(cAAR, Resource.S_DIR + "a/");
+                    bLoadStarted = AssetManager.Instance.LoadAsset(cAAR, Resource.S_DIR + "a/");
                 }
             }
         }
@@ -427,9 +427,9 @@ public class CharacterDownloader
         List<CombineInstance> ciList = new List<CombineInstance>();
         List<Material> lstMat = new List<Material>();
         List<Transform> lstBone = new List<Transform>();
-        List<Transform> tmp = new List<Transform>();
+        List<Transform> rootBones = new List<Transform>();
 
-        GetBonesName(root.transform, ref tmp);
+        CollectBones(root.transform, ref rootBones);
 
         foreach (CharacterElement ce in configuration.Values)
         {
@@ -472,10 +472,10 @@ public class CharacterDownloader
             }
 
             //add not enough bone
-            List<string> la = ea.GetBoneNames();
-            foreach (string str in la)
+            List<string> boneNames = ea.GetBoneNames();
+            foreach (string str in boneNames)
             {
-                foreach (Transform t in tmp)
+                foreach (Transform t in rootBones)
                 {
                     if (t.name != str)
                     {
@@ -507,19 +507,19 @@ public class CharacterDownloader
     }
 
     //合并部分结束后,使用该这个函数取得角色所有骨骼,用于模型变换
-    private static void GetBonesName(Transform tran, ref List<Transform> names)
+    private static void CollectBones(Transform tran, ref List<Transform> bones)
     {
         if (tran == null)
         {
             return;
         }
 
-        if (names == null)
+        if (bones == null)
         {
-            names = new List<Transform>();
+            bones = new List<Transform>();
         }
 
-        names.Add(tran);
+        bones.Add(tran);
 
         for (int i = 0; i < tran.childCount; i++)
         {
@@ -529,7 +529,7 @@ public class CharacterDownloader
                 continue;
             }
 
-            GetBonesName(t, ref names);
+            CollectBones(t, ref bones);
         }
     }
 

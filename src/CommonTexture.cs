@@ -117,13 +117,13 @@ public class CommonTexture {
 	}
 
 
-	static void LoadTexture (bool load, string file, Sprite tex1, out Sprite tex2) {
-		tex2 = null;
+	static void LoadTexture (bool load, string file, Sprite sprite, out Sprite result) {
+		result = null;
 		if (load) {
-			tex1 = Resource.LoadSprite (file);
+			sprite = Resource.LoadSprite (file);
 		} else {
-			Resources.UnloadAsset (tex1);
+			Resources.UnloadAsset (sprite);
 		}
-		tex2 = tex1;
+		result = sprite;
 	}
 }

@@ -183,30 +183,30 @@ public class Control : MonoBehaviour
         gameStatus = STATUS_CHECK_COA;
         //-----------------------------------初始化界面
         mainGUI = new MainGUI();
-        GameObject view2 = Resource.LoadLayout("MainGUI");
-        view2.transform.SetParent(guiManagerGameObject.transform);
-        mainGUI.GameObject = view2;
+        GameObject mainView = Resource.LoadLayout("MainGUI");
+        mainView.transform.SetParent(guiManagerGameObject.transform);
+        mainGUI.GameObject = mainView;
         mainGUI.Canvas.sortingOrder = -2;
         mainGUI.Init();
         loadingGUI = new LoadingGUI();
-        GameObject view3 = Resource.LoadLayout("LoadingGUI");
-        view3.transform.SetParent(guiManagerGameObject.transform);
-        loadingGUI.GameObject = view3;
+        GameObject loadingView = Resource.LoadLayout("LoadingGUI");
+        loadingView.transform.SetParent(guiManagerGameObject.transform);
+        loadingGUI.GameObject = loadingView;
         loadingGUI.Canvas.sortingOrder = 4;
         loadingGUI.Init();
         loadingGUI.Close();
         loginGUI = new LoginGUI(false);
-        GameObject view4 = Resource.LoadLayout("LoginGUI");
-        view4.transform.SetParent(guiManagerGameObject.transform);
-        loginGUI.GameObject = view4;
+        GameObject loginView = Resource.LoadLayout("LoginGUI");
+        loginView.transform.SetParent(guiManagerGameObject.transform);
+        loginGUI.GameObject = loginView;
         loginGUI.Canvas.sortingOrder = -1;
         loginGUI.Init();
         loginGUI.Open();
 
         propTipsGUI = new GetPropTipsGUI();
-        GameObject view8 = Resource.LoadLayout("GainGUI");
-        view8.transform.SetParent(guiManagerGameObject.transform);
-        propTipsGUI.GameObject = view8;
+        GameObject gainView = Resource.LoadLayout("GainGUI");
+        gainView.transform.SetParent(guiManagerGameObject.transform);
+        propTipsGUI.GameObject = gainView;
         propTipsGUI.Canvas.sortingOrder = 3;
         propTipsGUI.Init();
         propTipsGUI.Open();
@@ -725,19 +725,19 @@ public class Control : MonoBehaviour
                                     {
                                         break;
                                     }
-                                    string[] itemId = null;
-                                    List<UIPropTipsItem.PropTip> items1 = new List<UIPropTipsItem.PropTip>();
+                                    string[] fields = null;
+                                    List<UIPropTipsItem.PropTip> gainTips = new List<UIPropTipsItem.PropTip>();
                                     for (int i = 0; i < items.Length; i++)
                                     {
                                         if (items[i] == "-1")
                                         {
                                             continue;
                                         }
-                                        itemId = items[i].Split(',');
+                                        fields = items[i].Split(',');
                                         try
                                         {
-                                            int kind = int.Parse(itemId[0]);
-                                            int count = int.Parse(itemId[1]);
+                                            int kind = int.Parse(fields[0]);
+                                            int count = int.Parse(fields[1]);
                                             Props props = PropsManager.CreateProps(kind, count, false);
                                             if (kind == (int)EComsumeType.EDiamond)
                                             {
@@ -747,17 +747,17 @@ public class Control : MonoBehaviour
                                             {
                                                 PropsManager.HandleGetProps(props, true, S._("视频广告"));
                                             }
-                                            items1.Add(new UIPropTipsItem.PropTip(props));
+                                            gainTips.Add(new UIPropTipsItem.PropTip(props));
                                         }
                                         catch (System.Exception)
                                         {
                                             
                                         }
                                     }
-                                    if (items1.Count > 0)
+                                    if (gainTips.Count > 0)
                                     {
-                                        guiManager.OpenGUI(new GainPropsGUI(items1));
-                                        items1.Clear();
+                                        guiManager.OpenGUI(new GainPropsGUI(gainTips));
+                                        gainTips.Clear();
                                     }
                             break;
                             }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class DragDropController : MonoBehaviour, IDropHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
-    public delegate bool OnBeginDragDelegate(ref GameObject dragginIcon, int index, int pos, Transform eventData);
+    public delegate bool OnBeginDragDelegate(ref GameObject dragginIcon, int index, int pos, Transform slotTrans);
 
     public delegate void OnDropDelegate(int index, int pos);
 

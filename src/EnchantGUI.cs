@@ -205,7 +205,7 @@ public class EnchantGUI : IGUI
 
         //重新检差附魔结果
         int consum = 0;
-        float rate = 0;
+        float barX = 0;
         float width = 0;
         affectList = PropsManager.CheckEnchantEuipment(mainProp, enchantPropList, ref consum);
         if (affectList != null)
@@ -224,14 +224,14 @@ public class EnchantGUI : IGUI
 
                     uiEnchantRateItem[i].Active();
                     // iShowRate is in tenths of a percent: 250 shows as 25%.
-                    uiEnchantRateItem[i].SetAttr(string.Format("{0}%", affectList[i].iShowRate * 0.1f));
+                    uiEnchantRateItem[i].SetRate(string.Format("{0}%", affectList[i].iShowRate * 0.1f));
 
                     // The bars sit side by side across the area width. Example: width 200 and
                     // rates 250 and 500 give bars 50 and 100, the second starting at x 50.
                     width = enchantRateAreaWidth * affectList[i].iShowRate * 0.001f;
                     uiEnchantRateItem[i].SetWidth(width);
-                    uiEnchantRateItem[i].SetX(rate);
-                    rate += width;
+                    uiEnchantRateItem[i].SetX(barX);
+                    barX += width;
                 }
             }
         }

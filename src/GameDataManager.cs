@@ -23,9 +23,9 @@ public class GameDataManager : MonoBehaviour
     {
         string path = GetDataPath() + "/" + dataFileName;
 
-        string dataAsJson = xs.SerializeObject(gameData, typeof(GameData));
+        string dataAsXml = xs.SerializeObject(gameData, typeof(GameData));
 
-        xs.CreateXML(path, dataAsJson);
+        xs.CreateXML(path, dataAsXml);
     }
 
     public void Load()
@@ -34,8 +34,8 @@ public class GameDataManager : MonoBehaviour
 
         if (xs.hasFile(path)) //如果存在本地数据
         {
-            string dataAsJson = xs.LoadXML(path);
-            GameData loadData = xs.DeserializeObject(dataAsJson, typeof(GameData)) as GameData;
+            string dataAsXml = xs.LoadXML(path);
+            GameData loadData = xs.DeserializeObject(dataAsXml, typeof(GameData)) as GameData;
 
             // On a key mismatch the defaults stay and the file is not overwritten until Save.
             if (loadData.key == gameData.key)

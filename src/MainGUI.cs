@@ -159,7 +159,7 @@ public class MainGUI : IGUI
     }
 
     // update the angle value
-    public void SetSceneCameraAngleX(int angle)
+    public void SetSceneCameraAngleY(int angle)
     {
         if (sceneInfoItem == null)
             return;
@@ -509,16 +509,16 @@ public class MainGUI : IGUI
         }
     }
 
-    public void AppendGainProp(Vector3 name_pos, Props msg)
+    public void AppendGainProp(Vector3 name_pos, Props props)
     {
-        if (msg == null)
+        if (props == null)
             return;
 
         // Also sends the item to the tips screen. The -1 is passed through unchanged.
-        Control.propTipsGUI.SetShowProps(msg, -1);
+        Control.propTipsGUI.SetShowProps(props, -1);
         var obj = UnityEngine.Object.Instantiate(Resources.Load("Layout/Items/GainPropItem")) as GameObject;
         UIGainPropItem uiGainProp = new UIGainPropItem(obj.transform);
-        uiGainProp.InitAttr(RectTrans, name_pos, msg.strIcon);
+        uiGainProp.InitAttr(RectTrans, name_pos, props.strIcon);
         gainPropList.Add(uiGainProp);
     }
 }

@@ -11,7 +11,7 @@ public class MapGUI : IGUI
 {
     private static UnityAction<bool> dg;
 
-    private Toggle btn_ok;
+    private Toggle tog_zoom;
     private RectTransform outRect;
     private Vector2 clickPos;
 
@@ -30,20 +30,20 @@ public class MapGUI : IGUI
     {
         iUiId = GUIDef.GUI_MapGUI;
         outRect = GameTools.GetComponent<RectTransform>(trans, "Img_dikuang");
-        btn_ok = GameTools.GetComponent<Toggle>(trans, "Tog_fangda");
-        btn_ok.gameObject.SetActive(true);
+        tog_zoom = GameTools.GetComponent<Toggle>(trans, "Tog_fangda");
+        tog_zoom.gameObject.SetActive(true);
         // Listeners are cleared first so reopening the screen does not stack duplicate handlers on
         // the same toggle.
-        btn_ok.onValueChanged.RemoveAllListeners();
-        btn_ok.onValueChanged.AddListener(ok =>
+        tog_zoom.onValueChanged.RemoveAllListeners();
+        tog_zoom.onValueChanged.AddListener(ok =>
         {
             Control.audioManager.PlaySound("ui/yx_anniu");
             SceneLayout.ScaleMap(ok);
         });
 
-        SceneLayout.InitDrawArea(canvas, GameTools.GetComponent<RectTransform>(trans, "Img_dikuang"), btn_ok.GetComponent<RectTransform>(),false);
+        SceneLayout.InitDrawArea(canvas, GameTools.GetComponent<RectTransform>(trans, "Img_dikuang"), tog_zoom.GetComponent<RectTransform>(),false);
         if(!full_map)
-            btn_ok.isOn = true;        
+            tog_zoom.isOn = true;        
     }
 
     public override void GUIEvent(int eventType)

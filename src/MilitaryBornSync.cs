@@ -1015,17 +1015,17 @@ public class MyGuide
                         {
                             skill_compareFlag = int.Parse(this.Conditions[i].parms[1]);
                         }
-                        int skill_sure = PlayerManager.CurrSkillList.Count;
+                        int skill_count = PlayerManager.CurrSkillList.Count;
                         if (skill_compareFlag == 1)
                         {
-                            if (skill_sure < skillCout)
+                            if (skill_count < skillCout)
                             {
                                 return false;
                             }
                         }
                         else
                         {
-                            if (skill_sure >= skillCout)
+                            if (skill_count >= skillCout)
                             {
                                 return false;
                             }

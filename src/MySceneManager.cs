@@ -245,11 +245,11 @@ public class MySceneManager : MonoBehaviour
         {
             try
             {
-                int i = fi.GetShort();
+                int count = fi.GetShort();
 
-                Debug.Log("ti_scene_layout = " + i);
+                Debug.Log("ti_scene_layout = " + count);
 
-                for (int a = 0; a < i; a++)
+                for (int a = 0; a < count; a++)
                 {
                     SceneLayout sceneLayout = new SceneLayout();
                     sceneLayout.Init(fi.GetInt(), fi.GetByte(), fi.GetString(), fi.GetString());
@@ -397,7 +397,7 @@ public class MySceneManager : MonoBehaviour
             }
             else
             {
-                Control.mainGUI.SetSceneCameraAngleX(180);
+                Control.mainGUI.SetSceneCameraAngleY(MainGUI.ARCHIVE_ANGLE_Y);
                 new GameObject("BuildTrigger").AddComponent<BuildTrigger>();
                 
                 if (Control.isHadExistFuben)
@@ -691,14 +691,14 @@ public class MySceneManager : MonoBehaviour
     /// Sets the camera.设置摄像机属性
     /// </summary>
     /// <returns>The camera.</returns>
-    /// <param name="transform">Transform.</param>
+    /// <param name="target">Transform.</param>
     /// <param name="dist">Dist.</param>
-    /// <param name="vector3">Vector3.</param>
-    public void SetCamera(Transform transform, float dist, Vector3 vector3)
+    /// <param name="dir">Vector3.</param>
+    public void SetCamera(Transform target, float dist, Vector3 dir)
     {
-        mainCameraScript.SetTarget(transform);
+        mainCameraScript.SetTarget(target);
         mainCameraScript.SetDist(dist);
-        mainCameraScript.SetDir(vector3);
+        mainCameraScript.SetDir(dir);
     }
 
 
@@ -1270,10 +1270,10 @@ public class MySceneManager : MonoBehaviour
         switch (id)
         {
             case RELIEVE_TRAP://解除陷阱
-                List<int> temp = new List<int>();
+                List<int> trapIds = new List<int>();
                 foreach (KeyValuePair<ComponentEngine.DomeUnitCore, NavNode> iter in unit_list)
                 {
-                    // Only units of small type 7 that are currently visible to the camera are
+                    // Only traps that are currently visible to the camera are
                     // removed. The energy is charged even if none are found.
                     if (iter.Key.iSmallType != (int)ECollectionType.ETrap) {
                         continue;
@@ -1282,13 +1282,13 @@ public class MySceneManager : MonoBehaviour
                     { 
                         continue;
                     }
-                    temp.Add(iter.Key.iRealId);
+                    trapIds.Add(iter.Key.iRealId);
                 }
-                if (temp.Count > 0)
+                if (trapIds.Count > 0)
                 {
-                    for (int j = 0; j < temp.Count; j++)
+                    for (int j = 0; j < trapIds.Count; j++)
                     {
-                        sceneCore.RemoveUnit(temp[j]);
+                        sceneCore.RemoveUnit(trapIds[j]);
                     }
                 }
 

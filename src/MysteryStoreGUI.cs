@@ -112,21 +112,21 @@ public class MysteryStoreGUI : IGUI
     void DelItem(UIMultiScrollItem item)
     {
         wareList.RemoveAt(item.Index);
-        int tmp = -1;
+        int deleteIndex = -1;
         for (int a = 0; a < wareItemList.Count; a++)
         {
             if (wareItemList[a].Index == item.Index)
             {
-                tmp = a;
+                deleteIndex = a;
             }
             else if (wareItemList[a].Index > item.Index)
             {
                 wareItemList[a].Index--;
             }
         }
-        // Assumes the deleted slot has a wrapper; otherwise tmp stays -1.
-        wareItemList[tmp].Free();
-        wareItemList.RemoveAt(tmp);
+        // Assumes the deleted slot has a wrapper; otherwise deleteIndex stays -1.
+        wareItemList[deleteIndex].Free();
+        wareItemList.RemoveAt(deleteIndex);
     }
     void AddItem(UIMultiScrollItem item)
     {
@@ -223,11 +223,11 @@ public class MysteryStoreGUI : IGUI
             image.raycastTarget = false;
             image.texture = wareList[index].prop.icon;
             image.SetNativeSize();
-            dragProps = wareList[index];
+            dragWares = wareList[index];
         }
         return true;
     }
-    Wares dragProps;
+    Wares dragWares;
     int iDragIndex;
     /// <summary>
     /// A buy happens only when a drag that began in the strip ends outside it, with room in the
@@ -249,17 +249,17 @@ public class MysteryStoreGUI : IGUI
             if (PropsManager.IsFull)
             {
                 Control.guiManager.OpenGUI(new TipsInfoGUI(2.0f, S._("背包已满!")));
-                dragProps = null;
+                dragWares = null;
                 return;
             }
-            if (false == PropsManager.CheckHadEnoughProps((int)dragProps.comsumeType, dragProps.Price))
+            if (false == PropsManager.CheckHadEnoughProps((int)dragWares.comsumeType, dragWares.Price))
             {
                 return;
             }
 
             // HandleBuy returns true when the ware is sold out, so its slot is removed; otherwise
             // only the remaining count is refreshed.
-            if (dragProps.HandleBuy(1))
+            if (dragWares.HandleBuy(1))
             {
                 Debuger.LogError("DEL " + iDragIndex);
                 multiScroller.DelItem(iDragIndex);
@@ -281,7 +281,7 @@ public class MysteryStoreGUI : IGUI
                 {
                     if (wareItemList[a].Index == iDragIndex)
                     {
-                        wareItemList[a].SetNumber(dragProps.MaxCount.ToString());
+                        wareItemList[a].SetNumber(dragWares.MaxCount.ToString());
                         break;
                     }
                 }

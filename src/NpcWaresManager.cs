@@ -38,8 +38,8 @@ public class NpcWaresManager
 	{
 		List<Wares> re = new List<Wares>();
 		List<BsWares> temp_list = new List<BsWares>();
-		int digit;
-		int random_count;
+		int remove_count;
+		int random_index;
 		// A count of zero or less, or an empty or missing list, adds no diamond offers. Diamond
 		// offers always come before gold offers in the result.
 		if (diamond_count > 0 && diamond_wares != null && diamond_wares.Count > 0)
@@ -48,14 +48,14 @@ public class NpcWaresManager
 			// Number of entries to drop so that diamond_count remain, e.g. 7 listed and 4 wanted
 			// gives 3 removals. If the count is at least the list size, nothing is dropped and
 			// every item is offered.
-			digit = diamond_wares.Count - diamond_count;
-			while (digit > 0)
+			remove_count = diamond_wares.Count - diamond_count;
+			while (remove_count > 0)
 			{
 				// Range(int, int) excludes the upper bound, so the index is always valid for the
 				// shrinking list.
-				random_count = UnityEngine.Random.Range(0, temp_list.Count);
-				temp_list.RemoveAt(random_count);
-				--digit;
+				random_index = UnityEngine.Random.Range(0, temp_list.Count);
+				temp_list.RemoveAt(random_index);
+				--remove_count;
 			}
 			for (int i = 0; i < temp_list.Count; ++i)
 			{
@@ -66,12 +66,12 @@ public class NpcWaresManager
 		if (gold_count > 0 && gold_wares != null && gold_wares.Count > 0)
 		{
 			temp_list.AddRange(gold_wares);
-			digit = gold_wares.Count - gold_count;
-			while (digit > 0)
+			remove_count = gold_wares.Count - gold_count;
+			while (remove_count > 0)
 			{
-				random_count = UnityEngine.Random.Range(0, temp_list.Count);
-				temp_list.RemoveAt(random_count);
-				--digit;
+				random_index = UnityEngine.Random.Range(0, temp_list.Count);
+				temp_list.RemoveAt(random_index);
+				--remove_count;
 			}
 			for (int i = 0; i < temp_list.Count; ++i)
 			{

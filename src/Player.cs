@@ -91,7 +91,7 @@ public class Player
     /// <summary>
     /// 初始化属性
     /// </summary>
-    private Dictionary<int, int> strInitProp;
+    private Dictionary<int, int> initProps;
     /// <summary>
     /// 初始化装备
     /// </summary>
@@ -294,9 +294,9 @@ public class Player
         // Saved props are cleared first, so running this again rebuilds the starting inventory
         // instead of adding to it.
         PropsManager.DelSaveData();
-        if (strInitProp != null)
+        if (initProps != null)
         {
-            foreach (KeyValuePair<int, int> item in strInitProp)
+            foreach (KeyValuePair<int, int> item in initProps)
             {
                 PropsManager.HandleGetProps(item.Key, item.Value, false, S._("初始化"));
             }
@@ -389,7 +389,7 @@ public class Player
         if (_PropData == null)
             return;
         // Each call replaces any earlier props instead of merging with them.
-        strInitProp = new Dictionary<int, int>();
+        initProps = new Dictionary<int, int>();
         for (int i = 0; i < _PropData.Length; i++)
         {
             string[] _Data = _PropData[i].Split(',');
@@ -402,13 +402,13 @@ public class Player
                 int _Amount = int.Parse(_Data[1]);
                 // A prop id that appears more than once has its amounts summed. For example,
                 // "5,2|5,3" gives prop 5 an amount of 5.
-                if (strInitProp.ContainsKey(_Key))
+                if (initProps.ContainsKey(_Key))
                 {
-                    strInitProp[_Key] += _Amount;
+                    initProps[_Key] += _Amount;
                 }
                 else
                 {
-                    strInitProp.Add(_Key, _Amount);
+                    initProps.Add(_Key, _Amount);
                 }
             }
             catch (System.Exception)
@@ -425,13 +425,13 @@ public class Player
     {
         // The format is entries separated by '|', each "chapterId,subId,state". Entries with fewer
         // than three numbers are skipped.
-        string[] _PropData = chapter.Split('|');
-        if (_PropData == null)
+        string[] _ChapterData = chapter.Split('|');
+        if (_ChapterData == null)
             return;
         initChapterStae = new Dictionary<long, int>();
-        for (int i = 0; i < _PropData.Length; i++)
+        for (int i = 0; i < _ChapterData.Length; i++)
         {
-            string[] _Data = _PropData[i].Split(',');
+            string[] _Data = _ChapterData[i].Split(',');
             if (_Data == null)
                 continue;
             try

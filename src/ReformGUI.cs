@@ -103,7 +103,7 @@ public class ReformGUI : IGUI
     {
         if(mainProp == null) {
             txt_des.text = S._("请放入装备");
-            ShowStrengthenInfo(false);
+            ShowReformInfo(false);
             return;
         }
         // -1 means no stat is picked. ModifyGameItemAttr sets it from the prop, so an item
@@ -111,7 +111,7 @@ public class ReformGUI : IGUI
         if (iSelectedIndex == -1)
         {
             txt_des.text = S._("请选择一项属性进行洗炼");
-            ShowStrengthenInfo(false);
+            ShowReformInfo(false);
             return;
         }
 
@@ -126,7 +126,7 @@ public class ReformGUI : IGUI
 
         txt_consume.text = ConsumeValue.ToString();
 
-        ShowStrengthenInfo(true);
+        ShowReformInfo(true);
     }
 
     /// <summary>
@@ -148,7 +148,7 @@ public class ReformGUI : IGUI
     }
 
     //装备改造信息显示（条件达成之前的显示）
-    void ShowStrengthenInfo(bool active)
+    void ShowReformInfo(bool active)
     {
         if (!active)
         {

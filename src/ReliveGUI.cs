@@ -19,9 +19,9 @@ public class ReliveGUI : IGUI
 
     private const int EVENT_FREE_RELIVE = 12104;
     /// <summary>
-    /// the background end time.
+    /// The background shader's _Range at the start of the countdown.
     /// </summary>
-    private const float RELIVE_BG_TIME = 0.67f;
+    private const float RELIVE_BG_RANGE = 0.67f;
 
     private UnityEngine.UI.Button btn_relive;
     private UnityEngine.UI.Button btn_free_relive;
@@ -108,7 +108,7 @@ public class ReliveGUI : IGUI
         img_number = GameTools.GetComponent<Image>(trans, "Img_daojishi5");
         img_bg = GameTools.GetComponent<Image>(trans, "Img_bg");
         material = img_bg.material;
-        material.SetFloat("_Range", RELIVE_BG_TIME);
+        material.SetFloat("_Range", RELIVE_BG_RANGE);
         Consume = ChapterManager.GetReliveConsume();
         consumeValue.text = Consume.ToString();
         status = ReliveGUI.EStatus.ECountDown;
@@ -158,9 +158,9 @@ public class ReliveGUI : IGUI
                     }
                     else
                     {
-                        // The background shader range fades from RELIVE_BG_TIME to 0 over the
+                        // The background shader range fades from RELIVE_BG_RANGE to 0 over the
                         // countdown. At 2.7s it is about 0.335.
-                        material.SetFloat("_Range", Mathf.Lerp(RELIVE_BG_TIME, 0, stayTime / WAIT_TIME));
+                        material.SetFloat("_Range", Mathf.Lerp(RELIVE_BG_RANGE, 0, stayTime / WAIT_TIME));
                         img_number.sprite = CountDown[Mathf.FloorToInt(WAIT_TIME - stayTime)];
                     }
                 }

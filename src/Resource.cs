@@ -155,7 +155,7 @@ public class Resource: MonoBehaviour {
         return null;
     }
 	//获取图标
-	public static Texture2D GetIcon(string id,int w,int h,bool minmip = false,bool istexture = false)
+	public static Texture2D GetIcon(string id,int w,int h,bool minmip = false,bool linear = false)
 	{	
 		if(id == null || id == string.Empty)
 			return null;
@@ -168,10 +168,10 @@ public class Resource: MonoBehaviour {
 		Texture2D tex= null;
 		if(Config.EXTERNAL_RES)
 		{
-			tex = ImageFile_ExtraRes(id,w,h,minmip,istexture);
+			tex = ImageFile_ExtraRes(id,w,h,minmip,linear);
 		}else
 		{
-			tex = ImageFile(id,w,h,minmip,istexture);
+			tex = ImageFile(id,w,h,minmip,linear);
 		}
 		
 		if(tex == null)
@@ -186,10 +186,10 @@ public class Resource: MonoBehaviour {
 			
 			if(Config.EXTERNAL_RES)
 			{
-				tex = ImageFile_ExtraRes(id,w,h,minmip,istexture);
+				tex = ImageFile_ExtraRes(id,w,h,minmip,linear);
 			}else
 			{
-				tex = ImageFile(id,w,h,minmip,istexture);
+				tex = ImageFile(id,w,h,minmip,linear);
 			}
 			// The fallback texture may itself be null, yet it is still cached, so later misses
 			// return null from the cache.
@@ -207,7 +207,7 @@ public class Resource: MonoBehaviour {
 	/// Looks for the shared file before the language folder, the reverse order of LoadSprite and
 	/// LoadUI.
 	/// </summary>
-	public static Texture2D ImageFile_ExtraRes(string name,int w,int h,bool minmip = false,bool istexture = false)
+	public static Texture2D ImageFile_ExtraRes(string name,int w,int h,bool minmip = false,bool linear = false)
 	{		
 		string strName = IMAGE_DIR+name+".i";  
 		if(!File.Exists(strName))
@@ -237,7 +237,7 @@ public class Resource: MonoBehaviour {
       	data[7]= (byte)0x0A;
 
 		// LoadImage resizes the texture to the image, so w and h only set the initial allocation.
-		Texture2D tex = new Texture2D(w,h,TextureFormat.ARGB32,minmip,istexture);
+		Texture2D tex = new Texture2D(w,h,TextureFormat.ARGB32,minmip,linear);
 	 	tex.LoadImage(data);	
 		data = null;
 		if(fs != null)
@@ -251,7 +251,7 @@ public class Resource: MonoBehaviour {
 	}
 	
 	
-	public static Texture2D ImageFile(string name,int w,int h,bool minmip = false,bool istexture = false)
+	public static Texture2D ImageFile(string name,int w,int h,bool minmip = false,bool linear = false)
 	{
 		TextAsset data = (TextAsset)Resources.Load(IMAGE_DIR+name+".i",typeof(TextAsset));
 		
@@ -276,7 +276,7 @@ public class Resource: MonoBehaviour {
       	_data[6]= (byte)0x1A;
       	_data[7]= (byte)0x0A;
 
-		Texture2D tex = new Texture2D(w,h,TextureFormat.ARGB32,minmip,istexture);
+		Texture2D tex = new Texture2D(w,h,TextureFormat.ARGB32,minmip,linear);
 	 	tex.LoadImage(_data);	
 		_data = null;
 		Resources.UnloadAsset(data);

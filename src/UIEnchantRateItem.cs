@@ -25,7 +25,7 @@ public class UIEnchantRateItem : UIBaseItem
         gameObject.SetActive(true);
     }
 
-    public void SetAttr(string rate)
+    public void SetRate(string rate)
     {
         txt_rate.text = rate;
     }

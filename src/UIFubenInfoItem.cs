@@ -162,20 +162,20 @@ public class UIFubenInfoItem:UIBaseItem
         canEquipPropsItem.onAddConsumable = OnAddConsumable;
         int len = equipPropsLayout.AllItem.Length;
         currEquipProps = new UIEquipPropItem[len];
-        int[] array = PropsManager.GetCurrEquipPropList();
+        int[] templateIds = PropsManager.GetCurrEquipPropList();
         // One slot per fixed layout child. A slot with no saved entry or an id <= 0 is shown
         // unused. A prop the player no longer holds gets a zero-count placeholder, so
         // OnAddConsumable can refill it later.
         for (int i = 0; i < equipPropsLayout.AllItem.Length; i++)
         {
             currEquipProps[i] = new UIEquipPropItem(uiLayout,equipPropsLayout.AllItem[i].transform,true);
-            if (array.Length <= i || array[i] <= 0)
+            if (templateIds.Length <= i || templateIds[i] <= 0)
                 currEquipProps[i].Nonuse();
             else
             {
-                UICanEquipPropsItem.Consumable consumable = canEquipPropsItem.GetConsumable(array[i]);
+                UICanEquipPropsItem.Consumable consumable = canEquipPropsItem.GetConsumable(templateIds[i]);
                 if (consumable == null)
-                    consumable = new UICanEquipPropsItem.Consumable(PropsManager.CreateProps(array[i]), 0);
+                    consumable = new UICanEquipPropsItem.Consumable(PropsManager.CreateProps(templateIds[i]), 0);
                 SetCurrEquipProps(currEquipProps[i], consumable);
             }
         }

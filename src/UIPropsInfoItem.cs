@@ -193,8 +193,8 @@ public class UIPropsInfoItem : UIBaseItem
 		UIAttrItem attackItem = null;
 
 		UIAttrItem item = null;
-		int alyOne = 0;
-		int alyTwo = 0;
+		int minAttack = 0;
+		int maxAttack = 0;
 		
 		for(int i = 0;i < mainAttr.Length;i ++){
 			if(mainAttr[i].Type == ComponentEngine.EnumAttrType.iMinAttack || mainAttr[i].Type == ComponentEngine.EnumAttrType.iMaxAttack){
@@ -203,9 +203,9 @@ public class UIPropsInfoItem : UIBaseItem
 				}
 				
 				if(mainAttr[i].Type == ComponentEngine.EnumAttrType.iMinAttack){
-					alyOne = mainAttr[i].iValue;
+					minAttack = mainAttr[i].iValue;
 				}else{
-					alyTwo = mainAttr[i].iValue;
+					maxAttack = mainAttr[i].iValue;
 				}
 				
 			}else{
@@ -219,7 +219,7 @@ public class UIPropsInfoItem : UIBaseItem
 		
 		// The attack row is filled after the loop, when both bounds have been seen.
 		if(attackItem != null){
-			attackItem.InitAttr(string.Format(S.@_("攻击力:{0}-{1}"),alyOne,alyTwo),false);
+			attackItem.InitAttr(string.Format(S.@_("攻击力:{0}-{1}"),minAttack,maxAttack),false);
 		}
 		
 	}

@@ -176,7 +176,7 @@ public class UISceneInfoItem : UIBaseItem
 	public override void Free ()
 	{
 		autoMove = false;
-		per = 0;
+		elapsed = 0;
 		startPos = Vector2.zero;
 		isTouch = false;
 	}
@@ -194,7 +194,7 @@ public class UISceneInfoItem : UIBaseItem
 	private static bool autoMove = false;
 	private static float fCameraAngleY = 0;
 
-	private static float per = 0;
+	private static float elapsed = 0;
 	private static float begin,change;
 	private static float fStartTime;
 
@@ -203,11 +203,11 @@ public class UISceneInfoItem : UIBaseItem
 	/// </summary>
 	public static bool SpecialMoveCamera(){				
 		if(autoMove){
-			per = Time.time - fStartTime;
-			fCameraAngleY = Tween.Back.EaseInOut(per, begin, change, duration, 1.70158f);
+			elapsed = Time.time - fStartTime;
+			fCameraAngleY = Tween.Back.EaseInOut(elapsed, begin, change, duration, 1.70158f);
 			Control.mySceneManager.mainCameraScript.SetAngleY(fCameraAngleY);
 			
-			if(per > duration){			
+			if(elapsed > duration){			
 				autoMove = false;
 				// Normalizes the target, e.g. -540 becomes -180 and then stays -180 after %; 540
 				// becomes 180.

@@ -8,7 +8,7 @@ public class UISkillDataItem : UIBaseItem
 {
 	private RawImage rimag_icon;
 	private Image imag_cold;
-	private Text text_count;
+	private Text text_cost;
 	private Button btn_click;
 
 	private float fStartColdTime = 0;
@@ -23,11 +23,11 @@ public class UISkillDataItem : UIBaseItem
 		rimag_icon = GameTools.GetComponent<RawImage>(trans, "RImg_icon");
 		rimag_icon.texture = Resource.GetIcon(skill.strIcon,60,60);
 		imag_cold = GameTools.GetComponent<Image>(trans, "Img_cold");
-		text_count = GameTools.GetComponent<Text>(trans, "Txt_xiaohao");
+		text_cost = GameTools.GetComponent<Text>(trans, "Txt_xiaohao");
 
 		imag_cold.enabled = false;
 		
-		text_count.text = skill.Comsume.ToString();
+		text_cost.text = skill.Comsume.ToString();
 		
 		btn_click = GameTools.GetComponent<Button>(trans, "Btn_click");
 		btn_click.onClick.AddListener(()=>{

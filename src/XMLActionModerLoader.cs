@@ -1140,7 +1140,7 @@ public class NameAttribute : Attribute
 [XmlInclude(typeof(HurtElem)), XmlInclude(typeof(CureElem)), XmlInclude(typeof(HurtBuffElem)), XmlInclude(typeof(ContinuousHurtElem)), XmlInclude(typeof(SlowDownElem)), XmlInclude(typeof(SpeedUpElem)), XmlInclude(typeof(CureBuffElem)), XmlInclude(typeof(BuffElem)), XmlInclude(typeof(DebuffElem)), XmlInclude(typeof(TriggerBuffElem)), XmlInclude(typeof(StunElem)), XmlInclude(typeof(FreezeElem)), XmlInclude(typeof(EnchainElem)), XmlInclude(typeof(SilenceElem)), XmlInclude(typeof(SummonElem)), XmlInclude(typeof(ShieldElem)), XmlInclude(typeof(ParryShieldElem)), XmlInclude(typeof(HurtDeepenElem)), XmlInclude(typeof(BunshinElem)), XmlInclude(typeof(InvisableElem)), XmlInclude(typeof(SpecialElem))]
 public class BaseElem
 {
-    private static int stuff_count = 0;
+    private static int elem_count = 0;
 
     [NameAttribute("基础ID", -1)]
     public int baseid = 1;
@@ -1154,13 +1154,13 @@ public class BaseElem
 
     public BaseElem()
     {
-        name = string.Format("功能效果{0}", ++stuff_count);
+        name = string.Format("功能效果{0}", ++elem_count);
     }
 
     public BaseElem(BaseElem source)
     {
         // The copy gets a derived name, the source name plus a suffix, rather than a new counter
-        // value. stuff_count is not advanced.
+        // value. elem_count is not advanced.
         name = string.Format("{0}副本", source.name);
         baseid = source.baseid;
         squeeze_group = source.squeeze_group;
