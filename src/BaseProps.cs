@@ -23,7 +23,7 @@ public class BaseProps
     /// <summary>Weapon: its skill; sundries: the effect value; enchant material: its energy cost.</summary>
     public int iFirParm;
     /// <summary>Enchant material: "level,showRate[,realRate]|…", one entry per necessaryAssistAttr.</summary>
-    public string iSecParm;
+    public string strSecParm;
     /// <summary>Equipment: assist attributes always rolled; enchant material: the attributes it can give.</summary>
     public EnumAttrType[] necessaryAssistAttr;
     /// <summary>Ids of the main attribute ranges (ti_shuxing.dat).</summary>

@@ -213,7 +213,7 @@ public class Props : BaseItem , System.IComparable
     /// 强化成功率上升不出现橙色参数
     /// </summary>
     public int iFirParm;
-    public string iSecParm;
+    public string strSecParm;
 
 	public int iRemouldAssistAttrIndex = -1;
 
@@ -255,7 +255,7 @@ public class Props : BaseItem , System.IComparable
         SellValue = base_prop.iSellValue;
 
         iFirParm = base_prop.iFirParm;
-        iSecParm = base_prop.iSecParm;
+        strSecParm = base_prop.strSecParm;
 
 
         // Packs chapter into the high 32 bits and mode into the low bits, giving the key for the
@@ -272,10 +272,10 @@ public class Props : BaseItem , System.IComparable
                 enchantRealRate = new int[enchantList.Length];
                 enchantLevel = new int[enchantList.Length];
 
-                // iSecParm holds one "level,showRate[,realRate]" entry per enchant attribute,
+                // strSecParm holds one "level,showRate[,realRate]" entry per enchant attribute,
                 // separated by '|'. Extra entries are ignored. Missing ones leave that slot at
                 // level 0, rate 0 and a null description.
-                string[] strrates = iSecParm.Split(new char[] { '|' });
+                string[] strrates = strSecParm.Split(new char[] { '|' });
                 string[] temp = null;
                 for (int i = 0; i < enchantShowRate.Length; i++)
                 {

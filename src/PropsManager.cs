@@ -119,7 +119,7 @@ public class PropsManager
                     b.sellType = (EComsumeType)file.GetByte();
                     b.iSellValue = file.GetInt();
                     b.iFirParm = file.GetInt();
-                    b.iSecParm = file.GetString();
+                    b.strSecParm = file.GetString();
                     int[] assist = ParseInts(file.GetString());
                     if (assist != null)
                     {
