@@ -460,7 +460,7 @@ namespace ComponentEngine
 
     public bool FarFormBorn()
     {
-      return (double) Vector3.SqrMagnitude(this.currUnitCore.Position.CurrPosition - this.enterBattlePos) > 25.0;
+      return Vector3.SqrMagnitude(this.currUnitCore.Position.CurrPosition - this.enterBattlePos) > 25f;
     }
 
     /// <summary>
@@ -471,8 +471,8 @@ namespace ComponentEngine
     {
       int currHp = this.currUnitCore.CombatPart.iCurrHp;
       int maxHp = this.currUnitCore.CombatPart.iMaxHp;
-      if ((double) currHp <= (double) maxHp * max_ratio)
-        return (double) currHp >= (double) maxHp * min_ratio;
+      if (currHp <= maxHp * max_ratio)
+        return currHp >= maxHp * min_ratio;
       return false;
     }
 
@@ -482,8 +482,8 @@ namespace ComponentEngine
         return false;
       int currHp = this.currTargetUnit.CombatPart.iCurrHp;
       int maxHp = this.currTargetUnit.CombatPart.iMaxHp;
-      if ((double) currHp <= (double) maxHp * max_ratio)
-        return (double) currHp >= (double) maxHp * min_ratio;
+      if (currHp <= maxHp * max_ratio)
+        return currHp >= maxHp * min_ratio;
       return false;
     }
 
@@ -491,8 +491,8 @@ namespace ComponentEngine
     {
       int currEnergy = this.currUnitCore.CombatPart.iCurrEnergy;
       int maxEnergy = this.currUnitCore.CombatPart.iMaxEnergy;
-      if ((double) currEnergy <= (double) maxEnergy * max_ratio)
-        return (double) currEnergy >= (double) maxEnergy * min_ratio;
+      if (currEnergy <= maxEnergy * max_ratio)
+        return currEnergy >= maxEnergy * min_ratio;
       return false;
     }
 
@@ -502,8 +502,8 @@ namespace ComponentEngine
         return false;
       int currEnergy = this.currTargetUnit.CombatPart.iCurrEnergy;
       int maxEnergy = this.currTargetUnit.CombatPart.iMaxEnergy;
-      if ((double) currEnergy <= (double) maxEnergy * max_ratio)
-        return (double) currEnergy >= (double) maxEnergy * min_ratio;
+      if (currEnergy <= maxEnergy * max_ratio)
+        return currEnergy >= maxEnergy * min_ratio;
       return false;
     }
 
@@ -511,8 +511,8 @@ namespace ComponentEngine
     {
       if (this.currTargetUnit == null)
         return false;
-      if ((double) this.currTargetUnit.CombatPart.iCurrArmor >= min)
-        return (double) this.currTargetUnit.CombatPart.iCurrArmor <= max;
+      if (this.currTargetUnit.CombatPart.iCurrArmor >= min)
+        return this.currTargetUnit.CombatPart.iCurrArmor <= max;
       return false;
     }
 
@@ -526,7 +526,7 @@ namespace ComponentEngine
         return false;
       Vector3 offset = this.currUnitCore.Position.CurrPosition - this.currTargetUnit.Position.CurrPosition;
       offset.y = 0.0f;
-      if ((double) offset.sqrMagnitude >= min_dist * min_dist && (double) offset.sqrMagnitude <= max_dist * max_dist)
+      if (offset.sqrMagnitude >= min_dist * min_dist && offset.sqrMagnitude <= max_dist * max_dist)
         return true;
       return false;
     }
@@ -537,7 +537,7 @@ namespace ComponentEngine
         return false;
       Vector3 offset = this.currUnitCore.Position.CurrPosition - this.masterScript.Position.CurrPosition;
       offset.y = 0.0f;
-      if ((double) offset.sqrMagnitude >= min_dist * min_dist && (double) offset.sqrMagnitude <= max_dist * max_dist)
+      if (offset.sqrMagnitude >= min_dist * min_dist && offset.sqrMagnitude <= max_dist * max_dist)
         return true;
       return false;
     }
@@ -548,7 +548,7 @@ namespace ComponentEngine
         return false;
       Vector3 offset = this.currTargetUnit.Position.CurrPosition - this.masterScript.Position.CurrPosition;
       offset.y = 0.0f;
-      if ((double) offset.sqrMagnitude >= min_dist * min_dist && (double) offset.sqrMagnitude <= max_dist * max_dist)
+      if (offset.sqrMagnitude >= min_dist * min_dist && offset.sqrMagnitude <= max_dist * max_dist)
         return true;
       return false;
     }
@@ -693,15 +693,15 @@ namespace ComponentEngine
       bool checkMinRange = false;
       if (radius == -1.0)
       {
-        radius = (double) this.fMaxSkillRange;
+        radius = this.fMaxSkillRange;
         if (this.fMinSkillRange > 0f)
           checkMinRange = true;
       }
       if (this.currTargetUnit.Position == null)
         return true;
-      if (radius <= (double) this.currUnitCore.RealScale)
-        radius = (double) this.currUnitCore.RealScale;
-      double reachRadius = radius + (double) this.currTargetUnit.RealScale;
+      if (radius <= this.currUnitCore.RealScale)
+        radius = this.currUnitCore.RealScale;
+      double reachRadius = radius + this.currTargetUnit.RealScale;
       if (this.InRange(this.currUnitCore.Position.CurrPosition, this.currTargetUnit.Position.CurrPosition, (float) reachRadius))
       {
         if (!checkMinRange)
@@ -712,7 +712,7 @@ namespace ComponentEngine
       // The goal sits slightly inside reach: reach radius minus the smaller of 20% and 1. A reach
       // of 3 aims at 2.4 and a reach of 10 at 9. With a minimum range in use, the goal is at min
       // range plus the target's scale.
-      Vector3 goal = this.currTargetUnit.AroundPos.GetPos(this.currUnitCore, checkMinRange ? this.fMinSkillRange + this.currTargetUnit.RealScale : (float) (reachRadius - (double) Mathf.Min((float) reachRadius * 0.2f, 1f)));
+      Vector3 goal = this.currTargetUnit.AroundPos.GetPos(this.currUnitCore, checkMinRange ? this.fMinSkillRange + this.currTargetUnit.RealScale : (float) (reachRadius - Mathf.Min((float) reachRadius * 0.2f, 1f)));
       this.move_type = AIMoveType.EPurse;
       return this.TravelMove(goal, speed, scale, (byte) action_flag);
     }
@@ -729,9 +729,9 @@ namespace ComponentEngine
         return true;
       if (this.masterScript.Position == null)
         return true;
-      radius += (double) this.currUnitCore.RealScale;
+      radius += this.currUnitCore.RealScale;
       Vector3 offset = this.currUnitCore.Position.CurrPosition - this.masterScript.Position.CurrPosition;
-      if ((double) offset.sqrMagnitude < radius * radius)
+      if (offset.sqrMagnitude < radius * radius)
         return true;
       Vector3 goal = this.masterScript.Position.CurrPosition + offset.normalized * (float) radius;
       this.move_type = AIMoveType.EFollow;
@@ -920,7 +920,7 @@ namespace ComponentEngine
       Vector3 offset = this.backToBornPos - currPosition;
       offset.y = 0.0f;
       // Arrival is horizontal distance within about 0.32 units (0.1 squared).
-      if ((double) offset.sqrMagnitude <= 0.100000001490116)
+      if (offset.sqrMagnitude < 0.1f)
       {
         this.hadArriveEventId.Add(this.event_id);
         ComponentDebuger.LogWarning.Invoke("ArriveEventId : " + this.event_id);
