@@ -557,7 +557,7 @@ namespace ComponentEngine
     {
       if (this.currTargetUnit == null)
         return false;
-      if ((int) this.currTargetUnit.bProfession == pro)
+      if (this.currTargetUnit.bProfession == pro)
         return true;
       return false;
     }
@@ -573,7 +573,7 @@ namespace ComponentEngine
 
     public bool CheckStatus(int buff = -1)
     {
-      if ((int) this.currUnitCore.GetAffairState(buff) != 0)
+      if (this.currUnitCore.GetAffairState(buff) != 0)
         return true;
       return false;
     }
@@ -587,7 +587,7 @@ namespace ComponentEngine
       int enemyCount = 0;
       Dictionary<int, DomeComponentManager>.ValueCollection allUnits = this.scene.GetAllUnits();
       Vector3 offset = new Vector3();
-      if ((int) utype == 0)
+      if (utype == 0)
       {
         foreach (DomeComponentManager current in allUnits)
         {
@@ -595,7 +595,7 @@ namespace ComponentEngine
           {
             offset = current.Position.CurrPosition - this.currUnitCore.Position.CurrPosition;
             offset.y = 0.0f;
-            if ((double) offset.sqrMagnitude <= (double) radius * (double) radius && (this.currUnitCore.iTeamId <= 0L || this.currUnitCore.iTeamId != ((DomeUnitCore) current).iTeamId) && (int) ((DomeUnitCore) current).bCamp != (int) this.bCamp)
+            if ((double) offset.sqrMagnitude <= (double) radius * (double) radius && (this.currUnitCore.iTeamId <= 0L || this.currUnitCore.iTeamId != ((DomeUnitCore) current).iTeamId) && ((DomeUnitCore) current).bCamp != this.bCamp)
               ++enemyCount;
           }
         }
@@ -608,7 +608,7 @@ namespace ComponentEngine
           {
             offset = current.Position.CurrPosition - this.currUnitCore.Position.CurrPosition;
             offset.y = 0.0f;
-            if ((double) offset.sqrMagnitude <= (double) radius * (double) radius && (this.currUnitCore.iTeamId <= 0L || this.currUnitCore.iTeamId != ((DomeUnitCore) current).iTeamId) && (int) ((DomeUnitCore) current).bCamp != (int) this.bCamp)
+            if ((double) offset.sqrMagnitude <= (double) radius * (double) radius && (this.currUnitCore.iTeamId <= 0L || this.currUnitCore.iTeamId != ((DomeUnitCore) current).iTeamId) && ((DomeUnitCore) current).bCamp != this.bCamp)
               ++enemyCount;
           }
         }
@@ -826,7 +826,7 @@ namespace ComponentEngine
         return true;
       FrameAttackSync frameAttackSync = new FrameAttackSync(this.currUnitCore.iRealId, (uint) DomeSceneCore.Instance.iCurrSelfFrameNumber);
       frameAttackSync.iSkillId = this.selectSkill.iBaseSkillId;
-      frameAttackSync.iSkillType = (byte) ((int) this.selectSkill.skillType);
+      frameAttackSync.iSkillType = (byte) this.selectSkill.skillType;
       frameAttackSync.iAttackNumber = this.currUnitCore.AttackNumber;
       frameAttackSync.iActionBaseId = -1;
       frameAttackSync.hadTargetPos = true;
@@ -893,7 +893,7 @@ namespace ComponentEngine
     public bool Dispper(int dtype = 0, int award = 0)
     {
       FrameDeathSync frameDeathSync = new FrameDeathSync(this.currUnitCore.iRealId, (uint) DomeSceneCore.Instance.iCurrSelfFrameNumber);
-      frameDeathSync.iBigType = (byte) 5;
+      frameDeathSync.iBigType = 5;
       this.currUnitCore.DoAction(frameDeathSync, DomeSceneCore.Instance);
       return true;
     }
