@@ -1,8 +1,8 @@
 namespace ComponentEngine
 {
     /// <summary>
-    /// Status kinds are single bits so they can be ORed into masks; respect_affairs values such as
-    /// 90116 are combinations of them.
+    /// Status kinds are single bits so they can be ORed into masks; respect_affairs masks are
+    /// combinations of them.
     /// </summary>
     class AffairEnum
     {

@@ -24,7 +24,7 @@ namespace ComponentEngine
         protected override void InitMetainfo()
         {
             metainfo.base_type = ActionEnum.kActionAgileCombat;
-			metainfo.respect_affairs = 90116;
+			metainfo.respect_affairs = AffairEnum.kAffairShock | AffairEnum.kAffairStun | AffairEnum.kAffairFreeze | AffairEnum.kAffairSilence;
             // Unlike CombatAction, kActionMove is left out of respect_actions.
             metainfo.respect_actions = ActionEnum.kActionCombat | ActionEnum.kActionAgileCombat;
             metainfo.squeeze_actions = ActionEnum.kActionTravel;

@@ -104,7 +104,7 @@ namespace ComponentEngine
         {
             metainfo.base_type = ActionEnum.kActionCombat;
 			// The same mask value is used by AgileCombatAction and TravelAction.
-			metainfo.respect_affairs = 90116;
+			metainfo.respect_affairs = AffairEnum.kAffairShock | AffairEnum.kAffairStun | AffairEnum.kAffairFreeze | AffairEnum.kAffairSilence;
             metainfo.respect_actions = ActionEnum.kActionCombat | ActionEnum.kActionAgileCombat | ActionEnum.kActionMove;
             metainfo.squeeze_actions = ActionEnum.kActionTravel;
         }

@@ -16,7 +16,7 @@ namespace ComponentEngine
         public CombatStandbyAction()
         {
             metainfo.base_type = ActionEnum.kActionCombatStandby;
-            metainfo.respect_affairs = 57348;
+            metainfo.respect_affairs = AffairEnum.kAffairShock | AffairEnum.kAffairStun | AffairEnum.kAffairFreeze | AffairEnum.kAffairEnchain;
             metainfo.respect_actions = ActionEnum.kActionCombatStandby | ActionEnum.kActionMove | ActionEnum.kActionCombat | ActionEnum.kActionAgileCombat;
             metainfo.squeeze_actions = ActionEnum.kActionTravel;
         }

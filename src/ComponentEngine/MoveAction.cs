@@ -19,7 +19,7 @@ namespace ComponentEngine
         public MoveAction(DomeUnitCore actor, FrameMoveSync data)
         {
             metainfo.base_type = ActionEnum.kActionMove;
-			metainfo.respect_affairs = 57348;
+			metainfo.respect_affairs = AffairEnum.kAffairShock | AffairEnum.kAffairStun | AffairEnum.kAffairFreeze | AffairEnum.kAffairEnchain;
             metainfo.respect_actions = ActionEnum.kActionMove | ActionEnum.kActionCombat;
             metainfo.squeeze_actions = ActionEnum.kActionTravel;
 

@@ -36,7 +36,7 @@ namespace ComponentEngine
         private void SetMetainfo()
         {
 			metainfo.base_type = ActionEnum.kActionTravel;
-			metainfo.respect_affairs = 90116;
+			metainfo.respect_affairs = AffairEnum.kAffairShock | AffairEnum.kAffairStun | AffairEnum.kAffairFreeze | AffairEnum.kAffairSilence;
             metainfo.respect_actions = ActionEnum.kActionMove | ActionEnum.kActionCombat | ActionEnum.kActionCombatStandby | ActionEnum.kActionAgileCombat;
             metainfo.squeeze_actions = ActionEnum.kActionTravel;
         }
